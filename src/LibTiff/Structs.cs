@@ -1,0 +1,21 @@
+using System.Runtime.InteropServices;
+
+namespace LibTiff
+{
+    /// <summary>
+    /// With one field in sequential layout, a pointer to this struct points straight at the value.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct UInt16Field
+    {
+        [MarshalAs(UnmanagedType.I2)]
+        public ushort value;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct UInt32Field
+    {
+        [MarshalAs(UnmanagedType.I4)]
+        public uint value;
+    }
+}
