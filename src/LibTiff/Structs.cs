@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace LibTiff
@@ -17,5 +18,19 @@ namespace LibTiff
     {
         [MarshalAs(UnmanagedType.I4)]
         public uint value;
+    }
+
+    /// <summary>
+    /// The library writes a pointer to its own null-terminated text; ToString copies that text.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct StringField
+    {
+        public IntPtr value;
+
+        public override string ToString()
+        {
+            return Marshal.PtrToStringAnsi(value);
+        }
     }
 }

@@ -6,7 +6,7 @@ namespace LibTiff
 {
     static public class Wrapper
     { 
-        [DllImport("tiff", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("tiff", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         public static extern TIFFFile TIFFOpen(string filename, string mode);
 
 

@@ -9,7 +9,7 @@ namespace OpenCL
         /// <summary>
         /// Name of the library we are wrapping for.
         /// </summary>
-        public const string Library = "OpenCL.dll";
+        public const string Library = "OpenCL";
 
         #region Platform APIs
         /// <summary>
