@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using Valve.VR.InteractionSystem;
 using Valve.VR;
 
 /// <summary>

@@ -25,6 +25,8 @@ namespace Diva.Events
 
     #region GenericEventHandlers
 
+    public delegate void BoolEventHandler(bool value);
+
     /// <summary>
     /// Color is a Unity struct, so each handler receives its own copy.
     /// </summary>
@@ -177,6 +179,8 @@ namespace Diva.Events
 
     public delegate void ObjectEventHandler<T>(T id, object value);
 
+    public delegate void BoolEventHandler<T>(T id, bool value);
+
     public delegate void ColorsEventHandler<T>(T id, Color[] colors);
 
     public delegate void EnumEnumEventHandler<T>(T id, Enum enum1, Enum enum2);
@@ -309,6 +313,9 @@ namespace Diva.Events
         CollisionParameters collision_parameters);
 
     public delegate void ControllerEventHandler(SteamVR_Input_Sources steam_vr_input_source);
+
+    public delegate void ButtonTriggerEventHandler(SteamVR_Input_Sources steam_vr_input_source,
+        Transform controller_transform, ButtonTrigger button_trigger);
 
     /// <summary>
     /// This is the only handler type here with a return value; with several handlers attached,

@@ -6,7 +6,6 @@ using System;
 using System.Globalization;
 using Diva.Utilities;
 using Diva.Volume;
-using Diva.Resources;
 using Diva.Scene.Measure.Ruler;
 using Diva.Scene.Measure.Counter;
 using Diva.Scene.Measure.Volumetry;

@@ -3,7 +3,6 @@ using Diva.Scene.View;
 using Diva.Utilities;
 using Diva.Volume;
 using LibTiff;
-using Ookii.Dialogs;
 using UnityEngine;
 
 namespace Diva.Export

@@ -1,25 +1,19 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using System.IO;
 
-using Diva.Util;
 using Diva.Scene;
 using Diva.Events;
 using Diva.Volume;
 using Diva.Utilities;
 using Diva.Export;
-using Diva.Tool;
-using Diva.Markup;
-using Diva.Server;
 using Valve.VR;
 using WindowsInput;
 using WindowsInput.Native;
 
-using Diva.Segmentation;
 
 namespace Diva.Interface
 {

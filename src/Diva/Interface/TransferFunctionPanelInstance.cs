@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Diva.Events;
 using Diva.Utilities;
 using Diva.Volume;
-using Diva.Rendering;
 
 namespace Diva.Interface
 {

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Diva.Utilities;
 using Diva.Scene;
-using Diva.Rendering;
 using Diva.Events;
 
 namespace Diva.Interface {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System.IO;
-using static Diva.Globals;
 using Diva.Interface;
 using Diva.Interface.VolumeListWidget;
 

@@ -2,7 +2,6 @@ using Diva.Events;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static Diva.Globals;
 
 namespace Diva.Interface
 {

@@ -2,7 +2,6 @@ using Diva.Events;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using static Diva.Globals;
 using SFB;
 
 namespace Diva.Interface

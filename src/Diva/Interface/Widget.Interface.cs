@@ -1,14 +1,11 @@
 using Diva.Scene;
 using Diva.Scene.Interact.Selector;
 using Diva.Utilities;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Diva.Communication;
 using Microsoft.Win32.SafeHandles;
 using Diva.Events;
-using UnityEngine.SceneManagement;
-using Ookii.Dialogs;
 using Valve.VR;
 using Color = UnityEngine.Color;
 

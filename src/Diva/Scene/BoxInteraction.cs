@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Diva.Volume;
-using Diva.Constants;
 using Diva.Scene.Volume;
 
 namespace Diva.Scene {
@@ -153,8 +152,8 @@ namespace Diva.Scene {
 
 			for (int i = 0; i < _updaters.Length; i++) {
 				// Sent every frame so the shaders follow any movement of the parent.
-				_updaters[i].SetMatrix(Constants.Constants.SHADER_ID_CUBE_GROUP_WORLD_TO_LOCAL, transform.parent.worldToLocalMatrix);
-				_updaters[i].SetMatrix(Constants.Constants.SHADER_ID_CUBE_GROUP_LOCAL_TO_WORLD, transform.parent.localToWorldMatrix);
+				_updaters[i].SetMatrix(Constants.SHADER_ID_CUBE_GROUP_WORLD_TO_LOCAL, transform.parent.worldToLocalMatrix);
+				_updaters[i].SetMatrix(Constants.SHADER_ID_CUBE_GROUP_LOCAL_TO_WORLD, transform.parent.localToWorldMatrix);
 			}
 		}
 

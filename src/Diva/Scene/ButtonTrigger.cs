@@ -19,10 +19,10 @@ namespace Diva.Scene
 		/// <summary>
 		/// Explicit implementation, so the handle is reachable only through IVRInteractable.
 		/// </summary>
-		Volume.RenderResourceHandle IVRInteractable._render_resource_handle { get => render_resource_handle; 
+		Diva.Volume.RenderResourceHandle IVRInteractable._render_resource_handle { get => render_resource_handle; 
 			set { render_resource_handle = value; } }
 
-		private Volume.RenderResourceHandle render_resource_handle;
+		private Diva.Volume.RenderResourceHandle render_resource_handle;
 
 		public event Events.ButtonTriggerEventHandler OnButtonTrigger;
 

@@ -225,7 +225,7 @@ namespace Diva.Scene
                                         // is width + x_bricks - 1 voxels, so with width 100, brick
                                         // size 64 and 2 x bricks, brick 1 receives 101 - 64 = 37
                                         // voxels (148 bytes) and the rest of its row stays zero.
-                                        remaining_data_width = Math.Min(brick_row_length, 
+                                        remaining_data_width = System.Math.Min(brick_row_length, 
                                                                         scanline_length + (long)(x_bricks - 1) * 
                                                                                          bytes_per_voxel - 
                                                                                          brick_row_length * 
@@ -275,7 +275,7 @@ namespace Diva.Scene
                                             }
                                         }
 
-                                        remaining_data_width = Math.Min(brick_row_length, 
+                                        remaining_data_width = System.Math.Min(brick_row_length, 
                                                                         scanline_length + (long)(x_bricks - 1) * 
                                                                         bytes_per_voxel - 
                                                                         brick_row_length * 
@@ -328,7 +328,7 @@ namespace Diva.Scene
                                         }
                                     }
 
-                                    remaining_data_width = Math.Min(brick_row_length, 
+                                    remaining_data_width = System.Math.Min(brick_row_length, 
                                                                     scanline_length + 
                                                                     (long)(x_bricks - 1) * 
                                                                     bytes_per_voxel - 
@@ -394,7 +394,7 @@ namespace Diva.Scene
                                         offset += 3;
                                     }
 
-                                    remaining_data_width = Math.Min(brick_row_length, 
+                                    remaining_data_width = System.Math.Min(brick_row_length, 
                                             scanline_length + (long)((x_bricks - 1) * 4) - brick_row_length * (xx + 1));
                                 }
                             }
@@ -433,7 +433,7 @@ namespace Diva.Scene
                                     // brick row is copied in one call.
                                     Buffer.BlockCopy(data, (int)init, arrays[cc + xx], (int)bb, (int)remaining_data_width);
 
-                                    remaining_data_width = Math.Min(brick_row_length, 
+                                    remaining_data_width = System.Math.Min(brick_row_length, 
                                                                     scanline_length + 
                                                                     (long)(x_bricks - 1) * 
                                                                     bytes_per_voxel - 
@@ -826,7 +826,7 @@ namespace Diva.Scene
 
                     // The longest axis gets scale 1 and the others stay proportional: 100 × 50 ×
                     // 25 gives 0.5, 0.25 and 0.125 after the halving below.
-                    float max_dimension = (float)Math.Max(width_f_2, Math.Max(height_f_2, depth_f_2));
+                    float max_dimension = (float)System.Math.Max(width_f_2, System.Math.Max(height_f_2, depth_f_2));
 
                     float scaling_factor_x = width_f_2 / max_dimension;
                     float scaling_factor_y = height_f_2 / max_dimension;

@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 
 using Diva.Volume;
-using Diva.Tools;
-using Diva.Filtering;
 using Diva.Events;
 using Diva.Scene.Volume;
 
@@ -30,7 +28,7 @@ namespace Diva.Scene
 			}
 
 			// Non-volume resources are scaled directly from the arguments.
-			if (render_resource._type != RenderType.Volume)
+			if (render_resource._type != RenderResourceType.Volume)
 			{
 				obj.transform.localScale = new Vector3(scale_x * scale_factor, scale_y * scale_factor, scale_z * scale_factor);
 			}
@@ -99,7 +97,7 @@ namespace Diva.Scene
 		public int SetVolumeData(RenderResourceHandle render_resource_handle, byte[] data, uint current_frame, RenderResourceHandleUintEventHandler volume_set)
 		{
 
-			if (render_resource_handle._type != RenderType.Volume)
+			if (render_resource_handle._type != RenderResourceType.Volume)
 			{
 
 				Debug.LogError(Diva.Volume.VolumeLoadingStatus.Error);
@@ -171,7 +169,7 @@ namespace Diva.Scene
 		/// </summary>
 		public int SetTwoChannelData(RenderResourceHandle volume, byte[] channel_1, byte[] channel_2)
 		{
-			if (volume._type != RenderType.Volume)
+			if (volume._type != RenderResourceType.Volume)
 			{
 				return -1;
 			}
@@ -364,7 +362,7 @@ namespace Diva.Scene
 		/// </summary>
 		public int SetTwoFeatureData(RenderResourceHandle render_resource_handle, byte[] original_data, byte[] feature_1, byte[] feature_2)
 		{
-			if (render_resource_handle._type != RenderType.Volume)
+			if (render_resource_handle._type != RenderResourceType.Volume)
 			{
 				return -1;
 			}

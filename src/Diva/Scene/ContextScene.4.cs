@@ -7,7 +7,6 @@ using System.IO;
 using Valve.VR;
 using System.Runtime.InteropServices;
 using UnityEngine.XR;
-using UnityEngine.SceneManagement;
 
 using Diva.Utilities;
 using Diva.Volume;
@@ -19,7 +18,7 @@ using static Valve.VR.SteamVR_Input_Sources;
 
 namespace Diva.Scene
 {
-    public partial class ContextScene<T> where T : Volume.Volume
+    public partial class ContextScene<T> where T : Diva.Volume.Volume
     {
         /*
         * SteamVR
@@ -223,7 +222,7 @@ namespace Diva.Scene
                                 // with 4 x bricks gives a padded row of 203 texels, or 812 bytes.
                                 // After brick 2 this leaves 812 - 768 = 44 bytes, which is 11
                                 // texels, matching volume x 189..199.
-                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -272,7 +271,7 @@ namespace Diva.Scene
                                         }
                                     }
                                 }
-                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -315,7 +314,7 @@ namespace Diva.Scene
                                         }
                                     }
                                 }
-                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -354,7 +353,7 @@ namespace Diva.Scene
                                         }
                                     }
                                 }
-                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -393,7 +392,7 @@ namespace Diva.Scene
                                     }
                                 }
                             }
-                            inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                            inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                         }
                     }
                 }
@@ -438,7 +437,7 @@ namespace Diva.Scene
                                     data_offset += 3;
                                 }
                             }
-                            inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * 4 - brick_line_bytes_count * (brick_x_index + 1));
+                            inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * 4 - brick_line_bytes_count * (brick_x_index + 1));
                         }
                     }
                 }
@@ -478,7 +477,7 @@ namespace Diva.Scene
                                     }
                                 }
                             }
-                            inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                            inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                         }
                     }
                 }
@@ -529,7 +528,7 @@ namespace Diva.Scene
 
         public int Swap(RenderResourceHandle render_resource_handle)
         {
-            if (render_resource_handle._type != RenderResourceType.kVolume)
+            if (render_resource_handle._type != RenderResourceType.Volume)
             {
                 return (int)ErrorCode.DIVA_ERROR_CODE;
             }
@@ -712,7 +711,7 @@ namespace Diva.Scene
 
                         // Clamps the row so that a brick near the right edge copies no more than
                         // the remaining volume width plus its halo.
-                        copy_length = Math.Min(brick_width_in_byte, (width - narrowed_brick_id_x * brick_size + OFFSET) * byte_per_voxel);
+                        copy_length = System.Math.Min(brick_width_in_byte, (width - narrowed_brick_id_x * brick_size + OFFSET) * byte_per_voxel);
 
                         // In the first brick column the left halo would start before the row, so
                         // both offsets skip it and it stays zero.
@@ -866,7 +865,7 @@ namespace Diva.Scene
 
         public GameObject GetGo(RenderResourceHandle volume)
         {
-            if (volume._type != RenderResourceType.kVolume)
+            if (volume._type != RenderResourceType.Volume)
             {
                 return null;
             }
@@ -881,7 +880,7 @@ namespace Diva.Scene
 
         public void DeactivateAllButtons(RenderResourceHandle volume)
         {
-            if (volume._type != RenderResourceType.kVolume)
+            if (volume._type != RenderResourceType.Volume)
             {
                 return;
             }

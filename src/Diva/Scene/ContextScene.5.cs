@@ -5,13 +5,12 @@ using Diva.Events;
 using Diva.Volume;
 using Diva.Scene.View;
 using Diva.Scene.View.Clipper;
-using Diva.Other;
 using Diva.Interface;
 using Diva.Scene.IndicatorArrow;
 
 namespace Diva.Scene
 {
-    public partial class ContextScene<T> where T : Volume.Volume
+    public partial class ContextScene<T> where T : Diva.Volume.Volume
     {
         private void SetupVRScene()
         {
@@ -272,7 +271,7 @@ namespace Diva.Scene
         /// <summary>
         /// This overload reloads the current frame only and keeps the existing _feature buffer.
         /// </summary>
-        public void ResetVolume(Volume.Volume volume) {
+        public void ResetVolume(Diva.Volume.Volume volume) {
             SetVolumeData(volume._render_resource_handle, volume._volume_data._image_data, volume._volume_data._current_frame, null);
         }
 
@@ -684,7 +683,7 @@ namespace Diva.Scene
         /// request is handed to the view manager.
         /// </summary>
         public int EnableTracker(RenderResourceHandle render_resource_handle, byte[] image_data) {
-            if(render_resource_handle._type != RenderResourceHandleType.VOLUME) {
+            if(render_resource_handle._type != RenderResourceType.Volume) {
                 return -1;
             }
             RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
@@ -700,7 +699,7 @@ namespace Diva.Scene
         /// otherwise 0.
         /// </summary>
         public int DisableTracker(RenderResourceHandle volume) {
-            if (volume._type != RenderResourceHandleType.VOLUME) {
+            if (volume._type != RenderResourceType.Volume) {
                 return -1;
             }
             RenderVolume<T> render_volume = _render_volumes[volume._system_id];

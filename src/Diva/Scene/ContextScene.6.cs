@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using Diva.Compute;
 using Diva.Export;
 using Diva.Interface;
-using Diva.Keyboard;
 using Diva.Scene.Interact.Selector;
-using Diva.Scene.Interact.Selector.Tools;
 using Diva.Scene.Measure;
 using Diva.Scene.Measure.Counter;
 using Diva.Scene.Measure.Ruler;
@@ -18,7 +16,7 @@ using WindowsInput.Native;
 
 namespace Diva.Scene
 {
-	public partial class ContextScene<T> where T : Volume.Volume
+	public partial class ContextScene<T> where T : Diva.Volume.Volume
 	{
 		private void ProjectionsTrackpadClickDown(SteamVR_Input_Sources steam_vr_input_source, CollisionParameters collision_parameters, TrackpadPosition trackpad_position)
 		{
@@ -112,16 +110,16 @@ namespace Diva.Scene
 		}
 
 		/// <summary>
-		/// Only MODEL volumes carry a measure instance. SCALAR and POINT_CLOUD fall through to
+		/// Only volumes carry a measure instance. Surface and PointCloud handles fall through to
 		/// null, so callers must handle null for those types.
 		/// </summary>
 		public MeasureInstance GetMeasureInstance(RenderResourceHandle render_resource_handle)
 		{
-			// The volume type comes from the handle itself, so a MODEL handle is looked up in
+			// The volume type comes from the handle itself, so a volume handle is looked up in
 			// _render_volumes by its system id like every other call.
 			switch (render_resource_handle._type)
 			{
-				case VolumeType.MODEL:
+				case RenderResourceType.Volume:
 					RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
 					if (render_volume == null)
 					{
@@ -131,9 +129,9 @@ namespace Diva.Scene
 					{
 						return render_volume._measure_instance;
 					}
-				case VolumeType.SCALAR:
+				case RenderResourceType.Surface:
 					break;
-				case VolumeType.POINT_CLOUD:
+				case RenderResourceType.PointCloud:
 					break;
 			}
 			return null;

@@ -3,77 +3,40 @@ using UnityEngine.EventSystems;
 
 using Valve.VR;
 using Dicom;
-using Ookii.Dialogs;
 
 using Diva.Volume;
 using Diva.Export;
 using Diva.Events;
-using Diva.Loader;
-using Diva.Loader.VOL;
 
 using Diva.Scene.Measure;
 using Diva.Scene.Measure.Ruler;
-using Diva.Scene.Measure.Protractor;
 
-using Diva.Scene.Telepointer;
-using Diva.Scene.Telepointer.Pointer;
-using Diva.Scene.Telepointer.SpotLight;
-using Diva.Scene.Telepointer.Teleport;
 
-using Diva.Scene.Cutaway;
-using Diva.Scene.Cutaway.AxisAligned;
-using Diva.Scene.Cutaway.Edge;
-using Diva.Scene.Cutaway.Element;
-using Diva.Scene.Cutaway.Scalpel;
 
 using Diva.Scene.Interact;
 using Diva.Scene.Interact.Cropper;
 using Diva.Scene.Interact.Selector;
 using Diva.Scene.Interact.Tagger;
 
-using Diva.Render;
-using Diva.Render.Utils;
 
 using Diva.Scene.Film;
 using Diva.Scene.Film.Spline;
 
-using Diva.Scene.Lens;
 
-using Diva.Scene.ControllerModel;
-using Diva.Scene.Hand;
 using Diva.Interface;
 
-using Diva.Scene.MPR.MPR2D;
-using Diva.Scene.MPR.MPR2D.Plane;
 
-using Diva.Scene.MPR.MPR3D;
-using Diva.Scene.MPR.MPR3D.Cube;
 
-using Diva.Scene.LineDrawer;
-using Diva.Scene.LineDrawer.Line;
 
-using Diva.Scene.Snapshot;
-using Diva.Scene.Snapshot.Snapshot;
 
-using Diva.Scene.Anchor;
-using Diva.Scene.Anchor.Anchor;
 
-using Diva.Scene.VLStudy;
-using Diva.Scene.MPR;
-using Diva.Limiters;
-using Diva.HistoryRecorders.Records;
 using Diva.Scene.IndicatorArrow;
-using Diva.Options.InputConfigs;
-using Diva.Options.Hand;
-using Diva.Util;
-using Diva.Options;
 using System.Linq;
-using NextGenIO.UMVE;
 using System;
 
 namespace Diva.Scene
 {
-    public partial class ContextScene<T> where T : Volume.Volume
+    public partial class ContextScene<T> where T : Diva.Volume.Volume
     {
         #region IO
         /// <summary>
@@ -607,7 +570,7 @@ namespace Diva.Scene
         /// </summary>
         public int DisableSpline(uint controller_index, RenderResourceHandle volume)
         {
-            if (volume._type != Volume.VolumeType.Volume)
+            if (volume._type != RenderResourceType.Volume)
             {
                 return -1;
             }

@@ -20,9 +20,7 @@ using Diva.Utilities;
 // DIVA
 using Diva.Volume;
 using Diva.Scene.Volume;
-using Diva.Screenshot;
 using Diva.Interface;
-using Diva.Volume.Bricks;
 
 namespace Diva.Scene {
     public partial class ContextScene<T> where T : Diva.Volume.Volume {
@@ -566,7 +564,7 @@ namespace Diva.Scene {
         /// In the simple shader, the n is 256.</para> 
         /// </summary>
         public int SetTransferFunction(RenderResourceHandle render_resource_handle, uint channel, Color[] transfer_function) {
-            if (render_resource_handle._type != RenderResourceType.RENDER_VOLUME) {
+            if (render_resource_handle._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -592,7 +590,7 @@ namespace Diva.Scene {
         }
 
         public int SetTransferFunction2F(RenderResourceHandle render_resource_handle, Color[] colors) {
-            if (render_resource_handle._type != RenderResourceType.RENDER_VOLUME) {
+            if (render_resource_handle._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -613,7 +611,7 @@ namespace Diva.Scene {
         /// tables set by SetTransferFunction.
         /// </summary>
         public void EnableTransferFunctionKeyword(RenderResourceHandle render_resource_handle) {
-            if(render_resource_handle._type != RenderResourceType.RENDER_VOLUME) {
+            if(render_resource_handle._type != RenderResourceType.Volume) {
                 return;
             }
 
@@ -628,7 +626,7 @@ namespace Diva.Scene {
         }
 
         public void EnableTransferFunction2FKeyword(RenderResourceHandle render_resource_handle) {
-            if (render_resource_handle._type != RenderResourceType.RENDER_VOLUME) {
+            if (render_resource_handle._type != RenderResourceType.Volume) {
                 return;
             }
 
@@ -644,7 +642,7 @@ namespace Diva.Scene {
 
         // GI
         public int SetVolumeAmbient(RenderResourceHandle render_resource_handle, float ambient) {
-            if (render_resource_handle._type != RenderResourceType.RENDER_VOLUME) {
+            if (render_resource_handle._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -665,7 +663,7 @@ namespace Diva.Scene {
         }
 
         public int SetVolumeDiffuse(RenderResourceHandle rrh, float diffuse) {
-            if (rrh._type != RenderResourceType.RENDER_VOLUME) {
+            if (rrh._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -693,7 +691,7 @@ namespace Diva.Scene {
 
         // STEPS
         public int SetVolumeMaxNumberOfSteps(RenderResourceHandle render_resource_handle, uint steps) {
-            if (render_resource_handle._type != RenderResourceType.RENDER_VOLUME) {
+            if (render_resource_handle._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -712,7 +710,7 @@ namespace Diva.Scene {
 
         // BRICKS
         public int SetNumberOfBricks(RenderResourceHandle render_resource_handle, uint bricks) {
-            if (render_resource_handle._type != RenderResourceType.RENDER_VOLUME) {
+            if (render_resource_handle._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -731,7 +729,7 @@ namespace Diva.Scene {
         // OPACITY
         public int SetVolumeChannelOpacity(RenderResourceHandle rrh, uint channel, float opacity) {
 
-            if (rrh._type != RenderResourceType.RENDER_VOLUME) {
+            if (rrh._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -761,7 +759,7 @@ namespace Diva.Scene {
 
         public int ReleaseVolumeBox(RenderResourceHandle volume)
         {
-            if (volume._type != RenderResourceType.RENDER_VOLUME)
+            if (volume._type != RenderResourceType.Volume)
             {
                 return -1;
             }
@@ -780,7 +778,7 @@ namespace Diva.Scene {
         }
         public int HoverVolumeBox(RenderResourceHandle volume)
         {
-            if (volume._type != RenderResourceType.RENDER_VOLUME)
+            if (volume._type != RenderResourceType.Volume)
             {
                 return -1;
             }
@@ -797,7 +795,7 @@ namespace Diva.Scene {
         }
         public int SelectVolumeBox(RenderResourceHandle volume)
         {
-            if (volume._type != RenderResourceType.RENDER_VOLUME)
+            if (volume._type != RenderResourceType.Volume)
             {
                 return -1;
             }
@@ -814,7 +812,7 @@ namespace Diva.Scene {
         }
         // MOUSE BALL ROTATION
         public int ActivateMouseBallRotation(RenderResourceHandle volume) {
-            if(volume._type != RenderResourceType.RENDER_VOLUME) {
+            if(volume._type != RenderResourceType.Volume) {
                 return -1;
             }
 
@@ -840,7 +838,7 @@ namespace Diva.Scene {
         }
 
         public int DeactivateMouseBallRotation(RenderResourceHandle volume) {
-            if (volume._type != RenderResourceType.RENDER_VOLUME) {
+            if (volume._type != RenderResourceType.Volume) {
                 return -1;
             }
 

@@ -1,15 +1,14 @@
 using UnityEngine;
 using Valve.VR;
 using Diva.Events;
-using Diva.Constants;
 
 namespace Diva.Scene {
 
 	/// <summary>A class that sends events when colliding with a gameobject. </summary>
 	[RequireComponent(typeof(SteamVR_TrackedObject))]
 	class ControllerEventEmitter : MonoBehaviour {
-		Color _previous_color = Constants.Constants.DIVA_WHITE;
-		Color _new_color = Constants.Constants.DIVA_WHITE;
+		Color _previous_color = Constants.DIVA_WHITE;
+		Color _new_color = Constants.DIVA_WHITE;
 
 		float _color_timer;
 		bool _color_change;
@@ -55,8 +54,8 @@ namespace Diva.Scene {
 		void FixedUpdate() {
 			if (_color_change) {
 				_color_timer += 5.0f * Time.deltaTime;
-				_material.SetColor(Constants.Constants.SHADER_ID_OUTLINE_COLOR, Color.Lerp(_previous_color, _new_color, _color_timer));
-				_material.SetColor(Constants.Constants.SHADER_ID_COLOR, Color.Lerp(_previous_color, _new_color, _color_timer));
+				_material.SetColor(Constants.SHADER_ID_OUTLINE_COLOR, Color.Lerp(_previous_color, _new_color, _color_timer));
+				_material.SetColor(Constants.SHADER_ID_COLOR, Color.Lerp(_previous_color, _new_color, _color_timer));
 				// The timer can pass 1 on the last step; Color.Lerp clamps it.
 				if (_color_timer >= 1.0f) {
 					_previous_color = _new_color;

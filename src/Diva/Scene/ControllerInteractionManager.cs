@@ -252,8 +252,8 @@ namespace Diva.Scene {
                 // component is left as it was.
                 switch (Globals._vr_headset_name) {
                     case VRHeadsetName.HTCVive:
-                    case VRHeadsetName.HTCViveCosmos:
-                    case VRHeadsetName.HTCViveCosmosElite: {
+                    case VRHeadsetName.HTCVivePro:
+                    case VRHeadsetName.HTCViveProEye: {
                         Globals._controller_offset_vector.y = 0.000f;
                         Globals._controller_offset_vector.z = 0.05f;
                         _laser_event_emitter.SetLaserPositionOffset(Vector3.zero);
@@ -263,8 +263,8 @@ namespace Diva.Scene {
                         break;
                     }
 
-                    case VRHeadsetName.Quest:
-                    case VRHeadsetName.Quest2: {
+                    case VRHeadsetName.OculusQuest:
+                    case VRHeadsetName.OculusRift: {
                         Globals._controller_offset_vector.y = -0.025f;
                         Globals._controller_offset_vector.z = 0.0065f;
                         // Quest moves the laser origin by -0.025 on y and z; the Vive models use
@@ -490,9 +490,9 @@ namespace Diva.Scene {
                     colliding_object.GetComponent<DivaRenderResourceHandle>();
                 if (render_resource_handle != null) {
                     if (render_resource_handle._type ==
-                        RenderResourceType.SlicingVolume) {
+                        RenderResourceType.Volume) {
 
-                        // Slicing volumes must carry a BoxCollider, since GetComponent returns
+                        // Volumes must carry a BoxCollider, since GetComponent returns
                         // null otherwise and .bounds throws.
                         Bounds volume_bounds =
                             colliding_object.GetComponent<BoxCollider>().bounds;
@@ -561,7 +561,7 @@ namespace Diva.Scene {
             }
 
             /// <summary>
-            /// Touch exit. Leaving a slicing volume restores the highlight material and clears the
+            /// Touch exit. Leaving a volume restores the highlight material and clears the
             /// inside flag.
             /// </summary>
             void ControllerExit(GameObject colliding_object) {
@@ -578,7 +578,7 @@ namespace Diva.Scene {
                     colliding_object.GetComponent<DivaRenderResourceHandle>();
                 if (render_resource_handle != null) {
                     if (render_resource_handle._type ==
-                        RenderResourceType.SlicingVolume) {
+                        RenderResourceType.Volume) {
                         SetHighlightMaterial();
                         // The laser comes back only when the widget manager reports this hand as
                         // master.
@@ -670,7 +670,7 @@ namespace Diva.Scene {
                         colliding_object.GetComponent<DivaRenderResourceHandle>();
                     if (render_resource_handle != null) {
                         if (render_resource_handle._type ==
-                            RenderResourceType.SlicingVolume) {
+                            RenderResourceType.Volume) {
                             SetBodyColor(Constants.DIVA_WHITE);
                             _collision_parameters._volume_gameobject = colliding_object;
                             // OnIndicator must have a subscriber here; the manager attaches
@@ -717,7 +717,7 @@ namespace Diva.Scene {
                         colliding_object.GetComponent<DivaRenderResourceHandle>();
                     if (render_resource_handle != null) {
                         if (render_resource_handle._type ==
-                            RenderResourceType.SlicingVolume) {
+                            RenderResourceType.Volume) {
                             SetBodyColor(Constants.DIVA_WHITE);
                         }
                     }
@@ -1113,8 +1113,8 @@ namespace Diva.Scene {
                 _collision_parameters._trackpad_position = GetControllerTrackpadPosition(axis);
                 switch (Globals._vr_headset_name) {
                     case VRHeadsetName.HTCVive:
-                    case VRHeadsetName.HTCViveCosmos:
-                    case VRHeadsetName.HTCViveCosmosElite: {
+                    case VRHeadsetName.HTCVivePro:
+                    case VRHeadsetName.HTCViveProEye: {
                         // Vive family only: while the trigger is held and the laser is on an
                         // interactable, resting a finger on the pad reports zero axis and delta,
                         // and only a pressed pad passes movement through. Other headsets always

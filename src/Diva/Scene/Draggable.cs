@@ -171,7 +171,7 @@ namespace Diva.Scene {
             _previous_position = transform.position;
             _previous_rotation = _controller.rotation;
             AttachToParent(_controller);
-            InterfaceEvents<Volume.Volume>.SelectVolumeUIEvent(_diva_render_resource_handle._volume);
+            InterfaceEvents<Diva.Volume.Volume>.SelectVolumeUIEvent(_diva_render_resource_handle._volume);
             // The joystick reels and turns only for laser grabs made from outside the volume.
             // Grabs from inside just follow the controller.
             if (collision_parameters._controller_inside_volume == false) {
@@ -257,7 +257,7 @@ namespace Diva.Scene {
         void IVRInteractable.TriggerDownAndCollision(CollisionParameters collision_parameters) {
             _controller = collision_parameters._controller.transform;
             AttachToParent(_controller);
-            InterfaceEvents<Volume.Volume>.SelectVolumeUIEvent(_diva_render_resource_handle._volume);
+            InterfaceEvents<Diva.Volume.Volume>.SelectVolumeUIEvent(_diva_render_resource_handle._volume);
         }
 
         void IVRInteractable.TriggerStayAndCollision(CollisionParameters collision_parameters) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Diva.Interface;
-using Diva.Interface.Widget;
 using Diva.Volume;
 using Diva.Events;
 using Diva.Utilities;

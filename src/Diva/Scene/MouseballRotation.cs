@@ -9,7 +9,7 @@ namespace Diva.Scene
 	/// <summary>
 	/// Mouse control for one volume at a time: left drag rotates it about the camera's axes, right
 	/// drag moves it in the screen plane, the wheel moves the camera along its view, and two clicks
-	/// within 0.25 s reset the pose. Only the enabled instance reacts. Clicking another MRI volume
+	/// within 0.25 s reset the pose. Only the enabled instance reacts. Clicking another volume
 	/// hands control to that volume's instance.
 	/// </summary>
 	public class MouseballRotation : MonoBehaviour
@@ -39,11 +39,11 @@ namespace Diva.Scene
 		public Quaternion _volume_rotation;
 		private Draggable _draggable;
 
-		private Volume.DivaRenderResourceHandle _diva_render_resource_handle;
+		private Diva.Volume.DivaRenderResourceHandle _diva_render_resource_handle;
 		private Collider _previous_collider;
 		private Ray _ray;
 		private RaycastHit _hit;
-		private Volume.Volume _volume;
+		private Diva.Volume.Volume _volume;
 
 		/// <summary>
 		/// on_top chooses the hover box over the unselected box when interaction ends. It has no
@@ -75,7 +75,7 @@ namespace Diva.Scene
 		private void Start()
 		{
 			_draggable = transform.GetComponent<Draggable>();
-			_volume = transform.GetComponent<Volume.DivaRenderResourceHandle>()._volume;
+			_volume = transform.GetComponent<Diva.Volume.DivaRenderResourceHandle>()._volume;
 		}
 
 		public void ResetPosition(bool face_camera = false)
@@ -139,7 +139,7 @@ namespace Diva.Scene
 				Physics.RaycastAll(_ray);
 				if (Physics.Raycast(_ray, out _hit))
 				{
-					_diva_render_resource_handle = _hit.collider.gameObject.GetComponent<Volume.DivaRenderResourceHandle>();
+					_diva_render_resource_handle = _hit.collider.gameObject.GetComponent<Diva.Volume.DivaRenderResourceHandle>();
 
 					// Only colliders that carry a render handle are remembered. Hits on anything
 					// else keep the last volume collider.
@@ -152,13 +152,13 @@ namespace Diva.Scene
 					// collider.
 					if (_previous_collider.bounds.Contains(Globals._camera.transform.position))
 					{
-						_diva_render_resource_handle = _previous_collider.gameObject.GetComponent<Volume.DivaRenderResourceHandle>();
+						_diva_render_resource_handle = _previous_collider.gameObject.GetComponent<Diva.Volume.DivaRenderResourceHandle>();
 					}
 				}
 
-				// Only MRI handles can be interacted with. Any other hit, or a miss, ends
+				// Only volume handles can be interacted with. Any other hit, or a miss, ends
 				// interaction.
-				if (_diva_render_resource_handle == null || _diva_render_resource_handle._type != Volume.RenderResourceType.MRI)
+				if (_diva_render_resource_handle == null || _diva_render_resource_handle._type != Diva.Volume.RenderResourceType.Volume)
 				{
 					SetInteracting(false, false);
 					return;
@@ -176,7 +176,7 @@ namespace Diva.Scene
 					if (_volume != _diva_render_resource_handle._volume)
 					{
 						//On a non-active volume click, make it the active volume and steal the old MouseballRotation
-						Events.InterfaceEvents<Volume.Volume>.SelectVolumeUIEvent.Invoke(_diva_render_resource_handle._volume);
+						Events.InterfaceEvents<Diva.Volume.Volume>.SelectVolumeUIEvent.Invoke(_diva_render_resource_handle._volume);
 						Events.DesktopInterfaceEvents.SelectVolumeEvent.Invoke(_diva_render_resource_handle._volume); // select the volume
 						Events.DesktopInterfaceEvents.SetMenusEvent.Invoke(); // set the menus
 						_diva_render_resource_handle.transform.GetComponent<MouseballRotation>().enabled = true;

@@ -1,4 +1,3 @@
-using Diva.Log;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -51,7 +51,7 @@ namespace Diva.Scene
         public bool _enabled = false;
 
         /* enum specifying which to change*/
-        public ControllerState _controller_state = ControllerState.DEFAULT;
+        public ControllerState _controller_state = ControllerState.Default;
 
         /* permanent state icon */
         public Texture2D _state_icon = null;

@@ -11,7 +11,6 @@ using System.Runtime.InteropServices;
 
 using Dicom;
 using Dicom.Imaging;
-using Dicom.Imaging.Codec;
 using Dicom.IO.Buffer;
 
 namespace Diva.Utilities

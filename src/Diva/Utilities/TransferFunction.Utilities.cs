@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Cyotek.Collections.Generic;
-using Cyotek.Drawing;
 using Diva.Events;
 using Diva.Volume;
 using UnityEngine;

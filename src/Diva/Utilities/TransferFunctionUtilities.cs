@@ -3,9 +3,7 @@ using UnityEngine;
 using Dicom;
 using Dicom.IO.Buffer;
 using Dicom.Imaging;
-using Dicom.IO;
 using System.Linq;
-using Diva.Util;
 
 namespace Diva.Utilities
 {

@@ -89,11 +89,11 @@ namespace Diva.Scene.Default
         }
 
         /// <summary>
-        /// Only the transfer-function state reaches the widget. Any other state is ignored.
+        /// Only the default state reaches the widget. Any other state is ignored.
         /// </summary>
         public void EnableState(RenderVolume<T> v, ControllerState controller_state)
         {
-            if (controller_state == ControllerState.Transfer_Function)
+            if (controller_state == ControllerState.Default)
             {
                 EnableWidget(v);
             }
@@ -101,7 +101,7 @@ namespace Diva.Scene.Default
 
         public void DisableState(RenderVolume<T> v, ControllerState controller_state)
         {
-            if (controller_state == ControllerState.Transfer_Function)
+            if (controller_state == ControllerState.Default)
             {
                 DisableWidget(v);
             }

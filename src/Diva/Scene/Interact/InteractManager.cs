@@ -10,7 +10,7 @@ namespace Diva.Scene.Interact
     /// Owns one root object, "Interact Manager", under which each volume's interaction instance is
     /// parented.
     /// </summary>
-    public class InteractManager<T> where T : Volume.Volume
+    public class InteractManager<T> where T : Diva.Volume.Volume
     {
         GameObject _go;
         public GameObject _controller_go;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Diva.Volume;
-using Diva.Volume.Dicom;
 
 namespace Diva.Scene.Measure
 {

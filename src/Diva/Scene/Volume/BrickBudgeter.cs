@@ -4,7 +4,6 @@ namespace Diva.Scene.Volume
 {
     using UnityEngine;
 
-    using Diva.Util;
 
     /// <summary>
     /// Enables the mesh renderers of the bricks nearest the camera, at most _brick_budget of them.

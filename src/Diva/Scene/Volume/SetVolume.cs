@@ -7,7 +7,6 @@ namespace Diva.Scene.Volume
     using UnityEngine;
 
     using Diva.Events;
-    using Diva.Util;
     using Diva.Volume;
 
     /// <summary>

@@ -2,7 +2,6 @@ namespace Diva.Scene.Volume
 {
     using UnityEngine;
 
-    using Diva.Util;
 
     /// <summary>
     /// Sends per-brick raymarch uniforms to this brick's material. Renderer.material gives each

@@ -1,5 +1,3 @@
-using Diva.Camera;
-using Diva.Scene.VR;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Diva.Entity;
 using Diva.Interface;
 using Diva.Utilities;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Diva.Trajectory;
 using Diva.Utilities;
 using Diva.Volume;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Diva.Utilities;
-using Diva.Trajectory;
-using Valve.VR.InteractionSystem;
 using Diva.Volume;
 
 using Diva.Scene.Measure;

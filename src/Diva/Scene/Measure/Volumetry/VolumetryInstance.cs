@@ -4,7 +4,6 @@ using Diva.Volume;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using System.Collections.Generic;
 using Diva.Interface;

@@ -1,9 +1,6 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Diva.Volume;
-using Unity.Collections;
-using Unity.Jobs;
 using Diva.Interface;
 using Diva.Utilities;
 

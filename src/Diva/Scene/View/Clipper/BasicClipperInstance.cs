@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Valve.VR;
-using Valve.VR.InteractionSystem;
 
 
 namespace Diva.Scene.View.Clipper

@@ -2,7 +2,6 @@ using UnityEngine;
 using Diva.Scene.View;
 using UnityEngine.UI;
 using Diva.Volume;
-using Diva.Util;
 
 namespace Diva.Scene.View.OrientationLabel {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Diva.Utilities;
 using Diva.Compute;
 using Diva.Volume;
-using Diva.Util;
 
 namespace Diva.Scene.View.Projections {    
     /// <summary>
