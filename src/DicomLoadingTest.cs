@@ -1,5 +1,6 @@
 using Dicom;
 using Dicom.Imaging;
+using Diva;
 using SFB;
 using UnityEngine;
 using UnityEngine.UI;

@@ -90,7 +90,7 @@ public class GameObjectPoolTests : MonoBehaviour
 
         // The handle still holds the last slot handed out, index 7 with generation 0, and freeing
         // it must succeed.
-        if (_pool.Deallocate(temp) != PoolStatus.ALL_GOOD)
+        if (_pool.Deallocate(temp) != PoolStatus.SUCCESS)
         {
             Debug.LogError("Something wrong happened. Valid resource could not be freed.");
             return;
@@ -104,7 +104,7 @@ public class GameObjectPoolTests : MonoBehaviour
             return;
         }
 
-        if (_pool.Allocate(ref temp) != PoolStatus.ALL_GOOD)
+        if (_pool.Allocate(ref temp) != PoolStatus.SUCCESS)
         {
             Debug.LogError("Could not allocate in non full pool.");
             return;
@@ -123,7 +123,7 @@ public class GameObjectPoolTests : MonoBehaviour
         temp._index = 6;
         temp._generation = 0;
 
-        if (_pool.Deallocate(temp) != PoolStatus.ALL_GOOD)
+        if (_pool.Deallocate(temp) != PoolStatus.SUCCESS)
         {
             Debug.LogError("Something wrong happened. Valid resource could not be freed.");
             return;
@@ -132,13 +132,13 @@ public class GameObjectPoolTests : MonoBehaviour
         temp._index = 7;
         temp._generation = 1;
 
-        if (_pool.Deallocate(temp) != PoolStatus.ALL_GOOD)
+        if (_pool.Deallocate(temp) != PoolStatus.SUCCESS)
         {
             Debug.LogError("Something wrong happened. Valid resource could not be freed.");
             return;
         }
 
-        if (_pool.Allocate(ref temp) != PoolStatus.ALL_GOOD)
+        if (_pool.Allocate(ref temp) != PoolStatus.SUCCESS)
         {
             Debug.LogError("Could not allocate in non full pool.");
             return;

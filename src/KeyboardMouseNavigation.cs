@@ -1,3 +1,4 @@
+using Diva;
 using UnityEngine;
 
 /// <summary>

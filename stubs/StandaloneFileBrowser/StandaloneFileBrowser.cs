@@ -1,5 +1,6 @@
 // Stands in for StandaloneFileBrowser (SFB): the panels ask on the console (Host.Out) and read the answer from Host.In.
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -67,7 +68,8 @@ namespace SFB
         private static string[] Ask(string kind, string title, string directory, string details, bool multiselect)
         {
             Host.Out.WriteLine(kind + ": " + title + details + (string.IsNullOrEmpty(directory) ? "" : " in " + directory));
-            string[] paths = (Host.In.ReadLine() ?? "").Split(';').Select(p => p.Trim()).Where(p => p.Length > 0).ToArray();
+            // A panel gives full paths; a relative answer is taken from the working directory.
+            string[] paths = (Host.In.ReadLine() ?? "").Split(';').Select(p => p.Trim()).Where(p => p.Length > 0).Select(Path.GetFullPath).ToArray();
             return multiselect ? paths : paths.Take(1).ToArray();
         }
     }

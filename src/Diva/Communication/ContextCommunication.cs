@@ -108,9 +108,10 @@ namespace Diva.Communication
 
             // /K keeps the console window open after the script ends. Quotes are stripped so that
             // no value can end its quoted argument early. A null value becomes an empty argument.
-            string path = "/K python " + "\"" + StripQuotes(file_path) + "\"" + " --server-name " + "\"" + StripQuotes(server) + "\"" +
+            string arguments = "\"" + StripQuotes(file_path) + "\"" + " --server-name " + "\"" + StripQuotes(server) + "\"" +
                             " --server-port " + server_info._port + " --classifier " +
                             "\"" + StripQuotes(classifier_path) + "\"" + " --classification-strength " + _training_classification_strength;
+            string path = "/K python " + arguments;
             Debug.Log(path);
 
             // Appending "& exit" closes the window once Python returns. This is added after
@@ -120,9 +121,11 @@ namespace Diva.Communication
 
             _process = new Process();
             _process.StartInfo.UseShellExecute = true;
-            _process.StartInfo.FileName = "cmd.exe";
+            // Where there is no cmd.exe, the interpreter itself is started with the same arguments.
+            bool cmd = OperatingSystem.IsWindows();
+            _process.StartInfo.FileName = cmd ? "cmd.exe" : "python3";
             _process.StartInfo.CreateNoWindow = false;
-            _process.StartInfo.Arguments = path;
+            _process.StartInfo.Arguments = cmd ? path : arguments;
             _process.Start();
 
             // Close releases the process handle only; the script keeps running in its own window.

@@ -1,9 +1,16 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Diva.Interface;
 
 namespace Diva.Events
 {
+    /// <summary>
+    /// The answer to one of the yes/no questions below, filled in by the listener.
+    /// </summary>
+    public class GetBool
+    {
+        public bool value;
+    }
+
     /// <summary>
     /// Events between the desktop interface and the scene that no object owns. The Is* events are
     /// questions: a listener answers by setting the GetBool's value.

@@ -19,7 +19,8 @@ namespace UnityEngine
 
     public sealed class Mesh : Object
     {
-        readonly List<(int[] indices, MeshTopology topology)> _submeshes = new List<(int[], MeshTopology)>();
+        // A new mesh has one empty submesh, as in Unity.
+        readonly List<(int[] indices, MeshTopology topology)> _submeshes = new List<(int[], MeshTopology)> { (new int[0], MeshTopology.Triangles) };
 
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector3[] normals { get; set; } = new Vector3[0];

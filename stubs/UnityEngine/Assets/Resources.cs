@@ -58,7 +58,7 @@ namespace UnityEngine
                 foreach (AssemblyName a in loaded.GetReferencedAssemblies())
                     try { Assembly.Load(a); } catch (IOException) { }
             found = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+                .Where(t => typeof(Component).IsAssignableFrom(t) ? !t.IsAbstract : t.IsAbstract && t.IsSealed)
                 .OrderBy(t => t.FullName == name ? 0 : 1).FirstOrDefault(t => t.FullName == name || t.Name == name);
             return _types[name] = found;
         }
@@ -83,7 +83,7 @@ namespace UnityEngine
                 if (word == "object") current = Child(objects, rest);
                 else if (word == "add")
                     foreach (string t in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries))
-                        current.AddComponent(FindType(t) ?? throw Error(file, n, "no component type " + t));
+                        current.AddComponent(FindType(t) is Type c && typeof(Component).IsAssignableFrom(c) ? c : throw Error(file, n, "no component type " + t));
                 else if (word == "layer") current.layer = LayerMask.NameToLayer(rest) is int l && l >= 0 ? l : throw Error(file, n, "no layer " + rest);
                 else if (word == "inactive") current.SetActive(false);
                 else if (line.Contains('=')) settings.Add((current, line, n));
@@ -108,9 +108,11 @@ namespace UnityEngine
         {
             int eq = line.IndexOf('='), dot = line.LastIndexOf('.', eq);
             string cls = line.Substring(0, Math.Max(dot, 0)).Trim(), member = line.Substring(dot + 1, eq - dot - 1).Trim(), text = line.Substring(eq + 1).Trim();
-            Component c = go._components.FirstOrDefault(x => Names(x.GetType()).Contains(cls)) ?? throw Error(file, n, "no component " + cls);
-            const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            for (Type t = c.GetType(); t != null; t = t.BaseType)
+            Component c = go._components.FirstOrDefault(x => Names(x.GetType()).Contains(cls));
+            // Else a static class of the program, such as Diva.Globals, whose fields a root script would set.
+            Type type = c?.GetType() ?? (FindType(cls) is Type s && s.IsAbstract ? s : throw Error(file, n, "no component " + cls));
+            BindingFlags ANY = (c == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public | BindingFlags.NonPublic;
+            for (Type t = type; t != null; t = t.BaseType)
             {
                 FieldInfo f = t.GetField(member, ANY | BindingFlags.DeclaredOnly);
                 PropertyInfo p = t.GetProperty(member, ANY | BindingFlags.DeclaredOnly);
@@ -143,7 +145,9 @@ namespace UnityEngine
             {
                 bool holds_object = type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type);
                 GameObject go;
-                if (text.StartsWith("@")) go = objects.TryGetValue(text.Substring(1), out GameObject o) ? o : throw new ArgumentException("no object " + text);
+                // @NAME that is not in the prefab: an object at the top of the scene, such as @Main Camera.
+                if (text.StartsWith("@")) go = objects.TryGetValue(text.Substring(1), out GameObject o) ? o
+                    : GameObject.SceneObjects.FirstOrDefault(x => x.transform._parent == null && x.name == text.Substring(1)) ?? throw new ArgumentException("no object " + text);
                 else
                 {
                     Object asset = Resources.Load(text, holds_object ? typeof(GameObject) : type);
@@ -194,7 +198,11 @@ namespace UnityEngine
                 child = new GameObject(name, true);
                 child.transform.SetParent(go.transform, false);
             }
-            return type == typeof(GameObject) ? child : child.GetComponent(type) ?? child.AddComponent(type);
+            if (type == typeof(GameObject)) return child;
+            Component made = child.GetComponent(type) ?? child.AddComponent(type);
+            // A filled-in Button or Toggle carries the Image it tints.
+            if (made is UI.Selectable && child.GetComponent<UI.Graphic>() == null) child.AddComponent<UI.Image>();
+            return made;
         }
     }
 }

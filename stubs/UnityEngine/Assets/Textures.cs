@@ -76,7 +76,8 @@ namespace UnityEngine
             }
         }
 
-        internal void SetAll(Color[] colors) { for (int i = 0; i < colors.Length; i++) Write(i, colors[i]); }
+        // Colours past the last pixel are left out, as Unity does.
+        internal void SetAll(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, _width * _height * _depth); i++) Write(i, colors[i]); }
 
         internal Color[] GetAll()
         {

@@ -36,6 +36,8 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
+
+        internal override string DescribeState() => texture == null ? null : "texture=" + texture.width + "x" + texture.height;
     }
 
     public class Text : MaskableGraphic

@@ -117,11 +117,11 @@ namespace Diva.Scene.Volume
         /// <summary>
         /// Channels are numbered 1 to 4. Any other number is ignored.
         /// </summary>
-        public void SetChannelOpacity(uint channel, float value)
+        public void SetChannelOpacity(uint channel_id, float value)
         {
             if (_mesh_renderer != null)
             {
-                switch (channel)
+                switch (channel_id)
                 {
                     case 1:
                         _mesh_renderer.material.SetFloat(Constants.SHADER_ID_CHANNEL_1_OPACITY, value);
