@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Diva.Export;
 using Diva.Interface;
 using Diva.Volume;
 using UnityEngine;
@@ -45,6 +46,10 @@ namespace Tests.Trajectories
             Assert.Equal(new[] { 2f }, selected);
             Assert.Equal(new[] { 0f, 0f, 1f, 1f }, mesh.uv3.Select(flags => flags.x));
 
+            volume._annotation_data_dictionary[WidgetType.PointCloudTrajectory] = new PointCloudTrajectoryData { _trajectory_id_list = selected.ToList() };
+            string exported = Path.ChangeExtension(csv, ".export.csv");
+            Assert.Equal(ExportStatus.SUCCESS, new ContextExport().ExportTrajectory(volume, csv, exported));
+            Assert.Equal(new[] { "trajectory,time,x,y,z", "2,0.5,8,8,8,", "2,1.5,9,8,8," }, File.ReadAllLines(exported));
             File.Delete(csv);
             File.Delete(exported);
         }

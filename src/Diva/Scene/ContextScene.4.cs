@@ -21,43 +21,6 @@ namespace Diva.Scene
     public partial class ContextScene<T> where T : Diva.Volume.Volume
     {
         /*
-        * SteamVR
-        */
-        public GameObject _steamvr_camera_rig_gameobject;
-        private ControllerInteractionManager _controller_interaction_manager;        
-
-        // mapping from controller state to controller callback
-        private Dictionary<ControllerState, ControllerCallback> _controller_states;                        
-
-        /*
-        * Menus and Widgets
-        */   
-        public VolumeMenuWidget<T> _volume_menu;
-
-        public Default.DefaultManager<T> _default_manager;
-        public View.ViewManager<T> _view_manager;
-        public Measure.MeasureManager<T> _measure_manager;
-        public Interact.InteractManager<T> _interact_manager;
-        public Film.FilmManager<T> _film_manager;
-
-        /*
-        * Bricking
-        */
-        private const uint _brick_size = 64;
-
-        /*
-        * Managing Volume Render objects
-        */
-        private Texture3DPool _32bit_texture_pool;    
-        public List<RenderVolume<T>> _render_volumes;
-
-        // hold onto volumes to swap after the CommandBuffer executes
-        private List<RenderVolume<T>> _volumes_to_swap;
-        
-        private GameObject _room;
-        private GameObject _floor;        
-
-        /*
         * Volume Render Control
         */       
 
