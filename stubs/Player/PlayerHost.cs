@@ -14,7 +14,9 @@ namespace Player
         {
             Host.Reset();
             Host.Commands["vr"] = Valve.VR.SteamVR_Console.Command;
-            return Host.Start(rootScript);
+            GameObject root = Host.Start(rootScript);
+            Host.Frame(); // the first frame runs the scripts' Start, as the engine's player does before any input
+            return root;
         }
 
         static int Main(string[] args)

@@ -1,7 +1,6 @@
 using Diva;
 using Diva.Scene;
 using Diva.Volume;
-using Player;
 using UnityEngine;
 using Xunit;
 
@@ -14,7 +13,8 @@ namespace Tests.Core
         {
             // The volume's object as CreateRenderVolume builds it: inactive while its parts are
             // added, then the handle, collider, MouseballRotation and Draggable.
-            GameObject go = PlayerHost.Boot(typeof(MouseballRotation));
+            Host.Reset();
+            GameObject go = Host.Start(typeof(MouseballRotation));
             go.SetActive(false);
             Globals._camera = Camera.main;
             RenderResourceHandle handle = new RenderResourceHandle { _type = RenderResourceType.Volume, _system_id = 0 };

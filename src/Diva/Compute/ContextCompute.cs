@@ -16,7 +16,8 @@ namespace Diva.Compute
     /// The OpenCL side of the compute jobs: a context and an in-order queue on the first device found, and the
     /// kernels of StreamingAssets/OpenCL/*.cl. Each method queues its work on the volume's current frame and
     /// returns the job to poll: IsComplete, then Terminate (which leaves the result where the method says and runs
-    /// the callback), then Cleanup. All calls, polls included, belong on one thread.
+    /// the callback), then Cleanup. All calls, polls included, belong on one thread. Buffers and kernels that no
+    /// job owns are released once their work is queued: OpenCL keeps them until that work is done.
     /// </summary>
     public class ContextCompute
     {
@@ -111,7 +112,6 @@ namespace Diva.Compute
                 channels, bytes, family, size / 2, sigma, output);
             data.Delete();
             cl_event done = Read(output, result, out GCHandle pin);
-            // The job owns no device memory: the output goes once the read is done.
             Wrapper.clReleaseMemObject(output);
             ComputeJob job = new FeatureComputeJob(volume_data, feature, (v, f, h) => { pin.Free(); v._feature = result; callback(v, f, h); }, host_callback);
             job.SetTerminationEvent(done);
@@ -185,7 +185,6 @@ namespace Diva.Compute
             }
             error |= Wrapper.clEnqueueNDRangeKernel(_queue, kernel, 1, null, new[] { (size_t)size }, null, 0, null, null);
             if (error != ErrorCode.CL_SUCCESS) { Debug.LogError("Could not run the kernel " + kernel_name + ": " + error); }
-            // Released now, the kernel lives until its queued run is done.
             Wrapper.clReleaseKernel(kernel);
         }
 
