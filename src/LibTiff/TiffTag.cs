@@ -8,7 +8,9 @@ namespace LibTiff
         IMAGEWIDTH = 256,
         IMAGELENGTH = 257,
         BITSPERSAMPLE = 258,
+        PHOTOMETRIC = 262,
         IMAGEDESCRIPTION = 270,
-        SAMPLESPERPIXEL = 277
+        SAMPLESPERPIXEL = 277,
+        PLANARCONFIG = 284
     }
 }

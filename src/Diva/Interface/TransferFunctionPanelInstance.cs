@@ -92,7 +92,7 @@ namespace Diva.Interface
         /// </summary>
         public override void Initialize()
         {
-            _widget_type = AnnotationPanel.WidgetType.Channel1;
+            _widget_type = WidgetType.Channel1;
             _panel_size = new Vector2(700.0f, 380.0f);
 
             // Set textures

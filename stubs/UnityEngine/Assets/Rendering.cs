@@ -134,7 +134,8 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+        // A filter without a mesh gets a new one on first read, as in Unity.
+        public Mesh mesh { get => sharedMesh ??= new Mesh(); set => sharedMesh = value; }
     }
 
     public class Renderer : Component

@@ -89,8 +89,9 @@ namespace UnityEngine
                 else if (line.Contains('=')) settings.Add((current, line, n));
                 else throw Error(file, n, "cannot read " + line);
             }
-            foreach (var (go, line, n) in settings) Set(go, line, objects, file, n);
-            Fill(root);
+            var empty = new HashSet<(Component, FieldInfo)>();
+            foreach (var (go, line, n) in settings) Set(go, line, objects, file, n, empty);
+            Fill(root, empty);
             return root;
         }
 
@@ -104,7 +105,8 @@ namespace UnityEngine
             return objects[path] = go;
         }
 
-        static void Set(GameObject go, string line, Dictionary<string, GameObject> objects, string file, int n)
+        // `none` leaves an object field empty: Fill does not fill it.
+        static void Set(GameObject go, string line, Dictionary<string, GameObject> objects, string file, int n, HashSet<(Component, FieldInfo)> empty)
         {
             int eq = line.IndexOf('='), dot = line.LastIndexOf('.', eq);
             string cls = line.Substring(0, Math.Max(dot, 0)).Trim(), member = line.Substring(dot + 1, eq - dot - 1).Trim(), text = line.Substring(eq + 1).Trim();
@@ -118,6 +120,7 @@ namespace UnityEngine
                 PropertyInfo p = t.GetProperty(member, ANY | BindingFlags.DeclaredOnly);
                 try
                 {
+                    if (f != null && text == "none" && typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(c, null); empty.Add((c, f)); return; }
                     if (f != null) { f.SetValue(c, Parse(text, f.FieldType, objects)); return; }
                     if (p != null && p.CanWrite) { p.SetValue(c, Parse(text, p.PropertyType, objects)); return; }
                 }
@@ -170,15 +173,15 @@ namespace UnityEngine
         // Each serialized field of a program script that is still unset gets what a filled-in prefab would hold:
         // the child named after the field (made if missing) with the field's component, or blank art.
         // Renderers and mesh filters without art get blank art.
-        static void Fill(GameObject go)
+        static void Fill(GameObject go, HashSet<(Component, FieldInfo)> empty)
         {
             foreach (Component c in go._components.ToArray())
                 if (c is Renderer r && r.material == null) r.material = (Material)Placeholder(typeof(Material), go.name);
                 else if (c is MeshFilter m && m.sharedMesh == null) m.sharedMesh = (Mesh)Placeholder(typeof(Mesh), go.name);
                 else if (c is MonoBehaviour && !Serialization.IsEngine(c.GetType()))
                     foreach (FieldInfo f in Serialization.Fields(c.GetType()))
-                        if (f.GetValue(c) == null) f.SetValue(c, Fresh(go, f.FieldType, f.Name));
-            foreach (Transform child in go.transform._children.ToArray()) Fill(child.gameObject);
+                        if (f.GetValue(c) == null && !empty.Contains((c, f))) f.SetValue(c, Fresh(go, f.FieldType, f.Name));
+            foreach (Transform child in go.transform._children.ToArray()) Fill(child.gameObject, empty);
         }
 
         static object Fresh(GameObject go, Type type, string name)

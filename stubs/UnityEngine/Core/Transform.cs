@@ -30,6 +30,8 @@ namespace UnityEngine
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
+            // A transform cannot go under itself or one of its children: the parent is kept.
+            for (Transform t = parent; t != null; t = t._parent) if (t == this) return;
             Vector3 p = position, s = lossyScale;
             Quaternion r = rotation;
             bool was = gameObject.activeInHierarchy;

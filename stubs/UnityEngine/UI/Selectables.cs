@@ -117,6 +117,8 @@ namespace UnityEngine.UI
             }
         }
 
+        public void SetValueWithoutNotify(float input) => _value = Mathf.Clamp(input, minValue, maxValue);
+
         internal override string DescribeState() => State("value=" + _value.ToString(CultureInfo.InvariantCulture));
     }
 

@@ -1,0 +1,10 @@
+namespace Diva.Interface
+{
+    public class ProfilerPanelInstance : AnnotationPanel
+    {
+        public override void Initialize()
+        {
+            _widget_type = WidgetType.Profiler;
+        }
+    }
+}

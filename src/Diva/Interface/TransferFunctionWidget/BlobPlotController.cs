@@ -1,0 +1,7 @@
+namespace Diva.Interface.TransferFunctionWidget
+{
+    // The two-feature plot: a click adds a blob.
+    public class BlobPlotController : PlotController
+    {
+    }
+}

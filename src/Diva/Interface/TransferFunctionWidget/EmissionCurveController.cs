@@ -1,0 +1,7 @@
+namespace Diva.Interface.TransferFunctionWidget
+{
+    // The emission strip: a click adds a colour point.
+    public class EmissionCurveController : PlotController
+    {
+    }
+}
