@@ -71,8 +71,19 @@ namespace UnityEngine
             var root = new GameObject(name, true);
             if (script != null) root.AddComponent(script);
             var objects = new Dictionary<string, GameObject> { [""] = root };
-            var settings = new List<(GameObject, string, int)>();
-            GameObject current = root;
+            var settings = new List<(GameObject, string, string, int, string)>();
+            Read(file, "", objects, settings);
+            var empty = new HashSet<(Component, FieldInfo)>();
+            foreach (var (go, line, f, n, prefix) in settings) Set(go, line, objects, prefix, f, n, empty);
+            Fill(root, empty);
+            return root;
+        }
+
+        // The statements of FILE, on the object at PREFIX (`include` reads another file on the current object).
+        static void Read(string file, string prefix, Dictionary<string, GameObject> objects, List<(GameObject, string, string, int, string)> settings)
+        {
+            string at = prefix;
+            GameObject current = objects[prefix];
             string[] lines = file != null && File.Exists(file) ? File.ReadAllLines(file) : new string[0];
             for (int n = 1; n <= lines.Length; n++)
             {
@@ -80,20 +91,24 @@ namespace UnityEngine
                 if (line == "" || line.StartsWith("#")) continue;
                 int space = line.IndexOf(' ');
                 string word = space < 0 ? line : line.Substring(0, space), rest = space < 0 ? "" : line.Substring(space + 1).Trim();
-                if (word == "object") current = Child(objects, rest);
+                if (word == "object") current = Child(objects, at = Join(prefix, rest));
+                else if (word == "include")
+                {
+                    string included = Path.Combine(Application.dataPath, "Resources", rest + ".txt");
+                    if (!File.Exists(included)) throw Error(file, n, "no description " + rest);
+                    Read(included, at, objects, settings);
+                }
                 else if (word == "add")
                     foreach (string t in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries))
                         current.AddComponent(FindType(t) is Type c && typeof(Component).IsAssignableFrom(c) ? c : throw Error(file, n, "no component type " + t));
                 else if (word == "layer") current.layer = LayerMask.NameToLayer(rest) is int l && l >= 0 ? l : throw Error(file, n, "no layer " + rest);
                 else if (word == "inactive") current.SetActive(false);
-                else if (line.Contains('=')) settings.Add((current, line, n));
+                else if (line.Contains('=')) settings.Add((current, line, file, n, prefix));
                 else throw Error(file, n, "cannot read " + line);
             }
-            var empty = new HashSet<(Component, FieldInfo)>();
-            foreach (var (go, line, n) in settings) Set(go, line, objects, file, n, empty);
-            Fill(root, empty);
-            return root;
         }
+
+        static string Join(string prefix, string path) => prefix == "" || path == "" ? prefix + path : prefix + "/" + path;
 
         static GameObject Child(Dictionary<string, GameObject> objects, string path)
         {
@@ -106,7 +121,7 @@ namespace UnityEngine
         }
 
         // `none` leaves an object field empty: Fill does not fill it.
-        static void Set(GameObject go, string line, Dictionary<string, GameObject> objects, string file, int n, HashSet<(Component, FieldInfo)> empty)
+        static void Set(GameObject go, string line, Dictionary<string, GameObject> objects, string prefix, string file, int n, HashSet<(Component, FieldInfo)> empty)
         {
             int eq = line.IndexOf('='), dot = line.LastIndexOf('.', eq);
             string cls = line.Substring(0, Math.Max(dot, 0)).Trim(), member = line.Substring(dot + 1, eq - dot - 1).Trim(), text = line.Substring(eq + 1).Trim();
@@ -121,8 +136,8 @@ namespace UnityEngine
                 try
                 {
                     if (f != null && text == "none" && typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(c, null); empty.Add((c, f)); return; }
-                    if (f != null) { f.SetValue(c, Parse(text, f.FieldType, objects)); return; }
-                    if (p != null && p.CanWrite) { p.SetValue(c, Parse(text, p.PropertyType, objects)); return; }
+                    if (f != null) { f.SetValue(c, Parse(text, f.FieldType, objects, prefix)); return; }
+                    if (p != null && p.CanWrite) { p.SetValue(c, Parse(text, p.PropertyType, objects, prefix)); return; }
                 }
                 catch (Exception e) when (!(e is InvalidDataException)) { throw Error(file, n, e.Message); }
             }
@@ -134,12 +149,12 @@ namespace UnityEngine
             for (; t != null; t = t.BaseType) { yield return t.Name; yield return t.FullName; }
         }
 
-        static object Parse(string text, Type type, Dictionary<string, GameObject> objects)
+        static object Parse(string text, Type type, Dictionary<string, GameObject> objects, string prefix)
         {
             Type element = Serialization.Element(type);
             if (element != null)
             {
-                object[] items = text.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(s => Parse(s.Trim(), element, objects)).ToArray();
+                object[] items = text.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(s => Parse(s.Trim(), element, objects, prefix)).ToArray();
                 Array array = Array.CreateInstance(element, items.Length);
                 Array.Copy(items, array, items.Length);
                 return type.IsArray ? array : Activator.CreateInstance(type, array);
@@ -149,7 +164,7 @@ namespace UnityEngine
                 bool holds_object = type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type);
                 GameObject go;
                 // @NAME that is not in the prefab: an object at the top of the scene, such as @Main Camera.
-                if (text.StartsWith("@")) go = objects.TryGetValue(text.Substring(1), out GameObject o) ? o
+                if (text.StartsWith("@")) go = objects.TryGetValue(Join(prefix, text.Substring(1)), out GameObject o) ? o
                     : GameObject.SceneObjects.FirstOrDefault(x => x.transform._parent == null && x.name == text.Substring(1)) ?? throw new ArgumentException("no object " + text);
                 else
                 {
