@@ -168,7 +168,8 @@ namespace UnityEngine
                 return;
             }
             object wait = co._routine.Current;
-            co._frame = _frame;
+            // Started between frames (a console command), it counts as started in the coming frame.
+            co._frame = _in_frame ? _frame : _frame + 1;
             co._wait = wait is IEnumerator nested ? StartCoroutine(co._owner, nested) : wait;
             if (wait is WaitForSeconds w) co._until = Time.time + w._seconds;
         }
@@ -231,9 +232,12 @@ namespace UnityEngine
             else if (Input.GetMouseButton(0)) SendAll(_mouse_down, "OnMouseDrag");
         }
 
+        static bool _in_frame;
+
         internal static void Frame()
         {
             _frame++;
+            _in_frame = true;
             Time.Advance();
             foreach (Component c in Scripts())
                 if (c._live && !c._started) { c._started = true; Send(c, "Start"); }
@@ -250,6 +254,7 @@ namespace UnityEngine
             foreach (Object o in _doomed.ToArray()) { _doomed.Remove(o); Destroy(o, true); }
             Input.EndFrame();
             XR.XRSettings.EndFrame();
+            _in_frame = false;
         }
     }
 }

@@ -28,6 +28,7 @@ namespace UnityEngine.XR
 
     public static class XRDevice
     {
-        public static string model => XRSettings.loadedDeviceName;
+        // The console's hands and head stand for an HTC Vive's.
+        public static string model => XRSettings.loadedDeviceName == "OpenVR" ? "Vive MV" : "";
     }
 }
