@@ -14,10 +14,10 @@ public class DicomSeriesTests : IDisposable
 
     public void Dispose() => Directory.Delete(_folder, true);
 
-    static byte[] Text(string value, char pad = ' ') => Encoding.ASCII.GetBytes(value.Length % 2 == 0 ? value : value + pad);
+    internal static byte[] Text(string value, char pad = ' ') => Encoding.ASCII.GetBytes(value.Length % 2 == 0 ? value : value + pad);
 
     // A Part 10 file in explicit VR little endian: preamble, DICM, the meta group, then the elements in tag order.
-    static void WriteDicom(string path, SortedDictionary<uint, (string vr, byte[] value)> elements)
+    internal static void WriteDicom(string path, SortedDictionary<uint, (string vr, byte[] value)> elements)
     {
         using BinaryWriter writer = new BinaryWriter(File.Create(path));
         writer.Write(new byte[128]); writer.Write(Encoding.ASCII.GetBytes("DICM"));
@@ -34,7 +34,7 @@ public class DicomSeriesTests : IDisposable
         }
     }
 
-    static SortedDictionary<uint, (string, byte[])> Slice(int z, ushort[] voxels) => new SortedDictionary<uint, (string, byte[])>
+    internal static SortedDictionary<uint, (string, byte[])> Slice(int z, ushort[] voxels) => new SortedDictionary<uint, (string, byte[])>
     {
         [0x00080060] = ("CS", Text("CT")), [0x00081140] = ("SQ", null), [0x00100010] = ("PN", Text("Doe^Jane")),
         [0x00101010] = ("AS", Text("042Y")), [0x00180050] = ("DS", Text("2.5")), [0x00180088] = ("DS", Text("2.5")),

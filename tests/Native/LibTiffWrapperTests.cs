@@ -6,7 +6,7 @@ using Xunit;
 public class LibTiffWrapperTests
 {
     // Writes a little-endian baseline TIFF: one uncompressed 8-bit grey strip and one description per page.
-    static void WriteTiff(string path, int width, int height, byte[][] pages, string description)
+    internal static void WriteTiff(string path, int width, int height, byte[][] pages, string description)
     {
         using BinaryWriter writer = new BinaryWriter(File.Create(path));
         writer.Write((ushort)0x4949); writer.Write((ushort)42); writer.Write(8u);

@@ -186,7 +186,7 @@ namespace Diva.Scene
                                     // brick_row_length apart and slices are brick_size rows apart.
                                     long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                    remaining_data_width = brick_row_length;
+                                    remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
 
                                     for(long xx = 0; xx < x_bricks; xx++)
                                     {
@@ -247,7 +247,7 @@ namespace Diva.Scene
                                     long cc = t + s;
                                     long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                    remaining_data_width = brick_row_length;
+                                    remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
 
                                     for(long xx = 0; xx < x_bricks; xx++)
                                     {
@@ -298,7 +298,7 @@ namespace Diva.Scene
                                 long cc = t + s;
                                 long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                remaining_data_width = brick_row_length;
+                                remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
 
                                 for(long xx = 0; xx < x_bricks; xx++)
                                 {
@@ -356,7 +356,7 @@ namespace Diva.Scene
                                 long cc = t + s;
                                 long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                remaining_data_width = brick_row_length;
+                                remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
 
                                 for(long xx = 0; xx < x_bricks; xx++)
                                 {
@@ -414,7 +414,7 @@ namespace Diva.Scene
                                 long bb = yy % _brick_size * brick_row_length + 
                                           zz % _brick_size * _brick_size * brick_row_length;
 
-                                remaining_data_width = brick_row_length;
+                                remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
 
                                 for(long xx = 0; xx < x_bricks; xx++)
                                 {

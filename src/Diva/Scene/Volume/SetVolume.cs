@@ -124,8 +124,8 @@ namespace Diva.Scene.Volume
                             // for every brick boundary already crossed in y and z.
                             long source_index_xy_without_overlap = (image_z - image_z / brick_side * overlap) * size_x_without_overlap * size_x + (image_y - image_y / brick_side * overlap) * size_x;
 
-                            // The leftmost brick of a row always takes a full brick row.
-                            current_index = index_x;
+                            // The leftmost brick of a row takes a full brick row, or the whole row when it is shorter.
+                            current_index = Math.Min(index_x, size_x);
 
                             for (long brick_x = 0; brick_x < x; brick_x++)
                             {
@@ -169,7 +169,7 @@ namespace Diva.Scene.Volume
 
                             long source_index_xy_without_overlap = (image_z - image_z / brick_side * overlap) * size_x_without_overlap * size_x + (image_y - image_y / brick_side * overlap) * size_x;
 
-                            current_index = index_x;
+                            current_index = Math.Min(index_x, size_x);
 
                             for (long brick_x = 0; brick_x < x; brick_x++)
                             {
@@ -209,7 +209,7 @@ namespace Diva.Scene.Volume
 
                         long source_index_xy_without_overlap = (image_z - image_z / brick_side * overlap) * size_x_without_overlap * size_x + (image_y - image_y / brick_side * overlap) * size_x;
 
-                        current_index = index_x;
+                        current_index = Math.Min(index_x, size_x);
 
                         for (long brick_x = 0; brick_x < x; brick_x++)
                         {
@@ -252,7 +252,7 @@ namespace Diva.Scene.Volume
 
                         long source_index_xy_without_overlap = (image_z - image_z / brick_side * overlap) * size_x_without_overlap * rgb_size_x + (image_y - image_y / brick_side * overlap) * rgb_size_x;
 
-                        current_index = index_x;
+                        current_index = Math.Min(index_x, size_x);
 
                         for (long brick_x = 0; brick_x < x; brick_x++)
                         {
@@ -292,7 +292,7 @@ namespace Diva.Scene.Volume
 
                         long source_index_xy_without_overlap = (image_z - image_z / brick_side * overlap) * size_x_without_overlap * size_x + (image_y - image_y / brick_side * overlap) * size_x;
 
-                        current_index = index_x;
+                        current_index = Math.Min(index_x, size_x);
 
                         for (long brick_x = 0; brick_x < x; brick_x++)
                         {
