@@ -62,12 +62,14 @@ namespace Diva
         partial void InitializeVolumeTransferFunction(Volume.Volume volume, string path);
         partial void SaveVolumeTransferFunction(Volume.Volume volume);
         partial void StartAnnotations();
+        partial void InitializeVolumeAnnotations(Volume.Volume volume);
         partial void SaveVolumeAnnotations(Volume.Volume volume);
         partial void StartPanels();
         partial void UpdatePanels();
         partial void StartVoxelLearning();
         partial void UpdateVoxelLearning();
         partial void StartTrajectories();
+        partial void StartVR();
 
         void Start()
         {
@@ -113,6 +115,7 @@ namespace Diva
             StartPanels();
             StartVoxelLearning();
             StartTrajectories();
+            StartVR();
         }
 
         void Update()
@@ -349,6 +352,7 @@ namespace Diva
             uint bricks = _context_scene.GetNumberOfBricks(handle);
             _context_interface.SetBricks(volume, bricks, bricks);
             InitializeVolumeTransferFunction(volume, JSON(JSONType.TransferFunction1D));
+            InitializeVolumeAnnotations(volume);
         }
 
         /// <summary>

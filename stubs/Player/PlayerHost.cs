@@ -13,6 +13,7 @@ namespace Player
         public static GameObject Boot(Type rootScript)
         {
             Host.Reset();
+            Valve.VR.SteamVR_Console.Reset();
             Host.Commands["vr"] = Valve.VR.SteamVR_Console.Command;
             GameObject root = Host.Start(rootScript);
             Host.Frame(); // the first frame runs the scripts' Start, as the engine's player does before any input

@@ -20,6 +20,19 @@ namespace Valve.VR
         {
             return _actions.TryGetValue(name, out SteamVR_Action action) ? action : null;
         }
+
+        // A new scene: every action forgets its listeners and state, and the hands and head their poses.
+        internal static void ResetAll()
+        {
+            foreach (SteamVR_Action action in _actions.Values)
+                action.Reset();
+            SteamVR_Action_Pose._poses.Clear();
+            SteamVR_Action_Pose._head = null;
+        }
+
+        internal virtual void Reset()
+        {
+        }
     }
 
     public abstract class SteamVR_Action_In : SteamVR_Action
@@ -60,6 +73,13 @@ namespace Valve.VR
             _up[inputSource] = _up.GetValueOrDefault(inputSource) - functionToStopCalling;
         }
 
+        internal override void Reset()
+        {
+            _down.Clear();
+            _up.Clear();
+            _pressed.Clear();
+        }
+
         // The listeners hear only a change of state: a second "down" without an "up" is ignored.
         internal void SetState(SteamVR_Input_Sources source, bool down)
         {
@@ -87,6 +107,12 @@ namespace Valve.VR
         public void RemoveOnAxisListener(AxisHandler functionToStopCalling, SteamVR_Input_Sources inputSource)
         {
             _axis_listeners[inputSource] = _axis_listeners.GetValueOrDefault(inputSource) - functionToStopCalling;
+        }
+
+        internal override void Reset()
+        {
+            _axis_listeners.Clear();
+            _axes.Clear();
         }
 
         internal void SetAxis(SteamVR_Input_Sources source, Vector2 axis)

@@ -34,6 +34,14 @@ namespace Valve.VR
                 Host.Out.WriteLine(action == null ? "vr: no action " + args[1] : Usage);
         }
 
+        // A new scene starts with no poses, nothing pressed and no listeners left from the last one.
+        public static void Reset()
+        {
+            SteamVR_Action.ResetAll();
+            SteamVR_Events.Reset();
+            SteamVR.enabled = false;
+        }
+
         // Without RX RY RZ the rotation stays as it was.
         private static void Pose(string device, float[] values)
         {

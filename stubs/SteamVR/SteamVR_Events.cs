@@ -38,6 +38,11 @@ namespace Valve.VR
             return new Action(action);
         }
 
+        internal static void Reset()
+        {
+            _render_model_loaded.Clear();
+        }
+
         internal static void SendRenderModelLoaded(SteamVR_RenderModel model, bool success)
         {
             foreach (Action action in _render_model_loaded.ToArray())

@@ -128,12 +128,12 @@ namespace Tests.Scene
             Assert.Equal(length, volumetry[0]._ellipsoids.Single()._radius, 2);
         }
 
-        byte[] ReadStack(string path)
+        internal static byte[] ReadStack(string path, uint width = W, uint height = H, uint depth = D)
         {
-            byte[] data = new byte[W * H * D];
+            byte[] data = new byte[width * height * depth];
             TIFFFile file = Wrapper.TIFFOpen(path, "r");
             IntPtr percentage = Marshal.AllocHGlobal(4);
-            Assert.Equal(0, TIFF.LoadStack(file, (int)W, H, D, 0, data, percentage));
+            Assert.Equal(0, TIFF.LoadStack(file, (int)width, height, depth, 0, data, percentage));
             Marshal.FreeHGlobal(percentage);
             Wrapper.TIFFClose(file);
             return data;

@@ -12,10 +12,10 @@ namespace Tests.Start
     // The jobs of the root script, played as the Player plays it: console lines, file panel answers, frames.
     public class StartJobs : IDisposable
     {
-        const int W = 32, H = 32, D = 24;
-        readonly string _folder = Directory.CreateTempSubdirectory("start-").FullName;
-        readonly StringWriter _log = new StringWriter();
-        readonly Main _main;
+        internal const int W = 32, H = 32, D = 24;
+        internal readonly string _folder = Directory.CreateTempSubdirectory("start-").FullName;
+        internal readonly StringWriter _log = new StringWriter();
+        internal readonly Main _main;
 
         public StartJobs()
         {
@@ -30,12 +30,12 @@ namespace Tests.Start
             Directory.Delete(_folder, true);
         }
 
-        static byte Value(int channel, int x, int y, int z) => (byte)(20 + (x + 3 * y + 7 * z + 50 * channel) % 200);
+        internal static byte Value(int channel, int x, int y, int z) => (byte)(20 + (x + 3 * y + 7 * z + 50 * channel) % 200);
 
         static byte[] Page(int channel, int z) => Enumerable.Range(0, W * H).Select(i => Value(channel, i % W, i / W, z)).ToArray();
 
         // Answers the file panel that the line opens, then runs frames until the loading thread's volume is added.
-        Diva.Volume.Volume Open(string line, string answer)
+        internal Diva.Volume.Volume Open(string line, string answer)
         {
             int count = _main._volumes.Count;
             Host.In = new StringReader(answer + "\n");
@@ -46,14 +46,14 @@ namespace Tests.Start
         }
 
         // A 2-channel ImageJ hyperstack: a page a channel, channel after channel, slice after slice.
-        string Stack()
+        internal string Stack()
         {
             string path = Path.Combine(_folder, "cells.tif");
             LibTiffWrapperTests.WriteTiff(path, W, H, Enumerable.Range(0, 2 * D).Select(p => Page(p % 2, p / 2)).ToArray(), $"ImageJ=1.53 images={2 * D} channels=2 slices={D} hyperstack=true");
             return path;
         }
 
-        RenderVolume<Diva.Volume.Volume> Render(Diva.Volume.Volume volume) => _main._context_scene._render_volumes[volume._render_resource_handle._system_id];
+        internal RenderVolume<Diva.Volume.Volume> Render(Diva.Volume.Volume volume) => _main._context_scene._render_volumes[volume._render_resource_handle._system_id];
 
         // A texel of the volume's only 64^3 brick.
         Color32 Texel(Diva.Volume.Volume volume, int x, int y, int z) => Render(volume)._textures[0].GetPixels()[(z * 64 + y) * 64 + x];

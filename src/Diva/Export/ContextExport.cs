@@ -1266,8 +1266,7 @@ namespace Diva.Export {
 
         public void SaveScreenCapturePNG(Texture2D screen_capture, VolumeData volume_data, string screen_capture_name) {
             byte[] img_bytes = screen_capture.EncodeToPNG();
-            // The image goes straight into the per-volume folder without creating it. That folder
-            // must already exist, for example from an earlier Save call without an explicit path.
+            CheckExportPath(volume_data);
             File.WriteAllBytes(GetExportPath(volume_data) + "/" + screen_capture_name, img_bytes);
         }
 
@@ -1321,10 +1320,10 @@ namespace Diva.Export {
         }
 
         /// <summary>
-        /// file_path is used directly. volume_data plays no part in locating the file.
+        /// The capture of that file name in this volume's folder, where SaveScreenCapturePNG writes it.
         /// </summary>
         public ExportStatus ScreenCaptureDelete(VolumeData volume_data, string file_path) {
-
+            file_path = GetExportPath(volume_data) + "/" + Path.GetFileName(file_path);
             if (!File.Exists(file_path)) {
                 return ExportStatus.FILE_DOES_NOT_EXIST;
             }
@@ -1455,6 +1454,7 @@ namespace Diva.Export {
             lines.Add("</html>");
             // The report is rewritten on every call and then opened with the platform's default
             // handler for the file.
+            CheckExportPath(volume_data);
             File.WriteAllLines(GetHTMLResultsPath(volume_data), lines);
             Application.OpenURL(GetHTMLResultsPath(volume_data));
         }

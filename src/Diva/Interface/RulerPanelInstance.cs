@@ -99,9 +99,7 @@ namespace Diva.Interface
                 Destroy(_entries.GetChild(i).gameObject);
             }
             _annotation_data = null;
-            // The flag goes straight to SetActive: true leaves the panel active and false hides
-            // it.
-            gameObject.SetActive(deactivate);
+            gameObject.SetActive(!deactivate);
         }
 
         private void RulerDelete(object ruler_entry_object)

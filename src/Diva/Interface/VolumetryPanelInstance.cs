@@ -104,7 +104,7 @@ namespace Diva.Interface
             }
             _annotation_data = null;
             // Deactivate panel - if set
-            gameObject.SetActive(deactivate);
+            gameObject.SetActive(!deactivate);
         }
 
         void VolumetryDelete(object volumetry_entry_object)

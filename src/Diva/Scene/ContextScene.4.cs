@@ -1032,7 +1032,11 @@ namespace Diva.Scene
             // Ignored while VR is off.
             if (Globals.IsVREnabled())
             {
-                _controller_interaction_manager.SetMasterController((SteamVR_Input_Sources)steamvr_input_source);
+                SteamVR_Input_Sources master = (SteamVR_Input_Sources)steamvr_input_source;
+                _controller_interaction_manager.SetMasterController(master);
+                // The new master takes the default state, the other hand the scaler.
+                SetControllerCallback(master, _controller_states[ControllerState.Default]);
+                SetControllerScalerCallback(master == SteamVR_Input_Sources.LeftHand ? SteamVR_Input_Sources.RightHand : SteamVR_Input_Sources.LeftHand, _scaler_vr_controller_state);
             }
         }
 

@@ -260,7 +260,7 @@ namespace Diva.Scene
 
         public void ResetVolume(Valve.VR.SteamVR_Input_Sources steam_vr_input_source, T volume, object parameters)
         {
-            SetVolumeData(volume._render_resource_handle, volume._volume_data._image_data, volume._volume_data._current_frame, null);
+            ResetVolume(volume);
             // The new array is zero-filled and sized in bytes from the volume dimensions. For
             // example, 256 × 256 × 100 voxels at 16 bits gives 256·256·100·16/8 = 13,107,200
             // bytes. The multiplication happens before the division by 8.
@@ -272,7 +272,9 @@ namespace Diva.Scene
         /// This overload reloads the current frame only and keeps the existing _feature buffer.
         /// </summary>
         public void ResetVolume(Diva.Volume.Volume volume) {
-            SetVolumeData(volume._render_resource_handle, volume._volume_data._image_data, volume._volume_data._current_frame, null);
+            VolumeData data = volume._volume_data;
+            int size = data._image_data.Length / (int)data._number_of_frames, start = size * (int)data._current_frame;
+            SetVolumeData(volume._render_resource_handle, data._image_data[start..(start + size)], data._current_frame, null);
         }
 
         /// <summary>

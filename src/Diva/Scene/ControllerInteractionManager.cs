@@ -13,8 +13,7 @@ namespace Diva.Scene {
         SteamVR_Events.Action _render_model_loaded_action;
 
         /// <summary>
-        /// Wires both hands and makes the right one master. The left starts without a controller
-        /// callback.
+        /// Wires both hands and makes the right one master. The left starts with the scaler callback.
         /// </summary>
         public ControllerInteractionManager(
                 GameObject left_controller_gameobject,
@@ -40,6 +39,7 @@ namespace Diva.Scene {
             // Puts the left hand in the non-master state: grey colours, widget not master, and no
             // menu, grip or trackpad listeners.
             left_controller.UnsetControllerEvents();
+            left_controller.SetScalerControllerCallback(scaler_callback);
             _controllers.Add(SteamVR_Input_Sources.LeftHand, left_controller);
 
             Controller right_controller = new Controller(
@@ -1222,8 +1222,14 @@ namespace Diva.Scene {
                 _passive_callback = controller_callback;
             }
 
+            /// <summary>
+            /// The non-master hand's callback: it has no state icon, and only its trigger and
+            /// touch handlers are heard.
+            /// </summary>
             public void SetScalerControllerCallback(
-                    ControllerCallback controller_callback) { }
+                    ControllerCallback controller_callback) {
+                _controller_callback = controller_callback;
+            }
 
             public string GetCallbackName() {
                 return _controller_callback._callback_name;

@@ -509,8 +509,8 @@ namespace Diva.Utilities
         {
             transfer_function._number_of_emission_points = colormap.Length;
             /* Creation of control points for each channel of emission function */
-            TransferControlPoint[] emission_points = new TransferControlPoint[colormap.Length];
-            for (int k = 0; k < colormap.Length - 1; k++)
+            TransferControlPoint[] emission_points = new TransferControlPoint[16];
+            for (int k = 0; k < colormap.Length; k++)
             {
                 emission_points[k]._color = new Vector4(colormap[k].r, colormap[k].g, colormap[k].b, colormap[k].a);
                 // Integer division binds before the - 1. E.g. a width of 256 and 8 entries gives a
@@ -518,7 +518,7 @@ namespace Diva.Utilities
                 emission_points[k]._iso_value = k * (Constants.TRANSFER_FUNCTION_WIDTH / colormap.Length - 1);
                 if (k == colormap.Length - 1)
                 {
-                    emission_points[k + 1]._iso_value = 256;
+                    emission_points[k]._iso_value = 256;
                 }
             }
             transfer_function._emission_control_points = emission_points;

@@ -130,18 +130,27 @@ namespace UnityEngine
             return 1;
         }
 
-        // An active object by name, or by a path A/B/NAME that starts at an active object named A.
+        // An active object by name, or by a path A/B/NAME that starts at an active object named A; NAME[N] is the N-th
+        // (from 0) of the active objects, or children, of that name.
         static GameObject Find(string name)
         {
             string[] path = name.Split('/');
-            foreach (GameObject go in GameObject.SceneObjects.Where(o => o.activeInHierarchy && o.name == path[0]).ToArray())
+            foreach (GameObject go in Named(GameObject.SceneObjects.Where(o => o.activeInHierarchy), path[0]).ToArray())
             {
                 Transform t = go.transform;
                 for (int i = 1; t != null && i < path.Length; i++)
-                    t = t._children.FirstOrDefault(c => c.gameObject.activeSelf && c.gameObject.name == path[i]);
+                    t = Named(t._children.Select(c => c.gameObject).Where(c => c.activeSelf), path[i]).FirstOrDefault()?.transform;
                 if (t != null) return t.gameObject;
             }
             throw new ConsoleError("no active object " + name);
+        }
+
+        static IEnumerable<GameObject> Named(IEnumerable<GameObject> objects, string name)
+        {
+            int open = name.EndsWith("]") ? name.LastIndexOf('[') : -1;
+            if (open < 0 || !int.TryParse(name[(open + 1)..^1], out int n))
+                return objects.Where(o => o.name == name);
+            return objects.Where(o => o.name == name[..open]).Skip(n).Take(1);
         }
 
         static void Tree(GameObject top)

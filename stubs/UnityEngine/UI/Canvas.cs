@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Canvas, RenderMode, RectTransformUtility, CanvasScaler and GraphicRaycaster: where UI rectangles sit on the screen.
+// Stands in for UnityEngine.Canvas, RenderMode, RectTransformUtility, CanvasScaler, GraphicRaycaster and HorizontalLayoutGroup: where UI rectangles sit.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -107,6 +107,19 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         protected virtual void OnEnable() => GetComponent<Canvas>()?.Drive();
+    }
+
+    // Lays its active children in a row along its x axis, centred, spacing apart from centre to centre (children have no size here).
+    public class HorizontalLayoutGroup : UIBehaviour
+    {
+        public float spacing { get; set; }
+
+        void LateUpdate()
+        {
+            var children = Enumerable.Range(0, transform.childCount).Select(transform.GetChild).Where(c => c.gameObject.activeSelf).ToList();
+            for (int i = 0; i < children.Count; i++)
+                children[i].localPosition = new Vector3((i - (children.Count - 1) * 0.5f) * spacing, 0, 0);
+        }
     }
 
     // Hits the active graphics of its own canvas (not those of nested canvases) whose screen rectangle holds the pointer.

@@ -278,7 +278,7 @@ namespace Diva.Scene.Measure.Counter
                 {
                     // Relies on both lists sharing indices.
                     CountScript cs = _count_array[color_index]._count_scripts[i];
-                    _count_array[cs._label]._volume_positions.Remove(Math.LocalToVolumePosition(cs._local_position, _render_volume_info._width, _render_volume_info._height, _render_volume_info._depth));
+                    _count_array[cs._label]._volume_positions.RemoveAt(i);
                     _count_array[cs._label]._count_scripts.Remove(cs);
                     Globals.GetControllerWidgetManager()?.SetCentreText(_count_array[_current_label]._volume_positions.Count.ToString());
                     Destroy(cs.gameObject);

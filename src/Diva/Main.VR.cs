@@ -1,0 +1,23 @@
+using UnityEngine;
+using Diva.Interface;
+
+namespace Diva
+{
+    /// <summary>
+    /// The VR side's screen captures: a grip saves the PNG into the volume's export folder and lists it in the
+    /// volume's screen capture panel, whose delete button removes it from the scene and the folder.
+    /// </summary>
+    public partial class Main
+    {
+        partial void StartVR()
+        {
+            _context_scene.OnSaveScreenCaptureToPNG += (handle, texture, name) => _context_export.SaveScreenCapturePNG((Texture2D)texture, _volumes[handle._system_id]._volume_data, (string)name);
+            _context_scene.OnScreenCapturePanelUpdate += (handle, paths, textures) => Annotate(handle, WidgetType.ScreenCapture, new ScreenCaptureData { _file_paths = (string[])paths, _capture_textures = (Texture2D[])textures });
+            _context_interface.OnScreenCaptureDelete += (volume, path) =>
+            {
+                _context_scene.ScreenCaptureRemove(volume._render_resource_handle, path);
+                _context_export.ScreenCaptureDelete(volume._volume_data, path);
+            };
+        }
+    }
+}
