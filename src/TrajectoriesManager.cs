@@ -111,6 +111,7 @@ public class TrajectoriesManager : MonoBehaviour
     /// </summary>
     public void SetTimeStep(float lower_frame, float upper_frame)
     {
+        if (_data == null) return; // no point cloud opened yet
         CloudGlobalMetaData meta = _data.globalMetaData;
         meta.lowerframeLimit = lower_frame;
         meta.upperframeLimit = upper_frame;
@@ -124,6 +125,7 @@ public class TrajectoriesManager : MonoBehaviour
 
     public void SetPointSize(float size)
     {
+        if (_data == null) return;
         _data.globalMetaData.point_size = size;
         _data.GetComponent<MeshRenderer>().material.SetFloat("Size", size);
     }

@@ -34,7 +34,12 @@ namespace Tests.Scene
             _scene = new ContextScene<Diva.Volume.Volume>(Resources.Load("Diva/Scene/VR/CameraRig") as GameObject);
         }
 
-        public void Dispose() => Directory.Delete(_folder, true);
+        // The VR status is a static of Globals: a test that switches VR on must not leave it on for the next one.
+        public void Dispose()
+        {
+            Globals.SetVRStatus(false);
+            Directory.Delete(_folder, true);
+        }
 
         static byte Value(int x, int y, int z) => (byte)(20 + (x + 3 * y + 7 * z) % 200);
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Diva;
 using Diva.Events;
 using Diva.Interface;
@@ -212,6 +213,9 @@ namespace Tests.Start
             string folder = Path.Combine(_start._folder, "data/Export/cells", volume._volume_data._md5);
             Assert.Equal(Json("_ruler_parameters", new[] { "{\"x\":10.0,\"y\":10.0,\"z\":10.0}", "{\"x\":20.0,\"y\":10.0,\"z\":10.0}" }), File.ReadAllText(Path.Combine(folder, "ruler.json")).Trim());
             Assert.Contains("{\"x\":20.0,\"y\":8.0,\"z\":8.0,\"w\":2.0}", File.ReadAllText(Path.Combine(folder, "volumetry.json")));
+            // The tagger's file is written on a WritingThread: it is there once the thread has written it.
+            string saved_tags = Path.Combine(folder, "tagger.json");
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(saved_tags) && File.ReadAllText(saved_tags).Contains("{\"x\":3,\"y\":4,\"z\":5}"), 10000));
         }
     }
 }
