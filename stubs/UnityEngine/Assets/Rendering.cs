@@ -29,11 +29,7 @@ namespace UnityEngine
         public Vector2[] uv3 { get; set; } = new Vector2[0];
         public Rendering.IndexFormat indexFormat { get; set; }
 
-        public int[] triangles
-        {
-            get => _submeshes.Count > 0 && _submeshes[0].topology == MeshTopology.Triangles ? _submeshes[0].indices : new int[0];
-            set => SetIndices(value, MeshTopology.Triangles, 0);
-        }
+        public int[] triangles { set => SetIndices(value, MeshTopology.Triangles, 0); }
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {
@@ -83,7 +79,6 @@ namespace UnityEngine
         public static void SetGlobalMatrix(string name, Matrix4x4 value) => _globals.SetMatrix(name, value);
         public static void SetGlobalMatrix(int nameID, Matrix4x4 value) => _globals.SetMatrix(nameID, value);
         public static void EnableKeyword(string keyword) => _globals.EnableKeyword(keyword);
-        public static void DisableKeyword(string keyword) => _globals.DisableKeyword(keyword);
     }
 
     public class Material : Object
@@ -91,11 +86,8 @@ namespace UnityEngine
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         readonly HashSet<string> _keywords = new HashSet<string>();
 
-        public Shader shader { get; set; }
-
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader?.name ?? "";
         }
 
@@ -118,7 +110,6 @@ namespace UnityEngine
         public Texture GetTexture(string name) => Get<Texture>(name);
         public float GetFloat(string name) => Get<float>(name);
         public Color GetColor(string name) => Get<Color>(name);
-        public Vector4 GetVector(string name) => Get<Vector4>(name);
         public Matrix4x4 GetMatrix(string name) => Get<Matrix4x4>(name);
 
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);

@@ -16,7 +16,6 @@ namespace UnityEngine
         public T GetComponent<T>() => _game_object.GetComponent<T>();
         public Component GetComponent(Type type) => _game_object.GetComponent(type);
         public T[] GetComponents<T>() => _game_object.GetComponents<T>();
-        public Component[] GetComponents(Type type) => _game_object.GetComponents(type);
         public T GetComponentInChildren<T>() => _game_object.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _game_object.GetComponentsInChildren<T>(includeInactive);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) => _game_object.GetComponentsInChildren(type, includeInactive);

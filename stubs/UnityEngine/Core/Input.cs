@@ -17,15 +17,13 @@ namespace UnityEngine
     {
         // Unity's mouse axes are per-frame deltas; the others hold their value until changed.
         static readonly string[] MOUSE_AXES = { "Mouse X", "Mouse Y", "Mouse ScrollWheel" };
-        static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
         static readonly bool[] _buttons = new bool[3], _buttons_down = new bool[3], _buttons_up = new bool[3];
         static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; private set; }
 
         public static bool GetKey(KeyCode key) => _keys.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
         public static bool GetMouseButton(int button) => _buttons[button];
         public static bool GetMouseButtonDown(int button) => _buttons_down[button];
         public static bool GetMouseButtonUp(int button) => _buttons_up[button];
@@ -33,7 +31,7 @@ namespace UnityEngine
 
         internal static void Key(KeyCode key, bool down)
         {
-            if (down ? _keys.Add(key) : _keys.Remove(key)) (down ? _down : _up).Add(key);
+            if (down) _keys.Add(key); else _keys.Remove(key);
         }
 
         internal static void Button(int button, bool down)
@@ -54,8 +52,6 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            _down.Clear();
-            _up.Clear();
             for (int i = 0; i < 3; i++) _buttons_down[i] = _buttons_up[i] = false;
             foreach (string axis in MOUSE_AXES) _axes.Remove(axis);
         }

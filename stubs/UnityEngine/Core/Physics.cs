@@ -91,14 +91,12 @@ namespace UnityEngine
         internal override float Enter(Ray ray) => EnterBox(ray, center - size * 0.5f, center + size * 0.5f);
     }
 
+    // Unity's default sphere: radius 0.5 about the object's origin (no caller changes either).
     public sealed class SphereCollider : Collider
     {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public float radius { get; set; } = 0.5f;
-
-        float WorldRadius => radius * MaxScale(0, 1, 2);
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * 2 * WorldRadius);
-        internal override float Enter(Ray ray) => EnterSphere(ray, transform.TransformPoint(center), WorldRadius);
+        float WorldRadius => 0.5f * MaxScale(0, 1, 2);
+        public override Bounds bounds => new Bounds(transform.position, Vector3.one * 2 * WorldRadius);
+        internal override float Enter(Ray ray) => EnterSphere(ray, transform.position, WorldRadius);
     }
 
     public sealed class CapsuleCollider : Collider
@@ -148,9 +146,7 @@ namespace UnityEngine
 
     public sealed class MeshCollider : Collider
     {
-        Mesh _mesh;
-
-        public Mesh sharedMesh { get => _mesh ?? GetComponent<MeshFilter>()?.sharedMesh; set => _mesh = value; }
+        public Mesh sharedMesh => GetComponent<MeshFilter>()?.sharedMesh;
 
         public override Bounds bounds => sharedMesh == null || sharedMesh.vertices.Length == 0 ? new Bounds(transform.position, Vector3.zero)
                                         : Around(sharedMesh.vertices.Select(v => transform.TransformPoint(v)));

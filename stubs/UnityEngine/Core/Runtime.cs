@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Host.Out.WriteLine(message);
-        public static void LogWarning(object message) => Host.Out.WriteLine("Warning: " + message);
         public static void LogError(object message) => Host.Out.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Host.Out.WriteLine("Exception: " + exception);
     }

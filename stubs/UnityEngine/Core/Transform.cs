@@ -182,23 +182,6 @@ namespace UnityEngine
             }
         }
 
-        Vector2 AnchorReference
-        {
-            get
-            {
-                if (!(_parent is RectTransform p)) return Vector2.zero;
-                Rect r = p.rect;
-                return new Vector2(r.x + r.width * (anchorMin.x + (anchorMax.x - anchorMin.x) * pivot.x),
-                                   r.y + r.height * (anchorMin.y + (anchorMax.y - anchorMin.y) * pivot.y));
-            }
-        }
-
-        public Vector2 anchoredPosition
-        {
-            get { Vector2 a = AnchorReference; return new Vector2(localPosition.x - a.x, localPosition.y - a.y); }
-            set { Vector2 a = AnchorReference; localPosition = new Vector3(a.x + value.x, a.y + value.y, localPosition.z); }
-        }
-
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             Vector2 ps = ParentSize;

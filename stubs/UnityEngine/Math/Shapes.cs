@@ -26,18 +26,15 @@ namespace UnityEngine
 
     public struct Ray
     {
-        Vector3 _origin;
-        Vector3 _direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
-            _origin = origin;
-            _direction = direction.normalized;
+            this.origin = origin;
+            this.direction = direction.normalized;
         }
 
-        public Vector3 origin { get => _origin; set => _origin = value; }
-        public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct Bounds

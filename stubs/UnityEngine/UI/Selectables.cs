@@ -9,11 +9,9 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        Graphic _target_graphic;
-
         public bool interactable { get; set; } = true;
         // Unity's default target graphic is the Graphic on the same object.
-        public Image image { get => (_target_graphic != null ? _target_graphic : GetComponent<Graphic>()) as Image; set => _target_graphic = value; }
+        public Image image => GetComponent<Graphic>() as Image;
 
         public virtual bool IsInteractable() => interactable;
 

@@ -244,7 +244,6 @@ namespace Diva.Scene.Interact.Selector
             sphere.transform.localScale = new Vector3((float)size / _render_volume_info._width, (float)size / _render_volume_info._height, (float)size / _render_volume_info._depth);
             sphere.transform.localPosition = Utilities.Math.VolumeToLocalPosition(volume_position, _render_volume_info._width, _render_volume_info._height, _render_volume_info._depth);
 
-            _selection_array[label]._tool_size = size;
             _selection_array[label]._volume_positions.Add(volume_position);
             _selection_array[label]._tool_sizes.Add(size);
             _selection_array[label]._selector_sphere_scripts.Add(script);

@@ -5,6 +5,7 @@ namespace Diva.Scene.View.Clipper
     public class ToggleClippingKeyword : MonoBehaviour
     {
         public Diva.Scene.Volume.VolumeShaderUpdate[] _updaters;
+        protected virtual string Keyword => "CLIPPING_PLANE";
 
         /// <summary>
         /// Ties the keyword to this object's active state. The null checks cover OnEnable running
@@ -16,7 +17,7 @@ namespace Diva.Scene.View.Clipper
             {
                 for (int i = 0; i < _updaters.Length; i++)
                 {
-                    _updaters[i].DisableKeyword("CLIPPING_PLANE");
+                    _updaters[i].DisableKeyword(Keyword);
                 }
             }
         }
@@ -27,7 +28,7 @@ namespace Diva.Scene.View.Clipper
             {
                 for (int i = 0; i < _updaters.Length; i++)
                 {
-                    _updaters[i].EnableKeyword("CLIPPING_PLANE");
+                    _updaters[i].EnableKeyword(Keyword);
                 }
             }
         }
