@@ -56,17 +56,17 @@ namespace Diva
             _context_interface.OnVolumetryDelete += (volume, label, position) => _context_scene.VolumetryDelete(volume._render_resource_handle, label, position);
             _context_interface.OnTaggerSaveMask += (volume, label) => SaveFile("Save Mask", "mask", "tif", path => _context_scene.TaggerSaveMask(volume._render_resource_handle, label, path));
             _context_interface.OnSelectorSaveMask += (volume, label) => SaveFile("Save Mask", "mask", "tif", path => _context_scene.SelectorSaveMask(volume._render_resource_handle, label, path));
-            _context_interface.OnSelectorSaveCrop += (volume, label) => SaveFile("Save Crop", "crop", "tif", path => _context_scene.SelectorSaveCrop(volume._render_resource_handle, volume._volume_data._image_data, label, path));
-            _context_interface.OnSelectorSaveErase += (volume, label) => SaveFile("Save Erase", "erase", "tif", path => _context_scene.SelectorSaveErase(volume._render_resource_handle, volume._volume_data._image_data, label, path));
+            _context_interface.OnSelectorSaveCrop += (volume, label) => SaveFile("Save Crop", "crop", "tif", path => _context_scene.SelectorSaveCrop(volume._render_resource_handle, volume._volume_data.CurrentFrame(), label, path));
+            _context_interface.OnSelectorSaveErase += (volume, label) => SaveFile("Save Erase", "erase", "tif", path => _context_scene.SelectorSaveErase(volume._render_resource_handle, volume._volume_data.CurrentFrame(), label, path));
             // The cropped or erased bricks are written to the hidden buffer: the swap shows them.
             _context_interface.OnSelectorCrop += (volume, label) =>
             {
-                _context_scene.SelectorCrop(volume._render_resource_handle, volume._volume_data._image_data, label);
+                _context_scene.SelectorCrop(volume._render_resource_handle, volume._volume_data.CurrentFrame(), label);
                 _context_scene.Swap(volume._render_resource_handle);
             };
             _context_interface.OnSelectorErase += (volume, label) =>
             {
-                _context_scene.SelectorErase(volume._render_resource_handle, volume._volume_data._image_data, label);
+                _context_scene.SelectorErase(volume._render_resource_handle, volume._volume_data.CurrentFrame(), label);
                 _context_scene.Swap(volume._render_resource_handle);
             };
 

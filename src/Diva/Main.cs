@@ -313,7 +313,7 @@ namespace Diva
                 {
                     _width = first._width, _height = first._height, _depth = (uint)files.Length, _bits_per_sample = 16, _samples_per_pixel = 1,
                     _number_of_frames = 1, _voxel_size_x = first._pixel_spacing, _voxel_size_y = first._pixel_spacing, _voxel_size_z = spacing,
-                    _file_path = Path.GetDirectoryName(files[0]), _file_handles_dicom = files, _dicom_metadata = first,
+                    _file_path = Path.GetDirectoryName(files[0]), _file_handles_dicom = files, _dicom_metadata = first, _orientation = orientation,
                     _image_data = new byte[first._width * first._height * files.Length * 2]
                 };
                 if (DICOM.LoadDICOM(null, files, (int)data._height, (int)data._width, files.Length, 0, data._image_data, 0, percentage) != 0)

@@ -180,9 +180,11 @@ namespace Tests.Start
             RenderResourceHandle handle = volume._render_resource_handle;
             Host.Execute("frames 1");
             Host.Execute("click _vr_annotations_toggle");
-            Host.In = new StringReader(rulers + "\n" + tagger + "\n" + tags + "\n" + selection + "\n");
+            Host.In = new StringReader(rulers + "\n" + rulers + "\n" + tagger + "\n" + tags + "\n" + selection + "\n");
 
+            // Opened again, the file's rulers replace the first ones.
             Host.Execute("pointer _widgets/Ruler click");
+            Host.Execute("click _open_annotation");
             Host.Execute("click _open_annotation");
             Assert.Equal(2, Rows(Tree("_ruler_panel_instance"), "RulerEntryInstance"));
             Host.Execute("click _entries/RulerEntry(Clone)/_delete_button");

@@ -156,8 +156,10 @@ namespace Tests.Start
             Host.Execute("pointer _widgets/VoxelLearning click");
             Host.In = new StringReader(classifier + "\n" + classifier + "\n");
             Host.Execute("click _voxel_learning_train_new_classifier");
+            Host.Execute("set _voxel_learning_classification_strength 7");
             Host.Execute("click _voxel_learning_train");
             Run("wait 0.05", () => File.Exists(classifier));
+            Assert.Contains("--classification-strength 7", _start._log.ToString());
 
             Host.Execute("click _voxel_learning_infer_classifier");
             Host.Execute("click _voxel_learning_infer");

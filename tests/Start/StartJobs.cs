@@ -101,6 +101,8 @@ namespace Tests.Start
             Assert.Equal(File.ReadAllBytes(slice1)[^32..].Concat(File.ReadAllBytes(slice2)[^32..]), volume._volume_data._image_data);
             Assert.Equal((4u, 4u, 2u, 16u), (volume._volume_data._width, volume._volume_data._height, volume._volume_data._depth, volume._volume_data._bits_per_sample));
             Assert.True(Listed("Dicom"));
+            // The slices' positions give the series its orientation label.
+            Assert.True(Render(volume)._view_instance._orientation_label_instance._root_gameobject.activeSelf);
         }
 
         [Fact]

@@ -148,6 +148,14 @@ namespace Tests.Start
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(capture).Take(4));
             Run("tree _screen_capture_panel_instance");
             Assert.Contains("_thumbnail_image [RectTransform, RawImage texture=1920x1080]", _start._log.ToString());
+            // Saved and opened again from its icon's panel, it is listed once.
+            Run("click _view_toggle");
+            Run("pointer _widgets/ScreenCapture click");
+            Run("click _save_annotation");
+            Run("click _open_annotation");
+            _start._log.GetStringBuilder().Clear();
+            Run("tree _screen_capture_panel_instance");
+            Assert.Single(_start._log.ToString().Split('\n'), line => line.Contains("ScreenCaptureEntry(Clone)"));
 
             Run("click _delete_button");
             Run("click _yes_yn_button");

@@ -58,7 +58,7 @@ namespace Diva.Compute
         public ComputeJob ComputeHistogram(VolumeData volume_data, AsyncComputeJobEventCallback callback)
         {
             int channels = (int)volume_data._samples_per_pixel, bytes = (int)volume_data._bits_per_sample / 8;
-            byte[] frame = Frame(volume_data);
+            byte[] frame = volume_data.CurrentFrame();
             ComputeBuffer data = Input(volume_data, frame, channels);
             float[] histogram = new float[256 * channels];
             cl_mem counts = Zeros(histogram.Length * 4), output = Zeros(histogram.Length * 4);
@@ -105,7 +105,7 @@ namespace Diva.Compute
             int family = Array.IndexOf(FAMILIES, name.Success ? name.Groups[1].Value : FAMILIES[0]);
 
             int channels = (int)volume_data._samples_per_pixel, bytes = (int)volume_data._bits_per_sample / 8;
-            byte[] frame = Frame(volume_data), result = new byte[frame.Length];
+            byte[] frame = volume_data.CurrentFrame(), result = new byte[frame.Length];
             ComputeBuffer data = Input(volume_data, frame, channels);
             cl_mem output = Zeros(result.Length);
             Run("feature", frame.Length / bytes, data._cl_buffer, (int)volume_data._width, (int)volume_data._height, (int)volume_data._depth,
@@ -125,7 +125,7 @@ namespace Diva.Compute
         public ComputeJob StretchHistogram(VolumeData volume_data, AsyncComputeJobEventCallback callback)
         {
             int channels = (int)volume_data._samples_per_pixel, bytes = (int)volume_data._bits_per_sample / 8;
-            byte[] frame = Frame(volume_data), result = new byte[frame.Length];
+            byte[] frame = volume_data.CurrentFrame(), result = new byte[frame.Length];
             ComputeBuffer data = Input(volume_data, frame, channels);
             cl_mem counts = Zeros(256 * channels * 4), minimum = Zeros(channels * 4), factor = Zeros(channels * 4), output = Zeros(result.Length);
             Run("histogram", frame.Length / bytes, data._cl_buffer, channels, bytes, counts);
@@ -144,14 +144,6 @@ namespace Diva.Compute
             Wrapper.clReleaseProgram(_program);
             Wrapper.clReleaseCommandQueue(_queue);
             Wrapper.clReleaseContext(_context);
-        }
-
-        private static byte[] Frame(VolumeData volume_data)
-        {
-            int size = (int)(volume_data._width * volume_data._height * volume_data._depth * volume_data._samples_per_pixel * volume_data._bits_per_sample / 8);
-            byte[] frame = new byte[size];
-            Buffer.BlockCopy(volume_data._image_data, (int)volume_data._current_frame * size, frame, 0, size);
-            return frame;
         }
 
         private ComputeBuffer Input(VolumeData volume_data, byte[] data, int channels)

@@ -1579,9 +1579,13 @@ namespace Diva.Export {
         #endregion Delete
         /// <summary>
         /// A missing file is not an error, because File.Delete does nothing when the file is
-        /// absent. The method always reports SUCCESS.
+        /// absent; nor is a missing folder, where nothing was saved yet. The method always
+        /// reports SUCCESS.
         /// </summary>
         public ExportStatus DeleteAnnotation(VolumeData volume_data, WidgetType widget_type) {
+            if (!Directory.Exists(GetExportPath(volume_data))) {
+                return ExportStatus.SUCCESS;
+            }
             switch (widget_type) {
                 case WidgetType.Clipper:
                     File.Delete(GetClipperPath(volume_data));

@@ -272,9 +272,7 @@ namespace Diva.Scene
         /// This overload reloads the current frame only and keeps the existing _feature buffer.
         /// </summary>
         public void ResetVolume(Diva.Volume.Volume volume) {
-            VolumeData data = volume._volume_data;
-            int size = data._image_data.Length / (int)data._number_of_frames, start = size * (int)data._current_frame;
-            SetVolumeData(volume._render_resource_handle, data._image_data[start..(start + size)], data._current_frame, null);
+            SetVolumeData(volume._render_resource_handle, volume._volume_data.CurrentFrame(), volume._volume_data._current_frame, null);
         }
 
         /// <summary>
@@ -465,9 +463,9 @@ namespace Diva.Scene
 
         private void ControllerGripped(SteamVR_Input_Sources steam_vr_input_source, CollisionParameters collision_parameters)
         {
-            // A null collision_parameters short-circuits to a null component and leads to the
-            // early return.
-            Component component = collision_parameters?._colliding_object.GetComponent(typeof(IVRInteractable));
+            // A null collision_parameters, or a grip with nothing hit, short-circuits to a null
+            // component and leads to the early return.
+            Component component = collision_parameters?._colliding_object?.GetComponent(typeof(IVRInteractable));
             if (component == null)
             {
                 Debug.Log("IVRInteractable component not found");

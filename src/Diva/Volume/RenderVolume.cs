@@ -83,6 +83,7 @@ namespace Diva.Volume
             info._updaters = _updaters;
             info._box_interaction = _surrounding_box.GetComponent<BoxInteraction>();
             info._voxel_scale = new Vector3(_width * _unit_width, _height * _unit_height, _depth * _unit_depth);
+            info._volume_orientation = _external_id._volume_data?._orientation ?? ImageOrientation.None;
             return info;
         }
     }

@@ -34,6 +34,19 @@ namespace Diva.Volume
         /// </summary>
         public string[] _file_handles_dicom;
         public DICOM.DICOMMetadata _dicom_metadata;
+        /// <summary>
+        /// The axis a DICOM series' slices run along, None for other volumes.
+        /// </summary>
+        public ImageOrientation _orientation;
+
+        /// <summary>
+        /// A copy of the current frame's bytes.
+        /// </summary>
+        public byte[] CurrentFrame()
+        {
+            int size = _image_data.Length / (int)_number_of_frames, start = size * (int)_current_frame;
+            return _image_data[start..(start + size)];
+        }
     }
 
     /// <summary>

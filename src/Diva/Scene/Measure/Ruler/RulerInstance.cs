@@ -113,8 +113,7 @@ namespace Diva.Scene.Measure.Ruler
             }
         }
         /// <summary>
-        /// Clears every segment's lists and destroys its line objects and endpoint spheres. The
-        /// segments themselves stay in _ruler_list.
+        /// Destroys every segment with its line objects and endpoint spheres and empties _ruler_list.
         /// </summary>
         public override void Reset()
         {
@@ -137,7 +136,10 @@ namespace Diva.Scene.Measure.Ruler
                 _ruler_list[i]._volume_positions.Clear();
                 _ruler_list[i]._line_scripts.Clear();
                 _ruler_list[i]._colliders_go.Clear();
+                Destroy(_ruler_list[i]._root_go);
             }
+            _ruler_list.Clear();
+            _segment_initiated = false;
         }
         #endregion
         #region CUSTOM_METHODS

@@ -4,14 +4,14 @@ namespace Diva.Scene.View.Scaler
 {
     /// <summary>
     /// Spheres at the corners of the volume box, shown by the desktop toggle, and the scaling of a
-    /// grabbed object: while the trigger is held the object's scale follows the master
-    /// controller's distance from it, relative to the distance when it was grabbed.
+    /// grabbed object: while the hand that grabbed it holds it, the object's scale follows the
+    /// master controller's distance from that hand, relative to the distance when it was grabbed.
     /// </summary>
     public class ScalerInstance : VRFunction
     {
         private GameObject[] _spheres;
         private Vector3 _sphere_scale = 0.02f * Vector3.one;
-        private Transform _scaled;
+        private Transform _scaled, _hand;
         private Vector3 _grab_scale;
         private float _grab_distance, _grab_factor;
         // The scale factor given so far, 1 before any scaling
@@ -40,9 +40,11 @@ namespace Diva.Scene.View.Scaler
 
         public void TriggerClicked(GameObject colliding_go)
         {
+            // The grab has already parented the object to the hand.
             _scaled = colliding_go.transform;
+            _hand = _scaled.parent;
             _grab_scale = _scaled.localScale;
-            _grab_distance = Vector3.Distance(Globals.GetMasterController().transform.position, _scaled.position);
+            _grab_distance = Vector3.Distance(Globals.GetMasterController().transform.position, _hand.position);
             _grab_factor = _scale;
         }
 
@@ -68,9 +70,9 @@ namespace Diva.Scene.View.Scaler
 
         void Update()
         {
-            if (_scaled != null)
+            if (_scaled != null && _scaled.parent == _hand)
             {
-                float factor = Vector3.Distance(Globals.GetMasterController().transform.position, _scaled.position) / _grab_distance;
+                float factor = Vector3.Distance(Globals.GetMasterController().transform.position, _hand.position) / _grab_distance;
                 _scaled.localScale = factor * _grab_scale;
                 _scale = factor * _grab_factor;
             }
