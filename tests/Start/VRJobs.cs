@@ -183,10 +183,10 @@ namespace Tests.Start
 
             // The left hand holds the volume; the master hand, 0.4 from it, moves to 0.8: the volume doubles.
             Vector3 centre = box.position;
-            Hand(centre, "LeftHand");
-            Hand(centre + 0.4f * Vector3.right);
+            Hand(centre - 0.1f * Vector3.right, "LeftHand");
+            Hand(centre + 0.3f * Vector3.right);
             Run("vr Grab LeftHand down");
-            Hand(centre + 0.8f * Vector3.right);
+            Hand(centre + 0.7f * Vector3.right);
             Run("vr Grab LeftHand up");
             Assert.True(2 * scale == box.localScale, box.localScale.ToString());
             Assert.Equal(centre, box.position);
