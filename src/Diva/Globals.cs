@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -69,22 +71,33 @@ namespace Diva
             Choice(yes_no_cancel_window, yes_no_cancel_text, text, new Button[] { yes_ync_button, no_ync_button, cancel_ync_button }, new UnityAction[] { yes, no, cancel });
         }
 
+        // Drops the listeners of the question a dialog shows
+        private static readonly Dictionary<GameObject, Action> _drop_listeners = new Dictionary<GameObject, Action>();
+
         /// <summary>
-        /// Shows the dialog; the first button clicked closes it, drops the listeners added here and
-        /// runs its action (a null action does nothing).
+        /// Shows the dialog, its question replacing one still unanswered; the first button clicked
+        /// closes it, drops the listeners added here and runs its action (a null action does nothing).
         /// </summary>
         private static void Choice(GameObject window, Text label, string text, Button[] buttons, UnityAction[] actions)
         {
+            if (_drop_listeners.TryGetValue(window, out Action unanswered))
+                unanswered();
             UnityAction[] listeners = new UnityAction[buttons.Length];
+            Action drop = () =>
+            {
+                for (int j = 0; j < buttons.Length; j++)
+                {
+                    buttons[j].onClick.RemoveListener(listeners[j]);
+                }
+                _drop_listeners.Remove(window);
+            };
+            _drop_listeners[window] = drop;
             for (int i = 0; i < buttons.Length; i++)
             {
                 UnityAction action = actions[i];
                 listeners[i] = () =>
                 {
-                    for (int j = 0; j < buttons.Length; j++)
-                    {
-                        buttons[j].onClick.RemoveListener(listeners[j]);
-                    }
+                    drop();
                     window.SetActive(false);
                     action?.Invoke();
                 };

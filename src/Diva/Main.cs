@@ -101,7 +101,13 @@ namespace Diva
 
             _context_interface.OnVolumeSelection += SelectVolume;
             _context_interface.OnVolumeMouseEnter += volume => _context_scene.HoverVolumeBox(volume._render_resource_handle);
-            _context_interface.OnVolumeMouseLeave += volume => _context_scene.ReleaseVolumeBox(volume._render_resource_handle);
+            _context_interface.OnVolumeMouseLeave += volume =>
+            {
+                if (volume == _selected_volume)
+                    _context_scene.SelectVolumeBox(volume._render_resource_handle);
+                else
+                    _context_scene.ReleaseVolumeBox(volume._render_resource_handle);
+            };
             _context_interface.OnVolumeMetadataSave += SaveMetadata;
             _context_interface.OnVolumeMetadataDeletion += volume => _context_export.DeleteMetadata(volume._volume_data);
             _context_interface.OnVolumeDeletion += DeleteVolume;
@@ -403,6 +409,8 @@ namespace Diva
             _visualization_parameters.Remove(volume);
             if (_selected_volume == volume)
                 _selected_volume = null;
+            if (_uploading == volume._render_resource_handle)
+                _uploading = null;
             // The scene's list closes up behind the deleted volume: the later volumes' handles move down by one.
             for (int i = index; i < _volumes.Count; i++)
             {

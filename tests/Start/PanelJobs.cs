@@ -64,7 +64,6 @@ namespace Tests.Start
         [Fact]
         public void ThePlayerStepsThroughTheLightSheetFramesAndPlaysThem()
         {
-            Host.Execute("click _examples_button");
             Diva.Volume.Volume volume = _start.Open("click _example_2", "");
             VolumeData data = volume._volume_data;
             const int size = 48 * 48 * 24;

@@ -34,10 +34,16 @@ namespace Tests.Start
 
         static byte[] Page(int channel, int z) => Enumerable.Range(0, W * H).Select(i => Value(channel, i % W, i / W, z)).ToArray();
 
-        // Answers the file panel that the line opens, then runs frames until the loading thread's volume is added.
+        // Answers the file panel that the line opens, then runs frames until the loading thread's volume is added. As a
+        // user, it first opens the file menu from the bar, and the examples for an example, where they are hidden.
         internal Diva.Volume.Volume Open(string line, string answer)
         {
             int count = _main._volumes.Count;
+            var gui = Globals.yes_no_window.transform.parent.GetComponent<Diva.Interface.Desktop.DesktopGUIInstance>();
+            if (!gui._file_menu.activeSelf)
+                Host.Execute("click _file_toggle");
+            if (line.StartsWith("click _example_") && !gui._examples_group.activeSelf)
+                Host.Execute("click _examples_button");
             Host.In = new StringReader(answer + "\n");
             Host.Execute(line);
             for (int i = 0; i < 600 && _main._volumes.Count == count; i++)
@@ -118,6 +124,7 @@ namespace Tests.Start
                 }
 
             Host.In = new StringReader(Path.Combine(folder, "s7-0.dcm") + "\n" + copies + "\n");
+            Host.Execute("click _file_toggle");
             Host.Execute("click _dicom_button");
             Host.Execute("tree _series_parent");
             Assert.Equal(2, _log.ToString().Split('\n').Count(l => l.Contains("SeriesEntryInstance")));
@@ -133,7 +140,6 @@ namespace Tests.Start
         [Fact]
         public void AnExampleOpensWithItsVisualizationParameters()
         {
-            Host.Execute("click _examples_button");
             Diva.Volume.Volume volume = Open("click _example_2", "");
 
             RenderVolume<Diva.Volume.Volume> render = Render(volume);
@@ -160,6 +166,8 @@ namespace Tests.Start
             Assert.True(Vector3.Distance(before * Vector3.forward, box.rotation * Vector3.forward) > 0.01f);
 
             Diva.Volume.Volume second = Open("click _stack_button", path);
+            // Asked twice, the question is answered once.
+            Host.Execute("click _delete");
             Host.Execute("click _delete");
             Host.Execute("click _no_ync_button");
 
@@ -176,17 +184,24 @@ namespace Tests.Start
         public void TheTopMenuSwitchesVRAndTheMasterHandAndClosesAfterSavingMetadata()
         {
             Diva.Volume.Volume volume = Open("click _stack_button", Stack());
+            Host.Execute("click _vr_toggle");
             Host.Execute("click _enable_steamvr");
             Host.Execute("frames 3");
             Assert.True(Globals.IsVREnabled());
             Host.Execute("click _right_hand_master");
             Assert.Equal("Controller (left)", Globals._master_controller.name);
+            // In VR the file menu stays closed, its buttons out of reach; the bar's menus close.
+            Host.Execute("click _file_toggle");
+            Host.Execute("tree _stack_button");
+            Assert.Contains("Error: no active object _stack_button", _log.ToString());
+            Host.Execute("click _vr_toggle");
             Host.Execute("click _disable_steamvr");
             Host.Execute("frames 3");
             Assert.False(Globals.IsVREnabled());
             Host.Execute("tree _enable_steamvr");
             Assert.Contains("_enable_steamvr [", _log.ToString());
 
+            Host.Execute("click _close_toggle");
             Host.Execute("click _close_confirm");
             Assert.False(Host.Execute("click _yes_ync_button"));
             Assert.True(File.Exists(Path.Combine(_folder, "data/Export/cells", volume._volume_data._md5, "visualization_parameters.json")));

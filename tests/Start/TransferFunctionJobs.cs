@@ -24,6 +24,7 @@ namespace Tests.Start
             Environment.SetEnvironmentVariable("DIVA_PERSISTENT_DATA_PATH", Path.Combine(_folder, "data"));
             Host.Out = new StringWriter();
             _main = PlayerHost.Boot(typeof(Main)).GetComponent<Main>();
+            Host.Execute("click _file_toggle");
             Host.Execute("click _examples_button");
             Host.Execute("click _example_1");
             for (int i = 0; i < 600 && (_main._volumes.Count == 0 || _main._volumes[0]._volume_data._normalized_log_histograms == null); i++)
@@ -91,7 +92,6 @@ namespace Tests.Start
 
             // The same file opened again takes the saved transfer functions.
             Host.In = new StringReader(Path.Combine(Application.streamingAssetsPath, "Examples/confocal/neurons.tif") + "\n");
-            Host.Execute("click _file_toggle");
             Host.Execute("click _stack_button");
             for (int i = 0; i < 600 && _main._volumes.Count == 1; i++)
                 Host.Execute("wait 0.01");

@@ -48,8 +48,8 @@ namespace Tests.Start
 
         Diva.Volume.Volume Volume(string example)
         {
-            Run("click _examples_button");
             Diva.Volume.Volume volume = _start.Open("click " + example, "");
+            Run("click _vr_toggle");
             Run("click _enable_steamvr");
             Run("frames 3");
             return volume;
