@@ -6,8 +6,9 @@ using UnityEngine;
 namespace Diva.Scene.View.ScreenCapture
 {
     /// <summary>
-    /// The volume's screen captures, by file name (in the volume's export folder), with their textures, and a holder that shows
-    /// the latest capture in the scene. ContextScene raises the event that writes the PNG.
+    /// The volume's screen captures, by file name (in the volume's export folder), with their
+    /// textures, and a holder that shows the latest capture in the scene. ContextScene raises the
+    /// event that writes the PNG.
     /// </summary>
     public class ScreenCaptureInstance : VRFunction
     {
@@ -52,7 +53,8 @@ namespace Diva.Scene.View.ScreenCapture
         }
 
         /// <summary>
-        /// Replaces the captures with the PNG files given, kept by file name; paths whose file is gone are skipped.
+        /// Replaces the captures with the PNG files given, kept by file name; paths whose file is
+        /// gone are skipped.
         /// </summary>
         public void LoadScreenCaptures(string[] file_paths)
         {
