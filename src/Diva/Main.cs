@@ -276,17 +276,20 @@ namespace Diva
         }
 
         /// <summary>
-        /// The folder's DICOM files by series number: one series opens, several are offered in the series window.
+        /// The folder's DICOM files by series number, each series in slice (instance number) order: one series
+        /// opens, several are offered in the series window.
         /// </summary>
         void OpenDICOMFolder(string folder)
         {
             string[] extensions = { ".dcm", ".ima", ".dic", "" };
             Dictionary<int, List<string>> series = new Dictionary<int, List<string>>();
             Dictionary<int, string> descriptions = new Dictionary<int, string>();
+            Dictionary<string, int> instances = new Dictionary<string, int>();
             foreach (string file in Directory.GetFiles(folder).Where(f => extensions.Contains(Path.GetExtension(f).ToLower()) && new FileInfo(f).Length > 10).OrderBy(f => f))
             {
                 DicomDataset dataset = DicomFile.Open(file).Dataset;
                 int number = int.Parse(dataset.Get<string>(DicomTag.SeriesNumber, "0"), CultureInfo.InvariantCulture);
+                instances[file] = int.Parse(dataset.Get<string>(DicomTag.InstanceNumber, "0"), CultureInfo.InvariantCulture);
                 if (!series.ContainsKey(number))
                 {
                     series[number] = new List<string>();
@@ -294,6 +297,8 @@ namespace Diva
                 }
                 series[number].Add(file);
             }
+            foreach (int number in series.Keys.ToList())
+                series[number] = series[number].OrderBy(file => instances[file]).ToList();
             if (series.Count == 1)
                 OpenDICOMSeries(series.Values.Single().ToArray());
             else

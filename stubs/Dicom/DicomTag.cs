@@ -57,6 +57,7 @@ namespace Dicom
         public static readonly DicomTag PatientPosition = new DicomTag(0x0018, 0x5100, "CS");
         public static readonly DicomTag SeriesNumber = new DicomTag(0x0020, 0x0011, "IS");
         public static readonly DicomTag AcquisitionNumber = new DicomTag(0x0020, 0x0012, "IS");
+        public static readonly DicomTag InstanceNumber = new DicomTag(0x0020, 0x0013, "IS");
         public static readonly DicomTag ImagePositionPatient = new DicomTag(0x0020, 0x0032, "DS");
         public static readonly DicomTag SamplesPerPixel = new DicomTag(0x0028, 0x0002, "US");
         public static readonly DicomTag Rows = new DicomTag(0x0028, 0x0010, "US");

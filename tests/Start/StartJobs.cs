@@ -120,6 +120,8 @@ namespace Tests.Start
                 {
                     var slice = DicomSeriesTests.Slice(z, Enumerable.Range(0, 6).Select(i => (ushort)(series * 100 + z * 10 + i)).ToArray());
                     slice[0x00200011] = ("IS", DicomSeriesTests.Text(series.ToString()));
+                    // The slices' instance numbers, not their files' names, give their order.
+                    slice[0x00200013] = ("IS", DicomSeriesTests.Text((2 - z).ToString()));
                     DicomSeriesTests.WriteDicom(Path.Combine(folder, $"s{series}-{z}.dcm"), slice);
                 }
 
@@ -133,7 +135,7 @@ namespace Tests.Start
 
             Diva.Volume.Volume volume = Open("click _select_button", "");
 
-            Assert.Equal(new ushort[] { 700, 701, 702, 703, 704, 705, 710, 711 }, Enumerable.Range(0, 8).Select(i => BitConverter.ToUInt16(volume._volume_data._image_data, 2 * i)));
+            Assert.Equal(new ushort[] { 710, 711, 712, 713, 714, 715, 700, 701 }, Enumerable.Range(0, 8).Select(i => BitConverter.ToUInt16(volume._volume_data._image_data, 2 * i)));
             Assert.Equal((3u, 2u, 0.75f, 2.5f), (volume._volume_data._width, volume._volume_data._height, volume._volume_data._voxel_size_x, volume._volume_data._voxel_size_z));
         }
 
