@@ -9,6 +9,7 @@ using Diva.Scene.Volume;
 
 namespace Diva.Scene
 {
+    using Math = System.Math;
     public partial class ContextScene<T> where T:Diva.Volume.Volume
     {
         int GetTableAndArray(RenderResourceHandle render_resource_handle, out List<GameObject> objects)
@@ -186,7 +187,7 @@ namespace Diva.Scene
                                     // brick_row_length apart and slices are brick_size rows apart.
                                     long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                    remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
+                                    remaining_data_width = Math.Min(brick_row_length, scanline_length);
 
                                     for(long xx = 0; xx < x_bricks; xx++)
                                     {
@@ -225,7 +226,7 @@ namespace Diva.Scene
                                         // is width + x_bricks - 1 voxels, so with width 100, brick
                                         // size 64 and 2 x bricks, brick 1 receives 101 - 64 = 37
                                         // voxels (148 bytes) and the rest of its row stays zero.
-                                        remaining_data_width = System.Math.Min(brick_row_length, 
+                                        remaining_data_width = Math.Min(brick_row_length, 
                                                                         scanline_length + (long)(x_bricks - 1) * 
                                                                                          bytes_per_voxel - 
                                                                                          brick_row_length * 
@@ -247,7 +248,7 @@ namespace Diva.Scene
                                     long cc = t + s;
                                     long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                    remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
+                                    remaining_data_width = Math.Min(brick_row_length, scanline_length);
 
                                     for(long xx = 0; xx < x_bricks; xx++)
                                     {
@@ -275,7 +276,7 @@ namespace Diva.Scene
                                             }
                                         }
 
-                                        remaining_data_width = System.Math.Min(brick_row_length, 
+                                        remaining_data_width = Math.Min(brick_row_length, 
                                                                         scanline_length + (long)(x_bricks - 1) * 
                                                                         bytes_per_voxel - 
                                                                         brick_row_length * 
@@ -298,7 +299,7 @@ namespace Diva.Scene
                                 long cc = t + s;
                                 long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
+                                remaining_data_width = Math.Min(brick_row_length, scanline_length);
 
                                 for(long xx = 0; xx < x_bricks; xx++)
                                 {
@@ -328,7 +329,7 @@ namespace Diva.Scene
                                         }
                                     }
 
-                                    remaining_data_width = System.Math.Min(brick_row_length, 
+                                    remaining_data_width = Math.Min(brick_row_length, 
                                                                     scanline_length + 
                                                                     (long)(x_bricks - 1) * 
                                                                     bytes_per_voxel - 
@@ -356,7 +357,7 @@ namespace Diva.Scene
                                 long cc = t + s;
                                 long bb = yy % _brick_size * brick_row_length + zz % _brick_size * _brick_size * brick_row_length;
 
-                                remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
+                                remaining_data_width = Math.Min(brick_row_length, scanline_length);
 
                                 for(long xx = 0; xx < x_bricks; xx++)
                                 {
@@ -394,7 +395,7 @@ namespace Diva.Scene
                                         offset += 3;
                                     }
 
-                                    remaining_data_width = System.Math.Min(brick_row_length, 
+                                    remaining_data_width = Math.Min(brick_row_length, 
                                             scanline_length + (long)((x_bricks - 1) * 4) - brick_row_length * (xx + 1));
                                 }
                             }
@@ -414,7 +415,7 @@ namespace Diva.Scene
                                 long bb = yy % _brick_size * brick_row_length + 
                                           zz % _brick_size * _brick_size * brick_row_length;
 
-                                remaining_data_width = System.Math.Min(brick_row_length, scanline_length);
+                                remaining_data_width = Math.Min(brick_row_length, scanline_length);
 
                                 for(long xx = 0; xx < x_bricks; xx++)
                                 {
@@ -433,7 +434,7 @@ namespace Diva.Scene
                                     // brick row is copied in one call.
                                     Buffer.BlockCopy(data, (int)init, arrays[cc + xx], (int)bb, (int)remaining_data_width);
 
-                                    remaining_data_width = System.Math.Min(brick_row_length, 
+                                    remaining_data_width = Math.Min(brick_row_length, 
                                                                     scanline_length + 
                                                                     (long)(x_bricks - 1) * 
                                                                     bytes_per_voxel - 
@@ -826,7 +827,7 @@ namespace Diva.Scene
 
                     // The longest axis gets scale 1 and the others stay proportional: 100 × 50 ×
                     // 25 gives 0.5, 0.25 and 0.125 after the halving below.
-                    float max_dimension = (float)System.Math.Max(width_f_2, System.Math.Max(height_f_2, depth_f_2));
+                    float max_dimension = (float)Math.Max(width_f_2, Math.Max(height_f_2, depth_f_2));
 
                     float scaling_factor_x = width_f_2 / max_dimension;
                     float scaling_factor_y = height_f_2 / max_dimension;

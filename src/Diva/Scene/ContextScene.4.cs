@@ -18,6 +18,7 @@ using static Valve.VR.SteamVR_Input_Sources;
 
 namespace Diva.Scene
 {
+    using Math = System.Math;
     public partial class ContextScene<T> where T : Diva.Volume.Volume
     {
         /*
@@ -185,7 +186,7 @@ namespace Diva.Scene
                                 // with 4 x bricks gives a padded row of 203 texels, or 812 bytes.
                                 // After brick 2 this leaves 812 - 768 = 44 bytes, which is 11
                                 // texels, matching volume x 189..199.
-                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -234,7 +235,7 @@ namespace Diva.Scene
                                         }
                                     }
                                 }
-                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -277,7 +278,7 @@ namespace Diva.Scene
                                         }
                                     }
                                 }
-                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -316,7 +317,7 @@ namespace Diva.Scene
                                         }
                                     }
                                 }
-                                inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                                inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                             }
                         }
                     }
@@ -355,7 +356,7 @@ namespace Diva.Scene
                                     }
                                 }
                             }
-                            inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                            inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                         }
                     }
                 }
@@ -400,7 +401,7 @@ namespace Diva.Scene
                                     data_offset += 3;
                                 }
                             }
-                            inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * 4 - brick_line_bytes_count * (brick_x_index + 1));
+                            inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * 4 - brick_line_bytes_count * (brick_x_index + 1));
                         }
                     }
                 }
@@ -440,7 +441,7 @@ namespace Diva.Scene
                                     }
                                 }
                             }
-                            inside_line_bytes_count = System.Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
+                            inside_line_bytes_count = Math.Min(brick_line_bytes_count, brick_data_line_bytes_count + (x_bricks - 1) * bytes_per_pixel_render_texture - brick_line_bytes_count * (brick_x_index + 1));
                         }
                     }
                 }
@@ -674,7 +675,7 @@ namespace Diva.Scene
 
                         // Clamps the row so that a brick near the right edge copies no more than
                         // the remaining volume width plus its halo.
-                        copy_length = System.Math.Min(brick_width_in_byte, (width - narrowed_brick_id_x * brick_size + OFFSET) * byte_per_voxel);
+                        copy_length = Math.Min(brick_width_in_byte, (width - narrowed_brick_id_x * brick_size + OFFSET) * byte_per_voxel);
 
                         // In the first brick column the left halo would start before the row, so
                         // both offsets skip it and it stays zero.

@@ -260,7 +260,7 @@ namespace Diva.Scene
 
         public void ResetVolume(Valve.VR.SteamVR_Input_Sources steam_vr_input_source, T volume, object parameters)
         {
-            ResetVolume(volume);
+            SetVolumeData(volume._render_resource_handle, volume._volume_data.CurrentFrame(), volume._volume_data._current_frame, null);
             // The new array is zero-filled and sized in bytes from the volume dimensions. For
             // example, 256 × 256 × 100 voxels at 16 bits gives 256·256·100·16/8 = 13,107,200
             // bytes. The multiplication happens before the division by 8.

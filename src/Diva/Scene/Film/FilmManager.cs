@@ -2,11 +2,12 @@ using Diva.Volume;
 using UnityEngine;
 
 namespace Diva.Scene.Film{
+    using Volume = Diva.Volume;
     /// <summary>
     /// Owns one parent GameObject for all film instances and routes player and spline state changes
     /// to each volume's FilmInstance.
     /// </summary>
-    public class FilmManager<T> where T : Diva.Volume.Volume{
+    public class FilmManager<T> where T : Volume.Volume{
         // Parent game object for independent objects
         private GameObject _go;
 
@@ -22,7 +23,7 @@ namespace Diva.Scene.Film{
         /// Create a new independent volume in the scene.
         /// </summary>
         /// <param name="v">Volume to be created.</param>
-        public void Create(Diva.Volume.RenderVolume<T> v){
+        public void Create(Volume.RenderVolume<T> v){
             // The prefab at this Resources path must carry a FilmInstance whose player and spline
             // references are set, because CreatePlayer and CreateSpline use them.
             GameObject film_instance = GameObject.Instantiate(Resources.Load("Diva/Scene/VR/Film/Film Instance", typeof(GameObject)) as GameObject);
@@ -40,48 +41,48 @@ namespace Diva.Scene.Film{
             CreateSpline(v);
         }
 
-        public void CreatePlayer(Diva.Volume.RenderVolume<T> v){
+        public void CreatePlayer(Volume.RenderVolume<T> v){
             // Two Initialize overloads are called in order: first with the render info and a name
             // taken from ToString, then with the frame count.
             v._film_instance._player_instance.Initialize(v.GetRenderVolumeInfo(), v._film_instance._player_instance.ToString());
             v._film_instance._player_instance.Initialize(v._number_of_frames);
         }
 
-        public void DisablePlayer(Diva.Volume.RenderVolume<T> v){
+        public void DisablePlayer(Volume.RenderVolume<T> v){
             v._film_instance._player_instance.Disable();
             // The flag mirrors the last Enable or Disable call made through this manager.
             v._film_instance._player_enabled = false;
         }
 
-        public void EnablePlayer(Diva.Volume.RenderVolume<T> v){
+        public void EnablePlayer(Volume.RenderVolume<T> v){
             v._film_instance._player_instance.Enable();
             v._film_instance._player_enabled = true;
         }
 
-        public void ResetPlayer(Diva.Volume.RenderVolume<T> v){
+        public void ResetPlayer(Volume.RenderVolume<T> v){
             v._film_instance._player_instance.Reset();
         }
 
         // Initialize the spline instance
-        private void CreateSpline(Diva.Volume.RenderVolume<T> v){
+        private void CreateSpline(Volume.RenderVolume<T> v){
             v._film_instance._spline_instance.Initialize(v.GetRenderVolumeInfo(), v._film_instance._spline_instance.ToString());
         }
 
-        public void EnableSpline(Diva.Volume.RenderVolume<T> v){
+        public void EnableSpline(Volume.RenderVolume<T> v){
             v._film_instance._spline_instance.Enable();
             v._film_instance._spline_enabled = true;
         }
 
-        public void DisableSpline(Diva.Volume.RenderVolume<T> v){
+        public void DisableSpline(Volume.RenderVolume<T> v){
             v._film_instance._spline_instance.Disable();
             v._film_instance._spline_enabled = false;
         }
 
-        public void ResetSpline(Diva.Volume.RenderVolume<T> v){
+        public void ResetSpline(Volume.RenderVolume<T> v){
             v._film_instance._spline_instance.Reset();
         }
 
-        public void Destroy(Diva.Volume.RenderVolume<T> render_volume){
+        public void Destroy(Volume.RenderVolume<T> render_volume){
             // Unity defers Destroy to the end of the frame, so _film_instance.gameObject still
             // resolves on the next line. Destroying the GameObject also runs
             // FilmInstance.OnDestroy.
@@ -93,7 +94,7 @@ namespace Diva.Scene.Film{
             return _id;
         }
 
-        public void EnableState(Diva.Volume.RenderVolume<T> render_volume, ControllerState controller_state) {
+        public void EnableState(Volume.RenderVolume<T> render_volume, ControllerState controller_state) {
             // States other than Spline and Player are ignored.
             switch(controller_state){
                 case ControllerState.Spline:{
@@ -107,7 +108,7 @@ namespace Diva.Scene.Film{
             }
         }
 
-        public void DisableState(Diva.Volume.RenderVolume<T> render_volume, ControllerState controller_state) {
+        public void DisableState(Volume.RenderVolume<T> render_volume, ControllerState controller_state) {
             switch(controller_state){
                 case ControllerState.Spline:{
                     DisableSpline(render_volume);
