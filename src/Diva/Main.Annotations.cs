@@ -355,7 +355,9 @@ namespace Diva
         {
             WidgetType type = (WidgetType)widget_type;
             RenderResourceHandle handle = volume._render_resource_handle;
-            _context_export.DeleteAnnotation(volume._volume_data, type);
+            // Nothing was saved where the volume's folder is missing.
+            if (Directory.Exists(_context_export.GetExportPath(volume._volume_data)))
+                _context_export.DeleteAnnotation(volume._volume_data, type);
             switch (type)
             {
                 case WidgetType.Ruler: _context_scene.ResetRuler(handle); break;
@@ -389,7 +391,10 @@ namespace Diva
             if (volume._volume_data._normalized_log_histograms == null)
                 _compute_jobs.Add(_context_compute.ComputeHistogram(volume._volume_data, data => SaveSummary(volume)));
             else
+            {
+                Directory.CreateDirectory(_context_export.GetExportPath(volume._volume_data));
                 _context_export.SaveHTMLResults(volume._volume_data, _context_scene.GetViewInstance(handle), _context_scene.GetMeasureInstance(handle));
+            }
         }
     }
 }

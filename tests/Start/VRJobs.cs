@@ -146,6 +146,10 @@ namespace Tests.Start
 
             string capture = Directory.GetFiles(folder, "*.png").Single();
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(capture).Take(4));
+            // Its entry keeps the PNG's full path, which the deletion uses.
+            string[] names = null;
+            _start._main._context_scene.GetScreenCaptureNames(ref names, volume._render_resource_handle);
+            Assert.Equal(new[] { capture }, names);
             Run("tree _screen_capture_panel_instance");
             Assert.Contains("_thumbnail_image [RectTransform, RawImage texture=1920x1080]", _start._log.ToString());
             // Saved and opened again from its icon's panel, it is listed once.
@@ -163,7 +167,6 @@ namespace Tests.Start
             _start._log.GetStringBuilder().Clear();
             Run("tree _screen_capture_panel_instance");
             Assert.DoesNotContain("ScreenCaptureEntry", _start._log.ToString());
-            string[] names = null;
             _start._main._context_scene.GetScreenCaptureNames(ref names, volume._render_resource_handle);
             Assert.Empty(names);
         }

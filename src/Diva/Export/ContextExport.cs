@@ -1266,7 +1266,8 @@ namespace Diva.Export {
 
         public void SaveScreenCapturePNG(Texture2D screen_capture, VolumeData volume_data, string screen_capture_name) {
             byte[] img_bytes = screen_capture.EncodeToPNG();
-            CheckExportPath(volume_data);
+            // The image goes straight into the per-volume folder without creating it. That folder
+            // must already exist, for example from an earlier Save call without an explicit path.
             File.WriteAllBytes(GetExportPath(volume_data) + "/" + screen_capture_name, img_bytes);
         }
 
@@ -1320,10 +1321,10 @@ namespace Diva.Export {
         }
 
         /// <summary>
-        /// The capture of that file name in this volume's folder, where SaveScreenCapturePNG writes it.
+        /// file_path is used directly. volume_data plays no part in locating the file.
         /// </summary>
         public ExportStatus ScreenCaptureDelete(VolumeData volume_data, string file_path) {
-            file_path = GetExportPath(volume_data) + "/" + Path.GetFileName(file_path);
+
             if (!File.Exists(file_path)) {
                 return ExportStatus.FILE_DOES_NOT_EXIST;
             }
@@ -1454,7 +1455,6 @@ namespace Diva.Export {
             lines.Add("</html>");
             // The report is rewritten on every call and then opened with the platform's default
             // handler for the file.
-            CheckExportPath(volume_data);
             File.WriteAllLines(GetHTMLResultsPath(volume_data), lines);
             Application.OpenURL(GetHTMLResultsPath(volume_data));
         }
@@ -1491,7 +1491,7 @@ namespace Diva.Export {
             return Path.GetFileNameWithoutExtension(volume_data._file_path) + "/" + volume_data._md5;
         }
 
-        private string GetExportPath(VolumeData volume_data) {
+        public string GetExportPath(VolumeData volume_data) {
             return _export_path + "/" + GetVolumeDirectoryFromFilename(volume_data);
         }
 
@@ -1579,13 +1579,9 @@ namespace Diva.Export {
         #endregion Delete
         /// <summary>
         /// A missing file is not an error, because File.Delete does nothing when the file is
-        /// absent; nor is a missing folder, where nothing was saved yet. The method always
-        /// reports SUCCESS.
+        /// absent. The method always reports SUCCESS.
         /// </summary>
         public ExportStatus DeleteAnnotation(VolumeData volume_data, WidgetType widget_type) {
-            if (!Directory.Exists(GetExportPath(volume_data))) {
-                return ExportStatus.SUCCESS;
-            }
             switch (widget_type) {
                 case WidgetType.Clipper:
                     File.Delete(GetClipperPath(volume_data));

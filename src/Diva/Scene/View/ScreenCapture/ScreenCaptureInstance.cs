@@ -6,9 +6,8 @@ using UnityEngine;
 namespace Diva.Scene.View.ScreenCapture
 {
     /// <summary>
-    /// The volume's screen captures, by file name (in the volume's export folder), with their
-    /// textures, and a holder that shows the latest capture in the scene. ContextScene raises the
-    /// event that writes the PNG.
+    /// The volume's screen captures, by file path, with their textures, and a holder that shows
+    /// the latest capture in the scene. ContextScene raises the event that writes the PNG.
     /// </summary>
     public class ScreenCaptureInstance : VRFunction
     {
@@ -53,8 +52,7 @@ namespace Diva.Scene.View.ScreenCapture
         }
 
         /// <summary>
-        /// Replaces the captures with the PNG files given, kept by file name; paths whose file is
-        /// gone are skipped.
+        /// Replaces the captures with the PNG files given; paths whose file is gone are skipped.
         /// </summary>
         public void LoadScreenCaptures(string[] file_paths)
         {
@@ -63,7 +61,7 @@ namespace Diva.Scene.View.ScreenCapture
             {
                 Texture2D texture = new Texture2D(2, 2);
                 texture.LoadImage(File.ReadAllBytes(file_path));
-                _screen_capture.Add(new Capture { _file_path = Path.GetFileName(file_path), _texture = texture });
+                _screen_capture.Add(new Capture { _file_path = file_path, _texture = texture });
             }
         }
 
