@@ -39,5 +39,16 @@ namespace Tests.Core
             Assert.Equal(1f, output[255].a, 3);
             Assert.True(output[128].r > output[64].r);
         }
+
+        [Fact]
+        public void AOneIsoValueSegmentGivesItsStartColour()
+        {
+            // Channel 0's red point moved to iso 1: its segment from black is one sample long.
+            TransferFunction transfer_function = new TransferFunction(0, false);
+            transfer_function._emission_control_points[1]._iso_value = 1;
+            Color[] output = new Color[Constants.TRANSFER_FUNCTION_WIDTH];
+            TransferFunctionUtilities.ComputeTransferFunction(transfer_function, ref output, AbsorptionCurveType.Spline);
+            Assert.Equal((0f, 0f, 0f), (output[0].r, output[0].g, output[0].b));
+        }
     }
 }

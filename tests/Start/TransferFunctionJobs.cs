@@ -83,8 +83,9 @@ namespace Tests.Start
             Assert.Equal(new[] { 0, 165, 256 }, IsoValues(saved));
             Assert.True(saved._emission_points[1]._b > 0.9f && saved._emission_points[1]._r < 0.1f);
 
-            // Red hot: six colours from iso 0 to 256.
+            // Red hot: six colours from iso 0 to 256. An absorption point at iso 128 puts the one at 256 in the fourth slot.
             Changes("pointer _colormap_8_go click");
+            Host.Execute("pointer _absorption_image click");
             saved = Saved();
             Assert.Equal(new[] { 0, 41, 82, 123, 164, 256 }, IsoValues(saved));
             Assert.Equal((Color.yellow.r, Color.yellow.g, Color.yellow.b), (saved._emission_points[3]._r, saved._emission_points[3]._g, saved._emission_points[3]._b));
@@ -97,8 +98,12 @@ namespace Tests.Start
                 Host.Execute("wait 0.01");
             Assert.Equal(Table(), Table(1));
 
-            // The curve is the panel's: it is not saved.
+            // The curve is the panel's: it is not saved. Under the GMM curve, the reopened points keep their widths.
             Changes("click _gmm_curve");
+            Host.Execute("pointer VolumeWidget(Clone)[1]/_channels/_channel1 down");
+            Host.Execute("pointer VolumeWidget(Clone)[1]/_channels/_channel1 up");
+            Host.Execute("click _gmm_curve[1]");
+            Assert.Equal(Table(), Table(1));
         }
 
         [Fact]
@@ -106,6 +111,10 @@ namespace Tests.Start
         {
             Host.Execute("pointer _colormap_8_go click");
             Host.Execute("click _gmm_curve");
+            // Two wheel notches over the point at 256 widen its gaussian twice.
+            Host.Execute("pointer AbsorptionPoint(Clone)[2] enter");
+            Changes("axis Mouse ScrollWheel 0.1");
+            Changes("axis Mouse ScrollWheel 0.1");
             Host.Execute("click _lock_toggle");
             // The absorption point at iso 30 goes to 60 at opacity 0.5: the points at 41, 82 and 123, nearest to it,
             // follow.
@@ -114,6 +123,13 @@ namespace Tests.Start
             // The settings sample the right half of the strip, from its middle: the first point is no longer black.
             Changes("pointer _lock_toggle click right", "set _lock_settings/_left_slider 0.5", "click _exit_toggle");
             Assert.True(Saved()._emission_points[0]._r > 0.5f);
+            // With the lock off, closing its settings shows the six points again.
+            Host.Execute("click _lock_toggle");
+            Host.Execute("pointer _lock_toggle click right");
+            Host.Execute("click _exit_toggle");
+            Host.Out = new StringWriter();
+            Host.Execute("tree _emission_image");
+            Assert.Equal(7, Host.Out.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
 
             Host.Execute("pointer _channel2 down");
             Host.Execute("pointer _channel2 up right");

@@ -72,7 +72,7 @@ namespace Diva.Export
         }
 
         /// <summary>
-        /// Absorption points keep the curve parameters of the slots they are written to.
+        /// Absorption points take the widths of an added point (10 iso values on each side): widths are not saved.
         /// </summary>
         public static void ToTransferFunction(TransferFunction1D input, ref TransferFunction transfer_function, ref float alpha)
         {
@@ -81,8 +81,7 @@ namespace Diva.Export
             transfer_function._number_of_absorption_points = input._number_of_absorption_points;
             for (int i = 0; i < input._number_of_absorption_points; i++)
             {
-                transfer_function._absorption_control_points[i]._iso_value = input._absorption_points[i]._iso_value;
-                transfer_function._absorption_control_points[i]._color = new Vector4(0.0f, 0.0f, 0.0f, input._absorption_points[i]._alpha);
+                transfer_function._absorption_control_points[i] = new TransferControlPoint(input._absorption_points[i]._alpha, input._absorption_points[i]._iso_value, 10, 10);
             }
             alpha = input._alpha;
         }

@@ -63,6 +63,10 @@ namespace Diva.Interface
         // Current emission point
         private uint _current_emission_point;
 
+        // The emission points last given, laid out again when the lock settings close
+        private int _number_of_emission_points;
+        private TransferControlPoint[] _emission_control_points;
+
 
         #region Event Handlers
         public event NoParametersEventHandler OnTransferFunctionMouseLeave;
@@ -323,6 +327,9 @@ namespace Diva.Interface
         //  Initialize emission points
         private void InitializeEmissionPoints(int number_of_points, TransferControlPoint[] points)
         {
+            _number_of_emission_points = number_of_points;
+            _emission_control_points = points;
+
             // If lock widget is active, do not do anything
             // Already should be set
             if (_lock_settings.isActiveAndEnabled)
@@ -773,10 +780,7 @@ namespace Diva.Interface
             _lock_toggle.interactable = true;
             _hsv_color_picker.gameObject.SetActive(true);
 
-            for (int i = 0; i < 4; i++)
-            {
-                _emission_points[i].SetActive(true);
-            }
+            InitializeEmissionPoints(_number_of_emission_points, _emission_control_points);
 
             if (_lock_toggle.GetComponent<Toggle>().isOn)
             {

@@ -113,8 +113,9 @@ namespace Diva.Utilities
                 for (int x = 0; x < number_of_points_to_compute; x++)
                 {
                     // s runs from 0 to 1 inclusive, so a joint's value is written as the last
-                    // sample of one segment and again as the first of the next.
-                    float local_spline_index = (float)x / ((float)(number_of_points_to_compute - 1)); /* Offset within spline */
+                    // sample of one segment and again as the first of the next; a one-sample
+                    // segment gives its start.
+                    float local_spline_index = (float)x / Mathf.Max(1.0f, (float)(number_of_points_to_compute - 1)); /* Offset within spline */
                     Vector4 result = GetPointOnSpline(cubics[c], local_spline_index);
                     output[index_iterator++] = result;
                 }

@@ -9,6 +9,8 @@ namespace Diva.Interface.TransferFunctionWidget
     /// </summary>
     public abstract class PointController : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
+        // An edit lays the points out again, hiding and showing them, while the pointer stays over the point: it stays
+        // hovered.
         private bool _hovered;
         private Camera _camera;
 
@@ -22,11 +24,6 @@ namespace Diva.Interface.TransferFunctionWidget
         }
 
         public void OnPointerExit(PointerEventData eventData)
-        {
-            _hovered = false;
-        }
-
-        private void OnDisable()
         {
             _hovered = false;
         }
