@@ -1,7 +1,11 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using Player;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,13 +19,12 @@ namespace Tests.Samples
 
         public void Dispose() => Directory.Delete(_folder, true);
 
-        // Boots the scene, runs its first frame (the scripts' Start), then the console lines; answers feed the file panels.
+        // Boots the scene, which runs its first frame (the scripts' Start), then the console lines; answers feed the file panels.
         GameObject Play(Type script, string answers, params string[] lines)
         {
             Host.Out = _log;
             Host.In = new StringReader(answers);
             GameObject root = PlayerHost.Boot(script);
-            Host.Execute("frames 1");
             foreach (string line in lines) Host.Execute(line);
             return root;
         }
@@ -113,6 +116,81 @@ namespace Tests.Samples
             Play(typeof(GameObjectPoolTests), "");
             Assert.Contains("Pool doubled its capacity.", _log.ToString());
             Assert.DoesNotContain("Error", _log.ToString());
+        }
+
+        // Scripts that log once or change the scene, played alone as README.md's "Sample and test scripts" lists them.
+
+        [Fact]
+        public void EnableTestLogsItsEnabling()
+        {
+            Play(typeof(EnableTest), "");
+            Assert.Equal("EnableTest enabled", _log.ToString().Trim());
+        }
+
+        [Fact]
+        public void DetectHardwareTestLogsTheMachinesValues()
+        {
+            Play(typeof(DetectHardwareTest), "");
+            string[] lines = _log.ToString().Replace("\r", "").Split('\n');
+            Assert.Equal((Environment.MachineName, "Null Device", "Null"), (lines[0], lines[3], lines[4]));
+            string memory = (GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20).ToString();
+            Assert.Equal((RuntimeInformation.OSDescription, Environment.ProcessorCount.ToString(), memory), (lines[11], lines[12], lines[14]));
+        }
+
+        [Fact]
+        public void IDLookupTableTestsLogTwoIdsThenTwoIndices()
+        {
+            Play(typeof(IDLookupTableTests), "");
+            Assert.Equal("65538\n65539\n3\n2\n", _log.ToString().Replace("\r", ""));
+        }
+
+        [Fact]
+        public void WireframeTestDrawsTheSphereAsALineStrip()
+        {
+            Play(typeof(WireframeTest), "");
+            Physics.Raycast(new Ray(new Vector3(0, 0, -5), Vector3.forward), out RaycastHit sphere);
+            Mesh mesh = sphere.collider.GetComponent<MeshFilter>().mesh;
+            // The stand-in Mesh has no GetTopology: its submeshes are read from its field.
+            var submeshes = (IList)typeof(Mesh).GetField("_submeshes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mesh);
+            Assert.Equal(MeshTopology.LineStrip, (((int[], MeshTopology))submeshes[0]).Item2);
+        }
+
+        [Fact]
+        public void MoveGameObjectIsOneRadianRoundAfterASecond()
+        {
+            // The first frame places it at theta 0; each of the 60 more adds 1/60 s.
+            Vector3 at = Play(typeof(MoveGameObject), "", "frames 60").transform.position;
+            Assert.True(Vector3.Distance(at, new Vector3(Mathf.Sin(1), Mathf.Cos(1), 0) * 0.5f) < 1e-5f);
+        }
+
+        [Fact]
+        public void KeyboardMouseNavigationMovesTheCameraOneUnitForward()
+        {
+            Play(typeof(KeyboardMouseNavigation), "");
+            Transform camera = Camera.main.transform;
+            Vector3 start = camera.position + camera.forward;
+            Host.Execute("key W down");
+            Host.Execute("frames 59");
+            Host.Execute("key W up");
+            Assert.True(Vector3.Distance(camera.position, start) < 1e-4f);
+        }
+
+        [Fact]
+        public void MouseballRotationTestTurnsTheObjectAndEasesTheCameraBack()
+        {
+            GameObject root = Play(typeof(Diva.Scene.MouseballRotationTest), "", "mouse 960 540", "mouse button 0 down", "mouse 1000 560", "mouse button 0 up");
+            Assert.NotEqual(Quaternion.identity, root.transform.rotation);
+            Host.Execute("frames 120");
+            Assert.True(Vector3.Distance(Camera.main.transform.position, new Vector3(0, 0, -Mathf.Sqrt(101))) < 1e-3f);
+        }
+
+        [Fact]
+        public void LinkToGameObjectSitsInFrontOfItsTargetFacingTheCamera()
+        {
+            Transform label = Play(typeof(LinkToGameObject), "").transform, target = EventSystem.current.transform;
+            Vector3 toward = (Camera.main.transform.position - target.position).normalized;
+            Assert.True(Vector3.Distance(label.position, target.position + toward / 50) < 1e-6f);
+            Assert.True(Vector3.Distance(label.forward, toward) < 1e-5f);
         }
     }
 }
