@@ -72,7 +72,7 @@ namespace Tests.Compute
         }
 
         [Fact]
-        public void HistogramsCountPerChannelAndTheStretchSpreadsEachChannelsRange()
+        public void HistogramsCountPerChannel()
         {
             // Four voxels of two channels: (10, 100), (10, 101), (20, 102), (30, 103).
             VolumeData volume = Volume(4, 1, 1, 2, 1, new[] { 10, 100, 10, 101, 20, 102, 30, 103 });
@@ -80,14 +80,6 @@ namespace Tests.Compute
             float[] histogram = volume._normalized_log_histograms;
             Assert.Equal(new[] { 10, 20, 30, 356, 357, 358, 359 }, Enumerable.Range(0, 512).Where(b => histogram[b] > 0));
             Assert.Equal(new[] { 1, 0.63093, 0.63093, 1, 1, 1, 1 }, new[] { 10, 20, 30, 356, 357, 358, 359 }.Select(b => Math.Round(histogram[b], 5)));
-
-            Finish(_compute.StretchHistogram(volume, v => { }));
-            Assert.Equal(new byte[] { 0, 0, 0, 85, 128, 170, 255, 255 }, volume._feature);
-
-            // Bins (row from feature 2, column from feature 1): (0, 0) twice, (1, 255), (1, 1).
-            float[] histogram_2d = new float[256 * 256];
-            Finish(_compute.ComputeHistogram2F(Volume(4, 1, 1, 1, 1, new int[4]), new byte[] { 0, 0, 255, 1 }, new byte[] { 0, 0, 1, 1 }, histogram_2d, v => { }));
-            Assert.Equal(new[] { (0, 1), (257, 0.63093), (511, 0.63093) }, histogram_2d.Select((h, i) => (i, Math.Round(h, 5))).Where(p => p.Item2 > 0));
         }
     }
 }

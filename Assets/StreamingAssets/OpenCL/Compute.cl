@@ -1,5 +1,5 @@
-// Kernels of Diva's compute jobs (Diva.Compute.ContextCompute): histograms, the 3D filters of FeatureType and
-// the histogram stretch. Volumes hold 8- or 16-bit values (bytes = 1 or 2, little endian), channels interleaved.
+// Kernels of Diva's compute jobs (Diva.Compute.ContextCompute): histograms and the 3D filters of FeatureType.
+// Volumes hold 8- or 16-bit values (bytes = 1 or 2, little endian), channels interleaved.
 
 uint load(global const uchar* data, size_t i, int bytes)
 {
@@ -20,14 +20,6 @@ kernel void histogram(global const uchar* data, int channels, int bytes, global 
     atomic_inc(&counts[(i % channels) * 256 + (load(data, i, bytes) >> (8 * bytes - 8))]);
 }
 
-// 256 x 256 bins, row-major: the row is the second feature's bin, the column the first's.
-kernel void histogram_2f(global const uchar* feature_1, global const uchar* feature_2, int bytes, global uint* counts)
-{
-    size_t i = get_global_id(0);
-    int shift = 8 * bytes - 8;
-    atomic_inc(&counts[(load(feature_2, i, bytes) >> shift) * 256 + (load(feature_1, i, bytes) >> shift)]);
-}
-
 // One work item per histogram of `bins` bins: log(1 + count) / log(1 + largest count).
 kernel void normalize_log(global const uint* counts, int bins, global float* histogram)
 {
@@ -35,24 +27,6 @@ kernel void normalize_log(global const uint* counts, int bins, global float* his
     uint largest = 0;
     for (int b = 0; b < bins; b++) largest = max(largest, counts[h + b]);
     for (int b = 0; b < bins; b++) histogram[h + b] = largest == 0 ? 0.0f : log(1.0f + counts[h + b]) / log(1.0f + largest);
-}
-
-// Per channel, the lowest and highest filled bins give the minimum and the factor that stretch them onto the full range.
-kernel void stretch_range(global const uint* counts, int bytes, global float* minimum, global float* factor)
-{
-    size_t c = get_global_id(0);
-    global const uint* h = counts + c * 256;
-    int low = 0, high = 255, shift = 8 * bytes - 8;
-    while (low < 255 && h[low] == 0) low++;
-    while (high > low && h[high] == 0) high--;
-    minimum[c] = low << shift;
-    factor[c] = ((1 << (8 * bytes)) - 1) / (float)max((((high + 1) << shift) - 1) - (low << shift), 1);
-}
-
-kernel void stretch(global const uchar* data, int channels, int bytes, global const float* minimum, global const float* factor, global uchar* result)
-{
-    size_t i = get_global_id(0), c = i % channels;
-    store(result, i, bytes, ((float)load(data, i, bytes) - minimum[c]) * factor[c]);
 }
 
 // One filter of a FeatureType family over the cube of side 2 * radius + 1 around each voxel, edges clamped:

@@ -73,26 +73,6 @@ namespace Diva.Compute
         }
 
         /// <summary>
-        /// The two-feature histogram of two single-channel features of the volume: 256 x 256 bins, row-major,
-        /// the row from feature_2 and the column from feature_1, log(1 + count) scaled to 0..1, in histogram_2d.
-        /// </summary>
-        public ComputeJob ComputeHistogram2F(VolumeData volume_data, byte[] feature_1, byte[] feature_2, float[] histogram_2d, AsyncComputeJobEventCallback callback)
-        {
-            int bytes = (int)volume_data._bits_per_sample / 8;
-            ComputeBuffer data_1 = Input(volume_data, feature_1, 1), data_2 = Input(volume_data, feature_2, 1);
-            cl_mem counts = Zeros(256 * 256 * 4), output = Zeros(256 * 256 * 4);
-            Run("histogram_2f", feature_1.Length / bytes, data_1._cl_buffer, data_2._cl_buffer, bytes, counts);
-            Run("normalize_log", 1, counts, 256 * 256, output);
-            data_1.Delete();
-            data_2.Delete();
-            Wrapper.clReleaseMemObject(counts);
-            cl_event done = Read(output, histogram_2d, out GCHandle pin);
-            ComputeJob job = new HistogramComputeJob(volume_data, v => { pin.Free(); callback(v); }, output);
-            job.SetTerminationEvent(done);
-            return job;
-        }
-
-        /// <summary>
         /// The filter that the FeatureType names (family and cube size; the gaussian's sigma is the one named, or
         /// 0.3 * ((size - 1) / 2 - 1) + 0.8), channel by channel, in volume_data._feature (the frame's layout).
         /// </summary>
@@ -114,27 +94,6 @@ namespace Diva.Compute
             cl_event done = Read(output, result, out GCHandle pin);
             Wrapper.clReleaseMemObject(output);
             ComputeJob job = new FeatureComputeJob(volume_data, feature, (v, f, h) => { pin.Free(); v._feature = result; callback(v, f, h); }, host_callback);
-            job.SetTerminationEvent(done);
-            return job;
-        }
-
-        /// <summary>
-        /// Each channel's values from its lowest to its highest filled histogram bin stretched onto the full
-        /// range, in volume_data._feature (the frame's layout).
-        /// </summary>
-        public ComputeJob StretchHistogram(VolumeData volume_data, AsyncComputeJobEventCallback callback)
-        {
-            int channels = (int)volume_data._samples_per_pixel, bytes = (int)volume_data._bits_per_sample / 8;
-            byte[] frame = volume_data.CurrentFrame(), result = new byte[frame.Length];
-            ComputeBuffer data = Input(volume_data, frame, channels);
-            cl_mem counts = Zeros(256 * channels * 4), minimum = Zeros(channels * 4), factor = Zeros(channels * 4), output = Zeros(result.Length);
-            Run("histogram", frame.Length / bytes, data._cl_buffer, channels, bytes, counts);
-            Run("stretch_range", channels, counts, bytes, minimum, factor);
-            Run("stretch", frame.Length / bytes, data._cl_buffer, channels, bytes, minimum, factor, output);
-            data.Delete();
-            cl_event done = Read(output, result, out GCHandle pin);
-            Wrapper.clReleaseMemObject(output);
-            ComputeJob job = new HistogramStretchJob(volume_data, v => { pin.Free(); v._feature = result; callback(v); }, counts, factor, minimum);
             job.SetTerminationEvent(done);
             return job;
         }
