@@ -425,13 +425,23 @@ namespace Diva
         }
 
         /// <summary>
-        /// Each volume asks whether to save or delete its metadata (one answer serves all); Update then quits.
+        /// One question for all volumes: Yes saves each one's metadata, No deletes it, then each volume is
+        /// deleted; Update then quits. In VR each volume's question refuses the close, as its delete button does.
         /// </summary>
         void CloseApplication()
         {
             _closing = true;
-            foreach (Volume.Volume volume in _volumes)
-                _context_interface.DeleteOnClose(volume);
+            Volume.Volume[] volumes = _volumes.ToArray();
+            if (volumes.Length == 0 || Globals._vr_enabled)
+            {
+                foreach (Volume.Volume volume in volumes)
+                    _context_interface.DeleteOnClose(volume);
+                return;
+            }
+            Globals.YesNoCancelChoice("Save metadata?",
+                () => Array.ForEach(volumes, volume => { SaveMetadata(volume); DeleteVolume(volume); }),
+                () => Array.ForEach(volumes, volume => { _context_export.DeleteMetadata(volume._volume_data); DeleteVolume(volume); }),
+                null);
         }
     }
 }

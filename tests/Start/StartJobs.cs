@@ -185,7 +185,7 @@ namespace Tests.Start
         [Fact]
         public void TheTopMenuSwitchesVRAndTheMasterHandAndClosesAfterSavingMetadata()
         {
-            Diva.Volume.Volume volume = Open("click _stack_button", Stack());
+            Diva.Volume.Volume volume = Open("click _stack_button", Stack()), example = Open("click _example_1", "");
             Host.Execute("click _vr_toggle");
             Host.Execute("click _enable_steamvr");
             Host.Execute("frames 3");
@@ -207,6 +207,8 @@ namespace Tests.Start
             Host.Execute("click _close_confirm");
             Assert.False(Host.Execute("click _yes_ync_button"));
             Assert.True(File.Exists(Path.Combine(_folder, "data/Export/cells", volume._volume_data._md5, "visualization_parameters.json")));
+            // One answer serves both volumes.
+            Assert.True(File.Exists(Path.Combine(_folder, "data/Export/neurons", example._volume_data._md5, "visualization_parameters.json")));
         }
     }
 }
