@@ -132,6 +132,8 @@ namespace Tests.Start
             Pick(volume, "_top_panel/Flashlight");
             Assert.True(updater.KeywordEnabled("FLASHLIGHT"));
             Assert.NotEqual(Constants.FAR_AWAY_MATRIX, updater._mesh_renderer.material.GetMatrix("_FlashlightWorldToLocal"));
+            // Each closing slid the volume back to its place.
+            Assert.Equal(-5f, Box(volume).position.z, 5);
         }
 
         [Fact]

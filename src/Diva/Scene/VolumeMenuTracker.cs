@@ -96,11 +96,11 @@ namespace Diva.Scene {
                     if (_timer <= 1.0f) {
                         _volume_transform.position = Vector3.Lerp(_previous_position, _new_position, _timer);
                         _volume_menu_transform.localScale = Vector3.Lerp(0.01f * _volume_menu_scale, _volume_menu_scale, _timer);
-                        // Timer runs at 2 per second, about 0.5 s per slide. The last step can
-                        // stop short of t = 1, because the else branch does not snap to the end
-                        // value.
+                        // Timer runs at 2 per second, about 0.5 s per slide.
                         _timer += 2.0f * Time.deltaTime;
                     } else {
+                        _volume_transform.position = _new_position;
+                        _volume_menu_transform.localScale = _volume_menu_scale;
                         _activate_lerping = false;
                     }
                 }
@@ -112,6 +112,8 @@ namespace Diva.Scene {
                         _volume_menu_transform.localScale = Vector3.Lerp(_volume_menu_scale, 0.01f * _volume_menu_scale, _timer);
                         _timer += 2.0f * Time.deltaTime;
                     } else {
+                        _volume_transform.position = _previous_position;
+                        _volume_menu_transform.localScale = 0.01f * _volume_menu_scale;
                         _deactivate_lerping = false;
                         if (_volume_menu_gameobject != null) {
                             // The menu is hidden only after the shrink has finished.
