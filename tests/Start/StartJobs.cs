@@ -79,6 +79,13 @@ namespace Tests.Start
             Assert.Equal((Value(0, 9, 17, 5), Value(1, 9, 17, 5)), (texel.r, texel.g));
             Assert.Equal((2u, 24u), (volume._volume_data._samples_per_pixel, volume._volume_data._depth));
             Assert.True(Listed("cells.tif"));
+
+            // A time series of single images, as ImageJ writes it (no "slices"): a slice a frame.
+            string series = Path.Combine(_folder, "series.tif");
+            LibTiffWrapperTests.WriteTiff(series, W, H, new[] { Page(0, 0), Page(0, 1), Page(0, 2) }, "ImageJ=1.53 images=3 frames=3");
+            volume = Open("click _stack_button", series);
+            Assert.Equal((1u, 3u), (volume._volume_data._depth, volume._volume_data._number_of_frames));
+            Assert.Equal(Page(0, 2), volume._volume_data._image_data.Skip(2 * W * H));
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Diva.Utilities
             public int _scanline_size;
             public uint _number_of_channels;
             /// <summary>
-            /// For ImageJ files this comes from "slices" or is derived as images / channels;
+            /// For ImageJ files this comes from "slices" or is derived as images / (channels * frames);
             /// otherwise it is the directory count.
             /// </summary>
             public uint _slices_per_channel;
@@ -216,9 +216,9 @@ namespace Diva.Utilities
                 }
 
                 if (slices_per_channel == 0) {
-                    // Example: images=60, channels=3 gives 20 slices; integer division drops any
-                    // remainder.
-                    slices_per_channel = images / num_channels;
+                    // Example: images=60, channels=3, frames=2 gives 10 slices; integer division drops
+                    // any remainder.
+                    slices_per_channel = images / (num_channels * frames);
                 }
 
                 // For ImageJ files the directory count comes from "images", not from the file; an
