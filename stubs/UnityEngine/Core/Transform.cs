@@ -17,7 +17,7 @@ namespace UnityEngine
         internal Transform() { }
 
         public Vector3 localPosition { get => _local_position; set => _local_position = value; }
-        public Quaternion localRotation { get => _local_rotation; set => _local_rotation = value; }
+        public Quaternion localRotation { get => _local_rotation; set => _local_rotation = Unit(value); }
         public Vector3 localScale { get => _local_scale; set => _local_scale = value; }
         public Vector3 localEulerAngles { get => _local_rotation.eulerAngles; set => _local_rotation = Quaternion.Euler(value.x, value.y, value.z); }
 
@@ -49,6 +49,13 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) => b == 0 ? a : a / b;
+
+        // The engine keeps a unit rotation, whatever the length of the one it is given.
+        static Quaternion Unit(Quaternion q)
+        {
+            float n = Mathf.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+            return n == 0 ? Quaternion.identity : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+        }
 
         public void SetAsLastSibling()
         {
@@ -93,7 +100,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get => _parent == null ? _local_rotation : _parent.rotation * _local_rotation;
-            set => _local_rotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
+            set => _local_rotation = Unit(_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value);
         }
 
         public Vector3 lossyScale => _parent == null ? _local_scale : Vector3.Scale(_parent.lossyScale, _local_scale);
