@@ -192,5 +192,12 @@ namespace Tests.Samples
             Assert.True(Vector3.Distance(label.position, target.position + toward / 50) < 1e-6f);
             Assert.True(Vector3.Distance(label.forward, toward) < 1e-5f);
         }
+
+        [Fact]
+        public void NewIndicatorArrowTurnsTowardItsTargetInTheViewsPlane()
+        {
+            Transform arrow = Play(typeof(NewIndicatorArrow), "").GetComponent<NewIndicatorArrow>()._arrow.transform;
+            Assert.True(Vector3.Distance(arrow.right, new Vector3(3, 2, 0).normalized) < 1e-4f);
+        }
     }
 }
