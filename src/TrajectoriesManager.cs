@@ -25,12 +25,12 @@ public class TrajectoriesManager : MonoBehaviour
     private bool _selection_changed;
 
     /// <summary>
-    /// A new cloud starts with no trajectory selected.
+    /// A new cloud starts with no trajectory selected; a selection that it clears is announced, for the export too.
     /// </summary>
     public CloudData data
     {
         get { return _data; }
-        set { _data = value; _selected_trajectories.Clear(); }
+        set { _data = value; _selection_changed |= _selected_trajectories.Count > 0; _selected_trajectories.Clear(); }
     }
 
     void Awake()

@@ -130,6 +130,10 @@ namespace Diva
                     return;
                 _context_scene.GetRenderResourceGameObject(volume._render_resource_handle, out GameObject parent);
                 CloudTrajectoryLoader.instance.LoadFromFile(path, parent, volume);
+                // The points lie in the box's unit cube: the cloud's root takes the box's place and size in the volume.
+                Transform box = _context_scene.GetGo(volume._render_resource_handle).transform, root = TrajectoriesManager.instance.data.transform.parent;
+                root.localPosition = box.localPosition;
+                root.localScale = box.localScale;
                 _context_scene._open_path_trajectory = path;
                 _context_interface.SetMaxTimeStep(volume, (uint)TrajectoriesManager.instance.data.globalMetaData.upperframeLimit);
             };

@@ -127,6 +127,9 @@ namespace Tests.Start
 
             VolumeTable.CloudData cloud = TrajectoriesManager.instance.data;
             Assert.Same(_start.Render(volume)._parent.transform, cloud.transform.parent.parent);
+            // Trajectory 2's first point is drawn where its voxel (8, 8, 8) is in the volume's box.
+            Vector3 drawn = cloud.transform.localToWorldMatrix.MultiplyPoint3x4(cloud.GetComponent<MeshFilter>().mesh.vertices[2]);
+            Assert.True(Vector3.Distance(_start.Render(volume)._surrounding_box.transform.localToWorldMatrix.MultiplyPoint3x4(new Vector3(8f / W, 8f / H, 8f / D) - 0.5f * Vector3.one), drawn) < 1e-5f);
             Host.Execute("set _min_time_step_slider 1");
             Host.Execute("set _point_size_slider 0.02");
             Assert.Equal(new[] { 1f, 0f, 1f, 0f }, cloud.GetComponent<MeshFilter>().mesh.uv3.Select(flags => flags.y));
@@ -138,6 +141,12 @@ namespace Tests.Start
             Host.Execute("frames 1");
             Host.Execute("click _export_button");
             Assert.Equal(new[] { "trajectory,time,x,y,z", "2,0.5,8,8,8,", "2,1.5,9,8,8," }, File.ReadAllLines(exported));
+            // A second CSV starts with nothing selected, for the export too.
+            File.WriteAllLines(csv, new[] { "trajectory,time,x,y,z", "2,0.5,3,3,3", "3,1.5,4,4,4" });
+            Host.In = new StringReader(csv + "\n" + exported + "\n");
+            Host.Execute("click _open_button");
+            Host.Execute("click _export_button");
+            Assert.Equal(new[] { "trajectory,time,x,y,z" }, File.ReadAllLines(exported));
         }
 
         [Fact]
