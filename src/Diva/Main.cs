@@ -80,6 +80,7 @@ namespace Diva
             _context_export = new ContextExport();
             _context_communication = new ContextCommunication();
             _context_compute = new ContextCompute();
+            _context_interface.DisplayComputerIdentification(SystemInfo.deviceUniqueIdentifier);
 
             _context_scene.OnVREnabled += _context_interface.SteamVREnabled;
             _context_scene.OnVRDisabled += _context_interface.SteamVRDisabled;

@@ -197,8 +197,16 @@ namespace Tests.Start
             Host.Execute("click _enable_steamvr");
             Host.Execute("frames 3");
             Assert.True(Globals.IsVREnabled());
+            var gui = Globals.yes_no_window.transform.parent.GetComponent<Diva.Interface.Desktop.DesktopGUIInstance>();
+            Assert.True(gui._vr_indicator.activeSelf);
             Host.Execute("click _right_hand_master");
             Assert.Equal("Controller (left)", Globals._master_controller.name);
+            // The controller toggle hides both hands' models, then shows them.
+            Transform rig = _main._context_scene._steamvr_camera_rig_gameobject.transform;
+            Host.Execute("click _toggle_controller");
+            Assert.False(rig.Find("Controller (left)/Model").gameObject.activeSelf || rig.Find("Controller (right)/Model").gameObject.activeSelf);
+            Host.Execute("click _toggle_controller");
+            Assert.True(rig.Find("Controller (left)/Model").gameObject.activeSelf && rig.Find("Controller (right)/Model").gameObject.activeSelf);
             // In VR the file menu stays closed, its buttons out of reach; the bar's menus close.
             Host.Execute("click _file_toggle");
             Host.Execute("tree _stack_button");
@@ -206,7 +214,7 @@ namespace Tests.Start
             Host.Execute("click _vr_toggle");
             Host.Execute("click _disable_steamvr");
             Host.Execute("frames 3");
-            Assert.False(Globals.IsVREnabled());
+            Assert.False(Globals.IsVREnabled() || gui._vr_indicator.activeSelf);
             Host.Execute("tree _enable_steamvr");
             Assert.Contains("_enable_steamvr [", _log.ToString());
 

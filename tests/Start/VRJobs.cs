@@ -154,6 +154,12 @@ namespace Tests.Start
             Assert.Equal(new[] { capture }, names);
             Run("tree _screen_capture_panel_instance");
             Assert.Contains("_thumbnail_image [RectTransform, RawImage texture=1920x1080]", _start._log.ToString());
+            // Its thumbnail shows it in the desktop GUI's preview, which a click hides.
+            Run("click _thumbnail_button");
+            Run("tree _screen_capture_preview");
+            Run("click _screen_capture_preview");
+            Run("tree _screen_capture_preview");
+            Assert.Contains("_screen_capture_preview [RectTransform, RawImage texture=1920x1080, Button]\nError: no active object _screen_capture_preview", _start._log.ToString().Replace("\r", ""));
             // Saved and opened again from its icon's panel, it is listed once.
             Run("click _view_toggle");
             Run("pointer _widgets/ScreenCapture click");
@@ -209,6 +215,8 @@ namespace Tests.Start
             Run("click _info_toggle");
             Run("click _about_button");
             Run("click _website_button");
+            Run("click _system_button");
+            Run("tree _computer_identification");
             Run("tree _stop_watch_widget");
             Run("click _hide_interface_button");
             Run("tree _vr_toggle");
@@ -217,6 +225,7 @@ namespace Tests.Start
             Assert.Contains("Key down: LWIN\nKey down: VK_G\n", log.Replace("\r", ""));
             Assert.Contains("_second_row_text [RectTransform, Text text=\"00 : 01 : ", log);
             Assert.Contains("OpenURL: http://", log);
+            Assert.Contains($"_computer_identification [RectTransform, Text text=\"{SystemInfo.deviceUniqueIdentifier}\"]", log);
             Assert.Contains("Error: no active object _vr_toggle", log);
         }
     }

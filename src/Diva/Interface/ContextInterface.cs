@@ -282,6 +282,7 @@ namespace Diva.Interface
                 _notifier = _notification_widget_go.GetComponent(typeof(JobNotificationWidget)) as JobNotificationWidget;
                 // WIdgets
                 _desktop_gui_instance._modal_button.onClick.AddListener(() => { _desktop_gui_instance._modal_window.SetActive(false); });
+                _desktop_gui_instance._screen_capture_preview.GetComponent<Button>().onClick.AddListener(() => { _desktop_gui_instance._screen_capture_preview.gameObject.SetActive(false); });
                 // Shared through Globals so other code can show these dialogs. The listeners added
                 // here only close the windows. Any action for yes, no or cancel has to be attached
                 // to the buttons by that other code.
@@ -305,6 +306,9 @@ namespace Diva.Interface
             Globals.cancel_ync_button = _desktop_gui_instance._cancel_ync_button;
             // Lets other parts of the program close every menu through the shared event.
             DesktopInterfaceEvents.SetMenusEvent.AddListener(HideAllMenus);
+            // The scene's VR switch shows or hides the VR indicator; a screen capture's thumbnail shows its preview.
+            DesktopInterfaceEvents.ToggleVRIndicatorEvent += (bool value) => { _desktop_gui_instance._vr_indicator.SetActive(value); };
+            DesktopInterfaceEvents.SetScreenCapturePreview.AddListener((Texture2D texture) => { _desktop_gui_instance._screen_capture_preview.texture = texture; _desktop_gui_instance._screen_capture_preview.gameObject.SetActive(true); });
         }
         #endregion Constructors
         #region Methods private/public

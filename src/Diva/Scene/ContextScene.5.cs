@@ -241,8 +241,18 @@ namespace Diva.Scene
             _scene_context.StopSteamVR();
         }
 
+        /// <summary>
+        /// Shows or hides the models of both hands as ToggleControllerModel does (every child but "Widgets"), the
+        /// opposite of the left hand's model, once the rig exists.
+        /// </summary>
         public void ToggleController()
         {
+            if (_steamvr_camera_rig_gameobject != null)
+            {
+                bool shown = !_left_controller.transform.Find("Model").gameObject.activeSelf;
+                ToggleControllerModel(_left_steam_vr_behaviour_pose, SteamVR_Input_Sources.LeftHand, shown);
+                ToggleControllerModel(_right_steam_vr_behaviour_pose, SteamVR_Input_Sources.RightHand, shown);
+            }
         }
 
         public void SetVRControllerDefaultState(ControllerCallback c)

@@ -48,6 +48,7 @@ namespace Diva.Interface.Desktop
         public Button _toggle_controller;
         public Button _right_hand_master;
         public Button _left_hand_master;
+        public GameObject _vr_indicator;
 
         [Header("Close")]
         public Button _close_confirm;
@@ -72,6 +73,7 @@ namespace Diva.Interface.Desktop
 
         [Header("Volumes")]
         public GameObject _volume_side_panel;
+        public RawImage _screen_capture_preview;
 
         [Header("Dialogs")]
         public Image _black_screen;
