@@ -83,10 +83,14 @@ public class TrajectoriesManager : MonoBehaviour
         foreach (PointData point in Hits(volume_position, max_dimension))
         {
             if (nearest == null || Vector3.Distance(point.position, volume_position) < Vector3.Distance(nearest.position, volume_position))
+            {
                 nearest = point;
+            }
         }
         if (nearest != null)
+        {
             _selection_changed |= _selected_trajectories.Add(nearest.trajectory);
+        }
     }
 
     /// <summary>
@@ -95,7 +99,9 @@ public class TrajectoriesManager : MonoBehaviour
     public void UnselectPoints(Vector3 volume_position, float max_dimension)
     {
         foreach (PointData point in Hits(volume_position, max_dimension))
+        {
             _selection_changed |= _selected_trajectories.Remove(point.trajectory);
+        }
     }
 
     /// <summary>
@@ -111,7 +117,10 @@ public class TrajectoriesManager : MonoBehaviour
     /// </summary>
     public void SetTimeStep(float lower_frame, float upper_frame)
     {
-        if (_data == null) return; // no point cloud opened yet
+        if (_data == null)
+        {
+            return; // no point cloud opened yet
+        }
         CloudGlobalMetaData meta = _data.globalMetaData;
         meta.lowerframeLimit = lower_frame;
         meta.upperframeLimit = upper_frame;
@@ -125,7 +134,10 @@ public class TrajectoriesManager : MonoBehaviour
 
     public void SetPointSize(float size)
     {
-        if (_data == null) return;
+        if (_data == null)
+        {
+            return;
+        }
         _data.globalMetaData.point_size = size;
         _data.GetComponent<MeshRenderer>().material.SetFloat("Size", size);
     }
@@ -133,11 +145,15 @@ public class TrajectoriesManager : MonoBehaviour
     private IEnumerable<PointData> Hits(Vector3 volume_position, float max_dimension)
     {
         if (_data == null)
+        {
             yield break;
+        }
         foreach (PointData point in _data.pointDataTable.Values)
         {
             if (!_data.pointMetaDataTable[point.id].isHidden && Vector3.Distance(point.position, volume_position) <= SELECTION_RADIUS * max_dimension)
+            {
                 yield return point;
+            }
         }
     }
 }

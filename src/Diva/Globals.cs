@@ -81,7 +81,9 @@ namespace Diva
         private static void Choice(GameObject window, Text label, string text, Button[] buttons, UnityAction[] actions)
         {
             if (_drop_listeners.TryGetValue(window, out Action unanswered))
+            {
                 unanswered();
+            }
             UnityAction[] listeners = new UnityAction[buttons.Length];
             Action drop = () =>
             {

@@ -74,14 +74,18 @@ namespace Diva
             DesktopInterfaceEvents.ResetVolumeEvent.AddListener(() =>
             {
                 if (this == null || _selected_volume == null)
+                {
                     return;
+                }
                 _context_scene.ResetVolume(_selected_volume);
                 _uploading = _selected_volume._render_resource_handle;
             });
             DesktopInterfaceEvents.LaunchSummaryEvent.AddListener(() =>
             {
                 if (this != null && _selected_volume != null)
+                {
                     SaveSummary(_selected_volume);
+                }
             });
         }
 
@@ -95,7 +99,9 @@ namespace Diva
         partial void SaveVolumeAnnotations(Volume.Volume volume)
         {
             foreach (WidgetType type in ANNOTATIONS)
+            {
                 SaveAnnotation(volume, type);
+            }
         }
 
         void Annotate(RenderResourceHandle handle, WidgetType type, AnnotationData data)
@@ -172,37 +178,51 @@ namespace Diva
                 case WidgetType.Ruler:
                     RulerSegment[] rulers = null;
                     if (_context_scene.GetRulers(handle, ref rulers) == 0)
+                    {
                         _context_export.SaveRuler(data, rulers);
+                    }
                     break;
                 case WidgetType.Counter:
                     Count[] counts = null;
                     if (_context_scene.GetCount(handle, ref counts) == 0)
+                    {
                         _context_export.SaveCounter(data, counts);
+                    }
                     break;
                 case WidgetType.Volumetry:
                     Volumetry[] volumetries = null;
                     if (_context_scene.GetVolumetry(handle, ref volumetries) == 0)
+                    {
                         _context_export.SaveVolumetry(data, volumetries);
+                    }
                     break;
                 case WidgetType.Selector:
                     Selection[] selections = null;
                     if (_context_scene.GetSelector(handle, ref selections) == 0)
+                    {
                         _context_export.SaveSelector(data, selections);
+                    }
                     break;
                 case WidgetType.Tagger:
                     Vector3Int[][] tags = null;
                     if (_context_scene.GetTags(handle, ref tags) == 0)
+                    {
                         _context_export.SaveTagger(data, tags);
+                    }
                     break;
                 case WidgetType.Spline:
                     SplineSegment spline = null;
                     if (_context_scene.SplineLoaded(handle) && _context_scene.GetSpline(handle, ref spline) == 0)
+                    {
                         _context_export.SaveSpline(data, spline);
+                    }
                     break;
                 case WidgetType.Cropper:
                     ConvexHullData[] hulls = null;
                     if (_context_scene.GetConvexHull(handle, ref hulls) == 0)
+                    {
                         _context_export.SaveConvexHulls(data, hulls);
+                    }
                     break;
                 case WidgetType.Clipper:
                     List<ClippingPlane> planes = new List<ClippingPlane>();
@@ -232,7 +252,9 @@ namespace Diva
             WidgetType type = (WidgetType)widget_type;
             string path = "";
             if (type != WidgetType.ScreenCapture && _context_interface.GetOpenFilePath("Open " + type, "json", ref path) != IOStatus.SUCCESS)
+            {
                 return;
+            }
             VolumeData data = volume._volume_data;
             RenderResourceHandle handle = volume._render_resource_handle;
             ExportStatus status = ExportStatus.SUCCESS;
@@ -241,51 +263,73 @@ namespace Diva
                 case WidgetType.Ruler:
                     Vector3[][] rulers = null;
                     if ((status = _context_export.LoadRuler(data, ref rulers, path)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.RulerLoad(handle, rulers);
+                    }
                     break;
                 case WidgetType.Counter:
                     Vector3[][] counts = null;
                     if ((status = _context_export.LoadCounter(data, ref counts, path)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.CounterLoad(handle, counts);
+                    }
                     break;
                 case WidgetType.Volumetry:
                     Vector4[][] volumetries = null;
                     if ((status = _context_export.LoadVolumetry(data, ref volumetries, path)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.VolumetryLoad(handle, volumetries);
+                    }
                     break;
                 case WidgetType.Selector:
                     Vector3[][] selections = null;
                     uint[][] sizes = null;
                     if ((status = _context_export.LoadSelector(data, ref selections, ref sizes, path)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.SelectorLoad(handle, selections, sizes);
+                    }
                     break;
                 case WidgetType.Tagger:
                     Vector3Int[][] tags = null;
                     if ((status = _context_export.LoadTagger(data, ref tags, path)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.TaggerLoad(handle, tags);
+                    }
                     break;
                 case WidgetType.Spline:
                     Vector3[] positions = null;
                     Quaternion[] rotations = null;
                     if ((status = _context_export.LoadSpline(data, ref positions, ref rotations, path)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.SplineLoad(handle, positions, rotations);
+                    }
                     break;
                 case WidgetType.Cropper:
                     Vector3[][] hulls = null;
                     if ((status = _context_export.LoadConvexHull(data, ref hulls, path)) == ExportStatus.SUCCESS)
+                    {
                         for (uint label = 0; label < hulls.Length; label++)
+                        {
                             foreach (Vector3 point in hulls[label])
+                            {
                                 _context_scene.ConvexHullAddPoint(handle, point, label);
+                            }
+                        }
+                    }
                     break;
                 case WidgetType.Clipper:
                     ClippingPlane[] planes = null;
                     if ((status = _context_export.LoadClipper(data, ref planes, path)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.LoadClippingPlanes(handle, planes);
+                    }
                     break;
                 case WidgetType.ScreenCapture:
                     string[] names = null;
                     if ((status = _context_export.LoadScreenCaptures(data, ref names)) == ExportStatus.SUCCESS)
+                    {
                         _context_scene.ScreenCaptureLoad(handle, names);
+                    }
                     break;
                 case WidgetType.Channel1: case WidgetType.Channel2: case WidgetType.Channel3: case WidgetType.Channel4:
                     InitializeVolumeTransferFunction(volume, path);
@@ -300,9 +344,13 @@ namespace Diva
                     break;
             }
             if (status == ExportStatus.SUCCESS)
+            {
                 ShowAnnotation(volume, type);
+            }
             else
+            {
                 Debug.LogError("Could not open " + path + ": " + status);
+            }
         }
 
         /// <summary>
@@ -319,36 +367,50 @@ namespace Diva
                 case WidgetType.Ruler:
                     RulerSegment[] rulers = null;
                     if (_context_scene.GetRulers(handle, ref rulers) == 0)
+                    {
                         export = path => _context_export.ExportRuler(data, rulers, path);
+                    }
                     break;
                 case WidgetType.Counter:
                     Count[] counts = null;
                     if (_context_scene.GetCount(handle, ref counts) == 0)
+                    {
                         export = path => _context_export.ExportCounter(data, counts, path);
+                    }
                     break;
                 case WidgetType.Volumetry:
                     Volumetry[] volumetries = null;
                     if (_context_scene.GetVolumetry(handle, ref volumetries) == 0)
+                    {
                         export = path => _context_export.ExportVolumetry(data, volumetries, path);
+                    }
                     break;
                 case WidgetType.Selector:
                     Selection[] selections = null;
                     if (_context_scene.GetSelector(handle, ref selections) == 0)
+                    {
                         export = path => _context_export.ExportSelector(data, selections, path);
+                    }
                     break;
                 case WidgetType.Tagger:
                     Vector3Int[][] tags = null;
                     if (_context_scene.GetTags(handle, ref tags) == 0)
+                    {
                         export = path => _context_export.ExportTagger(data, tags, path);
+                    }
                     break;
                 case WidgetType.Spline:
                     SplineSegment spline = null;
                     if (_context_scene.SplineLoaded(handle) && _context_scene.GetSpline(handle, ref spline) == 0)
+                    {
                         export = path => _context_export.ExportSpline(data, spline, path);
+                    }
                     break;
             }
             if (export != null)
+            {
                 SaveFile("Export " + type, type.ToString().ToLowerInvariant(), "csv", export);
+            }
         }
 
         void DeleteAnnotation(Volume.Volume volume, Enum widget_type)
@@ -357,7 +419,9 @@ namespace Diva
             RenderResourceHandle handle = volume._render_resource_handle;
             // Nothing was saved where the volume's folder is missing.
             if (Directory.Exists(_context_export.GetExportPath(volume._volume_data)))
+            {
                 _context_export.DeleteAnnotation(volume._volume_data, type);
+            }
             switch (type)
             {
                 case WidgetType.Ruler: _context_scene.ResetRuler(handle); break;
@@ -379,7 +443,9 @@ namespace Diva
         {
             string path = "";
             if (_context_interface.GetSaveFilePath(title, name, extension, ref path) == IOStatus.SUCCESS && save(path) != ExportStatus.SUCCESS)
+            {
                 Debug.LogError("Could not write " + path);
+            }
         }
 
         /// <summary>
@@ -389,7 +455,9 @@ namespace Diva
         {
             RenderResourceHandle handle = volume._render_resource_handle;
             if (volume._volume_data._normalized_log_histograms == null)
+            {
                 _compute_jobs.Add(_context_compute.ComputeHistogram(volume._volume_data, data => SaveSummary(volume)));
+            }
             else
             {
                 Directory.CreateDirectory(_context_export.GetExportPath(volume._volume_data));

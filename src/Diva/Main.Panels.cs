@@ -109,12 +109,16 @@ namespace Diva
             foreach (Volume.Volume volume in _volumes)
             {
                 if (_context_scene.PlayerPlaying(volume._render_resource_handle) && !_frames_to_upload.Contains(volume))
+                {
                     StepFrame(volume, 1);
+                }
                 _context_interface.UpdateWidgetData(volume, WidgetType.Player, new PlayerData { _number_of_frames = volume._volume_data._number_of_frames, _current_frame = volume._volume_data._current_frame });
             }
             Volume.Volume next = _frames_to_upload.FirstOrDefault();
             if (next == null || _uploading != null || _volume_loading_status != VolumeLoadingStatus.Idle)
+            {
                 return;
+            }
             _frames_to_upload.Remove(next);
             _uploading = next._render_resource_handle;
             _context_scene.ResetVolume(next);
@@ -127,7 +131,9 @@ namespace Diva
             {
                 string path = "";
                 if (_context_interface.GetOpenFilePath("Open Trajectories", "csv", ref path) != IOStatus.SUCCESS)
+                {
                     return;
+                }
                 _context_scene.GetRenderResourceGameObject(volume._render_resource_handle, out GameObject parent);
                 CloudTrajectoryLoader.instance.LoadFromFile(path, parent, volume);
                 // The points lie in the box's unit cube: the cloud's root takes the box's place and size in the volume.
@@ -141,7 +147,9 @@ namespace Diva
             {
                 string path = "";
                 if (_context_interface.GetSaveFilePath("Export Trajectories", "trajectories", "csv", ref path) == IOStatus.SUCCESS)
+                {
                     _context_export.ExportTrajectory(volume, _context_scene._open_path_trajectory, path);
+                }
             };
             _context_interface.OnTimeStepChange += (volume, lower, upper) => TrajectoriesManager.instance.SetTimeStep(lower, upper);
             _context_interface.OnPointSizeChange += (volume, size) => TrajectoriesManager.instance.SetPointSize(size);
@@ -166,8 +174,12 @@ namespace Diva
                 byte[] labels = new byte[data._width * data._height * data._depth];
                 Vector3Int[][] tags = _context_scene.GetTaggerArray(volume._render_resource_handle) ?? new Vector3Int[0][];
                 for (int label = 0; label < tags.Length; label++)
+                {
                     foreach (Vector3Int voxel in tags[label])
+                    {
                         labels[(voxel.z * data._height + voxel.y) * data._width + voxel.x] = (byte)(label + 1);
+                    }
+                }
                 bool[] enabled = Enum.GetValues<FeatureType>().Select(feature => VOXEL_LEARNING_FEATURES.Contains(feature)).ToArray();
                 ComputeVoxelLearningFeatures(data, features => _context_communication.SendFeaturesForTraining(connection, enabled, features.Prepend(labels).ToList()));
             };
@@ -214,7 +226,9 @@ namespace Diva
                 {
                     features[index] = Enumerable.Range(0, voxels).Select(voxel => volume_data._feature[voxel * step + bytes - 1]).ToArray();
                     if (++computed == features.Length)
+                    {
                         done(features.ToList());
+                    }
                 }, null));
             }
         }
@@ -231,14 +245,18 @@ namespace Diva
             {
                 Buffer.BlockCopy(_received_classes[0], 0, _inferred_classes, size * _received_packets, size);
                 if (++_received_packets == volume_data._depth)
+                {
                     RunOnMainThread(ShowInferredClasses);
+                }
             });
         }
 
         partial void UpdateVoxelLearning()
         {
             if (_inferred_volume != null && _sent_packets < _inferred_volume._volume_data._depth && _context_communication.ClassificationCommunicationStatus() == CommunicationStatus.WAITING)
+            {
                 SendInferencePacket();
+            }
         }
 
         /// <summary>
@@ -250,12 +268,16 @@ namespace Diva
             Volume.Volume volume = _inferred_volume;
             _inferred_volume = null;
             if (!_volumes.Contains(volume))
+            {
                 return;
+            }
             VolumeData data = volume._volume_data;
             int channels = (int)data._samples_per_pixel, bytes = (int)data._bits_per_sample / 8;
             data._feature = new byte[_inferred_classes.Length * channels * bytes];
             for (int i = 0; i < data._feature.Length; i += bytes)
+            {
                 data._feature[i + bytes - 1] = (byte)(_inferred_classes[i / bytes / channels] * 255 / Constants.LABEL_COLORS.Length);
+            }
             _uploading = volume._render_resource_handle;
             _context_scene.SetVolumeData(volume._render_resource_handle, data._feature, data._current_frame, null);
         }

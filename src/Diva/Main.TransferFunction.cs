@@ -62,9 +62,13 @@ namespace Diva
             {
                 ref TransferControlPoint point = ref tf._absorption_control_points[index];
                 if (left_side || _transfer_functions[volume]._curves[channel] == AbsorptionCurveType.GaussianMixtureModel)
+                {
                     point._parameter_1 = Mathf.Max(0, point._parameter_1 + 50 * delta);
+                }
                 else
+                {
                     point._parameter_2 = Mathf.Max(0, point._parameter_2 + 50 * delta);
+                }
             });
             _context_interface.OnTransferFunctionChangeAbsorptionCurve += (volume, channel, curve_type) =>
                 Edit(volume, channel, tf => _transfer_functions[volume]._curves[channel] = (AbsorptionCurveType)curve_type);
@@ -74,7 +78,9 @@ namespace Diva
             {
                 Color[] samples = _transfer_functions[volume]._lock_samples[channel];
                 for (int i = 0; i < samples.Length; i++)
+                {
                     tf._emission_control_points[i]._color = samples[i];
+                }
             });
             _context_interface.OnTransferFunctionEndOfEdition += volume => SaveVolumeTransferFunction(volume);
             _context_interface.OnVolumeDeletion += volume => _transfer_functions.Remove(volume);
@@ -156,12 +162,16 @@ namespace Diva
             float[] absorption = functions._colors[channel].Select(color => color.a).ToArray();
             float[] histograms = volume._volume_data._normalized_log_histograms;
             if (histograms == null)
+            {
                 _context_interface.EditVolumeTransferFunction(volume, channel, tf._number_of_emission_points, tf._emission_control_points, tf._number_of_absorption_points,
                                                               tf._absorption_control_points, colors, absorption, functions._alphas[channel]);
+            }
             else
+            {
                 _context_interface.EditVolumeTransferFunctionWithHistogram(volume, channel, tf._number_of_emission_points, tf._emission_control_points, tf._number_of_absorption_points,
                                                                            tf._absorption_control_points, colors, absorption, functions._alphas[channel],
                                                                            histograms.Skip((int)channel * Constants.TRANSFER_FUNCTION_WIDTH).Take(Constants.TRANSFER_FUNCTION_WIDTH).ToArray());
+            }
             _context_interface.SetAbsorptionCurveType(volume, channel, functions._curves[channel], false);
             _context_interface.SetLockToggle(volume, functions._locked[channel]);
         }
@@ -177,11 +187,17 @@ namespace Diva
             {
                 List<int> locked = new int[tf._number_of_absorption_points].ToList();
                 for (int i = 0; i < n; i++)
+                {
                     locked[Enumerable.Range(0, locked.Count).OrderBy(a => System.Math.Abs(absorption[a]._iso_value - emission[i]._iso_value)).First()]++;
+                }
                 uint lower = 0, upper = 0;
                 if (TransferFunctionUtilities.GetLockedEmissionIndexBoundsOfAbsorptionPoint(locked, index, n, ref lower, ref upper) == 0)
+                {
                     for (uint i = System.Math.Max(lower, 1); i <= upper && i < n - 1; i++)
+                    {
                         emission[i]._iso_value = Mathf.Clamp(emission[i]._iso_value + iso_value - absorption[index]._iso_value, 1, Constants.TRANSFER_FUNCTION_WIDTH - 1);
+                    }
+                }
                 TransferFunction.SortTransferControlPoints(n, emission);
             }
             absorption[index]._iso_value = iso_value;
@@ -211,7 +227,9 @@ namespace Diva
         static void AddPoint(ref int count, TransferControlPoint[] points, TransferControlPoint point)
         {
             if (count == points.Length)
+            {
                 return;
+            }
             points[count++] = point;
             TransferFunction.SortTransferControlPoints(count, points);
         }
@@ -222,7 +240,9 @@ namespace Diva
         static void RemovePoint(ref int count, TransferControlPoint[] points, uint index)
         {
             if (index == 0 || index >= count - 1)
+            {
                 return;
+            }
             Array.Copy(points, index + 1, points, index, count - index - 1);
             count--;
         }

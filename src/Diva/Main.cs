@@ -105,9 +105,13 @@ namespace Diva
             _context_interface.OnVolumeMouseLeave += volume =>
             {
                 if (volume == _selected_volume)
+                {
                     _context_scene.SelectVolumeBox(volume._render_resource_handle);
+                }
                 else
+                {
                     _context_scene.ReleaseVolumeBox(volume._render_resource_handle);
+                }
             };
             _context_interface.OnVolumeMetadataSave += SaveMetadata;
             _context_interface.OnVolumeMetadataDeletion += volume => _context_export.DeleteMetadata(volume._volume_data);
@@ -134,7 +138,9 @@ namespace Diva
                 _main_thread_actions.Clear();
             }
             foreach (Action action in actions)
+            {
                 action();
+            }
 
             _volume_loading_status = _context_scene.VolumeLoadingStatus();
             if (_volume_loading_status == VolumeLoadingStatus.Finished && _uploading != null)
@@ -158,7 +164,9 @@ namespace Diva
             {
                 _closing = false;
                 if (_volumes.Count == 0)
+                {
                     Application.Quit();
+                }
             }
 
             UpdatePanels();
@@ -177,7 +185,9 @@ namespace Diva
         void RunOnMainThread(Action action)
         {
             lock (_main_thread_actions)
+            {
                 _main_thread_actions.Enqueue(action);
+            }
         }
 
         /// <summary>
@@ -197,7 +207,9 @@ namespace Diva
                 {
                     result = read(percentage);
                     if (result.data != null)
+                    {
                         result.data._md5 = Convert.ToHexString(MD5.HashData(result.data._image_data)).ToLowerInvariant();
+                    }
                 }
                 catch (Exception e)
                 {
@@ -208,7 +220,9 @@ namespace Diva
                     _context_interface.PopNotification(notification);
                     Marshal.FreeHGlobal(percentage);
                     if (result.data != null)
+                    {
                         AddVolume(result.data, result.rotation, json);
+                    }
                 });
             });
         }
@@ -223,7 +237,9 @@ namespace Diva
             if (file.file == IntPtr.Zero || TIFF.ReadMetadata(file, ref metadata) != TIFF.TIFFStatus.SUCCESS)
             {
                 if (file.file != IntPtr.Zero)
+                {
                     Wrapper.TIFFClose(file);
+                }
                 Debug.LogError("Could not read the TIFF file " + path);
                 return (null, Quaternion.identity);
             }
@@ -246,7 +262,9 @@ namespace Diva
             }
             Wrapper.TIFFClose(file);
             if (status != 0)
+            {
                 Debug.LogError("Could not read " + path);
+            }
             return (status == 0 ? data : null, Quaternion.identity);
         }
 
@@ -259,8 +277,10 @@ namespace Diva
             int scanline = metadata._scanline_size;
             uint height = metadata._height;
             if (metadata._samples_per_pixel > 1 || metadata._number_of_channels == 1)
+            {
                 return files == null ? TIFF.LoadStack(file, scanline, height, depth, frame, output, percentage)
                                      : TIFF.LoadSequence(file, files, scanline, height, depth, frame, output, percentage);
+            }
             switch ((metadata._number_of_channels, metadata._bits_per_sample, files == null))
             {
                 case (2, 8, true): return TIFF.Load8BitTwoChannelHyperstack(file, scanline, height, depth, frame, output, percentage);
@@ -299,11 +319,17 @@ namespace Diva
                 series[number].Add(file);
             }
             foreach (int number in series.Keys.ToList())
+            {
                 series[number] = series[number].OrderBy(file => instances[file]).ToList();
+            }
             if (series.Count == 1)
+            {
                 OpenDICOMSeries(series.Values.Single().ToArray());
+            }
             else
+            {
                 _context_interface.DisplaySeriesWindow(series, descriptions);
+            }
         }
 
         /// <summary>
@@ -329,7 +355,9 @@ namespace Diva
                     _image_data = new byte[first._width * first._height * files.Length * 2]
                 };
                 if (DICOM.LoadDICOM(null, files, (int)data._height, (int)data._width, files.Length, 0, data._image_data, 0, percentage) != 0)
+                {
                     return (null, Quaternion.identity);
+                }
                 return (data, DICOM.GetVolumeRotation(orientation));
             });
         }
@@ -344,10 +372,14 @@ namespace Diva
             Volume.Volume volume = new Volume.Volume { _volume_data = data, _render_resource_handle = new RenderResourceHandle() };
             VisualizationParameters parameters = null;
             if (_context_export.LoadVisualizationParameters(data, ref parameters, JSON(JSONType.VisualizationParameters)) != ExportStatus.SUCCESS)
+            {
                 parameters = new VisualizationParameters { _scale_x = 1, _scale_y = 1, _scale_z = 1, _scale_factor = 1, _ambient = 1, _diffuse = 0.5f, _steps = 256 };
+            }
             if (_context_scene.CreateRenderVolume(data._width, data._height, data._depth, data._voxel_size_x, data._voxel_size_y, data._voxel_size_z, data._samples_per_pixel,
                                                   data._number_of_frames, data._bits_per_sample, volume, data._image_data, parameters, ref volume._render_resource_handle) != 0)
+            {
                 return;
+            }
             RenderResourceHandle handle = volume._render_resource_handle;
             _volumes.Add(volume);
             _visualization_parameters[volume] = parameters;
@@ -396,7 +428,9 @@ namespace Diva
                 _context_scene.ActivateMouseBallRotation(volume._render_resource_handle);
             }
             else
+            {
                 _context_scene.ReleaseVolumeBox(volume._render_resource_handle);
+            }
         }
 
         void SaveMetadata(Volume.Volume volume)
@@ -414,9 +448,13 @@ namespace Diva
             _volumes.RemoveAt(index);
             _visualization_parameters.Remove(volume);
             if (_selected_volume == volume)
+            {
                 _selected_volume = null;
+            }
             if (_uploading == volume._render_resource_handle)
+            {
                 _uploading = null;
+            }
             // The scene's list closes up behind the deleted volume: the later volumes' handles move down by one.
             for (int i = index; i < _volumes.Count; i++)
             {
@@ -436,7 +474,9 @@ namespace Diva
             if (volumes.Length == 0 || Globals._vr_enabled)
             {
                 foreach (Volume.Volume volume in volumes)
+                {
                     _context_interface.DeleteOnClose(volume);
+                }
                 return;
             }
             Globals.YesNoCancelChoice("Save metadata?",

@@ -34,7 +34,9 @@ namespace Diva.Interface
                 {
                     string value = (string)field.GetValue(information_data);
                     if (value.Length > 0)
+                    {
                         text += field.Name.Substring(1).Replace('_', ' ') + ": " + value + "\n";
+                    }
                 }
             }
             _information_text.text = text;

@@ -33,7 +33,9 @@ namespace Diva.Interface
         {
             LookupStatus status = _notification_ids.Add(ref notification);
             if (status != LookupStatus.SUCCESS)
+            {
                 return (int)status;
+            }
 
             Notification entry = new Notification { _text = Instantiate(_notification_prefab), _label = text, _progress = progress };
             entry._text.transform.SetParent(transform);
@@ -59,7 +61,9 @@ namespace Diva.Interface
         private void Update()
         {
             foreach (Notification entry in _notifications.Values)
+            {
                 ShowProgress(entry);
+            }
         }
 
         private static void ShowProgress(Notification entry)

@@ -1,6 +1,8 @@
 namespace Diva.Interface.TransferFunctionWidget
 {
-    // The absorption plot: a click adds an opacity point.
+    /// <summary>
+    /// The absorption plot: a click adds an opacity point.
+    /// </summary>
     public class AbsorptionCurveController : PlotController
     {
     }

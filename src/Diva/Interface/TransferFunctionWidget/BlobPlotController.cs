@@ -1,6 +1,8 @@
 namespace Diva.Interface.TransferFunctionWidget
 {
-    // The two-feature plot: a click adds a blob.
+    /// <summary>
+    /// The two-feature plot: a click adds a blob.
+    /// </summary>
     public class BlobPlotController : PlotController
     {
     }

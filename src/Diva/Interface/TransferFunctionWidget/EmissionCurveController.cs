@@ -1,6 +1,8 @@
 namespace Diva.Interface.TransferFunctionWidget
 {
-    // The emission strip: a click adds a colour point.
+    /// <summary>
+    /// The emission strip: a click adds a colour point.
+    /// </summary>
     public class EmissionCurveController : PlotController
     {
     }

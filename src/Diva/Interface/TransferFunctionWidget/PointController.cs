@@ -14,7 +14,9 @@ namespace Diva.Interface.TransferFunctionWidget
         private bool _hovered;
         private Camera _camera;
 
-        // left_side is true when the pointer is left of the point's centre.
+        /// <summary>
+        /// left_side is true when the pointer is left of the point's centre.
+        /// </summary>
         protected abstract void Scroll(float delta, bool left_side);
 
         public void OnPointerEnter(PointerEventData eventData)

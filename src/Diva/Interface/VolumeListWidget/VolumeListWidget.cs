@@ -117,7 +117,9 @@ namespace Diva.Interface.VolumeListWidget
         {
             _parent = parent;
             foreach (VolumeWidget<T> widget in _volume_widgets.Values)
+            {
                 widget._widget.transform.SetParent(parent);
+            }
         }
 
         public void AddVolume(T id, string name, uint number_of_channels)
@@ -132,13 +134,17 @@ namespace Diva.Interface.VolumeListWidget
             widget.OnVolumeMouseEnter += id =>
             {
                 if (id != _selected_id)
+                {
                     widget.SetColor(VolumeWidgetColor._hover);
+                }
                 OnVolumeMouseEnter?.Invoke(id);
             };
             widget.OnVolumeMouseLeave += id =>
             {
                 if (id != _selected_id)
+                {
                     widget.SetColor(VolumeWidgetColor._initial);
+                }
                 OnVolumeMouseLeave?.Invoke(id);
             };
             widget.OnVolumeChannelSelection += (id, a) => OnVolumeChannelSelection?.Invoke(id, a);
@@ -232,7 +238,9 @@ namespace Diva.Interface.VolumeListWidget
         private void SelectVolume(T id)
         {
             if (!_volume_widgets.ContainsKey(id))
+            {
                 return;
+            }
 
             if (_selected_id != null && _selected_id != id)
             {
@@ -250,7 +258,9 @@ namespace Diva.Interface.VolumeListWidget
             Object.Destroy(_volume_widgets[id]._widget);
             _volume_widgets.Remove(id);
             if (_selected_id == id)
+            {
                 _selected_id = null;
+            }
         }
 
         /// <summary>
@@ -271,7 +281,9 @@ namespace Diva.Interface.VolumeListWidget
         public int SetChannelColor(T id, uint channel, Color color)
         {
             if (!_volume_widgets.TryGetValue(id, out VolumeWidget<T> widget))
+            {
                 return -1;
+            }
             widget.SetChannelColor(channel, color);
             return 0;
         }

@@ -20,7 +20,9 @@ namespace Diva.Scene.IndicatorArrow
         void LateUpdate()
         {
             if (_target == null)
+            {
                 return;
+            }
             Transform camera = Globals._camera.transform;
             transform.position = camera.position + _distance * camera.forward;
             transform.rotation = camera.rotation;

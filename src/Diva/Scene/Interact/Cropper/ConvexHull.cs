@@ -54,27 +54,40 @@ namespace Diva.Scene.Interact.Cropper
                 _points[i] = Utilities.Math.LocalToVolumePosition(local_positions[i], _width, _height, _depth);
             }
             if (_points.Length < 4)
+            {
                 return;
+            }
 
             // Starting tetrahedron: the point farthest from the first, then farthest from their
             // line, then farthest from their plane.
             int a = 0, b = 0, c = 0, d = 0;
             for (int i = 0; i < _points.Length; i++)
             {
-                if (Vector3.Distance(_points[i], _points[a]) > Vector3.Distance(_points[b], _points[a])) b = i;
+                if (Vector3.Distance(_points[i], _points[a]) > Vector3.Distance(_points[b], _points[a]))
+                {
+                    b = i;
+                }
             }
             Vector3 ab = (_points[b] - _points[a]).normalized;
             for (int i = 0; i < _points.Length; i++)
             {
-                if (Vector3.Magnitude(Vector3.Cross(_points[i] - _points[a], ab)) > Vector3.Magnitude(Vector3.Cross(_points[c] - _points[a], ab))) c = i;
+                if (Vector3.Magnitude(Vector3.Cross(_points[i] - _points[a], ab)) > Vector3.Magnitude(Vector3.Cross(_points[c] - _points[a], ab)))
+                {
+                    c = i;
+                }
             }
             Vector3 normal = Vector3.Cross(_points[b] - _points[a], _points[c] - _points[a]).normalized;
             for (int i = 0; i < _points.Length; i++)
             {
-                if (Mathf.Abs(Vector3.Dot(_points[i] - _points[a], normal)) > Mathf.Abs(Vector3.Dot(_points[d] - _points[a], normal))) d = i;
+                if (Mathf.Abs(Vector3.Dot(_points[i] - _points[a], normal)) > Mathf.Abs(Vector3.Dot(_points[d] - _points[a], normal)))
+                {
+                    d = i;
+                }
             }
             if (Mathf.Abs(Vector3.Dot(_points[d] - _points[a], normal)) < _epsilon)
+            {
                 return;
+            }
 
             Vector3 centre = (_points[a] + _points[b] + _points[c] + _points[d]) / 4f;
             AddFace(a, b, c, centre);
@@ -86,7 +99,9 @@ namespace Diva.Scene.Interact.Cropper
             {
                 List<int[]> visible = _faces.FindAll(face => Distance(face, _points[i]) > _epsilon);
                 if (visible.Count == 0)
+                {
                     continue;
+                }
                 // The horizon is made of the visible faces' edges that no other visible face shares
                 // (in reverse). Each becomes a new face with the point, keeping the outward winding.
                 HashSet<(int, int)> edges = new HashSet<(int, int)>();
@@ -100,7 +115,9 @@ namespace Diva.Scene.Interact.Cropper
                 foreach ((int, int) edge in edges)
                 {
                     if (!edges.Contains((edge.Item2, edge.Item1)))
+                    {
                         _faces.Add(new int[] { edge.Item1, edge.Item2, i });
+                    }
                 }
             }
 
@@ -116,11 +133,15 @@ namespace Diva.Scene.Interact.Cropper
         public bool Inside(Vector3 volume_position)
         {
             if (_faces.Count == 0)
+            {
                 return false;
+            }
             foreach (int[] face in _faces)
             {
                 if (Distance(face, volume_position) > _epsilon)
+                {
                     return false;
+                }
             }
             return true;
         }

@@ -63,7 +63,9 @@ namespace Diva.Scene.Interact.Cropper
                     {
                         Vector3 centre = new Vector3(x + 0.5f, y + 0.5f, z + 0.5f);
                         if (hulls.Exists(hull => hull.Inside(centre)))
+                        {
                             _voxels.Add(new Vector3Int(x, y, z));
+                        }
                     }
                 }
             }

@@ -47,7 +47,9 @@ namespace Diva.Scene.Interact.Cropper
         public static int Save(Vector3Int[] voxels, byte[] data, uint width, uint height, uint depth, uint bits_per_sample, string path, TIFFType type)
         {
             if (voxels == null || voxels.Length == 0)
+            {
                 return -1;
+            }
             bool mask = type == TIFFType.SelectorMask || type == TIFFType.Tagger;
             long voxel_count = (long)width * height * depth;
             int bytes_per_voxel = mask ? 1 : (int)(data.Length / voxel_count);
@@ -56,11 +58,17 @@ namespace Diva.Scene.Interact.Cropper
             {
                 long index = (((long)voxel.z * height + voxel.y) * width + voxel.x) * bytes_per_voxel;
                 if (mask)
+                {
                     output[index] = 255;
+                }
                 else if (type == TIFFType.SelectorErase)
+                {
                     Array.Clear(output, (int)index, bytes_per_voxel);
+                }
                 else
+                {
                     Array.Copy(data, index, output, index, bytes_per_voxel);
+                }
             }
             return Write(path, output, width, height, depth, mask ? 8 : bits_per_sample);
         }
@@ -70,7 +78,9 @@ namespace Diva.Scene.Interact.Cropper
         {
             TIFFFile file = Wrapper.TIFFOpen(path, "w");
             if (file.file == IntPtr.Zero)
+            {
                 return -1;
+            }
             int row_length = (int)(data.Length / ((long)height * depth));
             byte[] scanline = new byte[row_length];
             for (uint z = 0; z < depth; z++)

@@ -130,7 +130,9 @@ namespace Diva.Scene.Interact.Selector
         {
             SelectorSphereScript script = selector_go.GetComponent<SelectorSphereScript>();
             if (script == null)
+            {
                 return;
+            }
             Selection selection = _selection_array[script._label];
             int index = selection._selector_sphere_scripts.IndexOf(script);
             selection._volume_positions.RemoveAt(index);
@@ -211,7 +213,9 @@ namespace Diva.Scene.Interact.Selector
                     for (int x = Mathf.Max(0, Mathf.FloorToInt(volume_position.x - radius)); x < Mathf.Min((int)width, (int)Mathf.Ceil(volume_position.x + radius)); x++)
                     {
                         if (Vector3.Distance(new Vector3(x + 0.5f, y + 0.5f, z + 0.5f), volume_position) <= radius)
+                        {
                             voxels.Add(new Vector3Int(x, y, z));
+                        }
                     }
                 }
             }

@@ -96,7 +96,9 @@ namespace Diva.Scene.Interact.Tagger
         public Vector3Int[][] GetTagsArray()
         {
             if (_tags.Count == 0)
+            {
                 return null;
+            }
             Vector3Int[][] tags = new Vector3Int[Constants.LABEL_COLORS.Length][];
             for (uint label = 0; label < tags.Length; label++)
             {
@@ -132,7 +134,9 @@ namespace Diva.Scene.Interact.Tagger
         void Update()
         {
             if (!Active())
+            {
                 return;
+            }
             _brush.transform.localPosition = _render_volume_info._box_interaction._controller_local_position;
             if ((_tagging || _erasing) && _render_volume_info._box_interaction._controller_inside_volume)
             {
@@ -140,9 +144,13 @@ namespace Diva.Scene.Interact.Tagger
                 foreach (Vector3Int voxel in SelectorInstance.SphereVoxels(centre, (uint)_current_size, _render_volume_info._width, _render_volume_info._height, _render_volume_info._depth))
                 {
                     if (_tagging)
+                    {
                         _tags[voxel] = _current_label;
+                    }
                     else
+                    {
                         _tags.Remove(voxel);
+                    }
                 }
             }
         }

@@ -41,7 +41,9 @@ namespace Diva.Scene.View.Tracker
         void Update()
         {
             if (!Active())
+            {
                 return;
+            }
             bool inside = _render_volume_info._box_interaction._controller_inside_volume;
             _tracker_x.SetActive(inside);
             _tracker_y.SetActive(inside);
