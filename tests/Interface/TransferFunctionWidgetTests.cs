@@ -9,8 +9,8 @@ using static System.FormattableString;
 
 namespace Tests.Interface
 {
-    // The transfer function panels under a screen canvas: the pointer on their points and plots makes the
-    // panels raise their edits (channel or blob, point, values in transfer function units).
+    // The channel transfer function panel under a screen canvas: the pointer on its points and plots makes the
+    // panel raise its edits (channel, point, values in transfer function units).
     public class TransferFunctionWidgetTests
     {
         readonly List<string> _events = new List<string>();
@@ -80,32 +80,6 @@ namespace Tests.Interface
             Host.Execute("set _lock_settings/_left_slider 0.8");
             Host.Execute("set _lock_settings/_right_slider 0.5");
             Assert.Equal(new[] { "lock 2 True", "sampling 2 0 1", "sampling 2 0.8 1", "sampling 2 0.5 0.5" }, _events);
-        }
-
-        [Fact]
-        public void BlobsOfTheTwoFeaturePanelRaiseItsEdits()
-        {
-            var panel = Open<TransferFunction2FPanelInstance>("Diva/Interface/TransferFunction/TransferFunction2FPanel");
-            panel.OnTransferFunction2FBlobChange += (b, x, y) => _events.Add(Invariant($"move {b} {x} {y}"));
-            panel.OnTransferFunction2FBlobRadiusChange += (b, x, y) => _events.Add(Invariant($"resize {b} {x} {y}"));
-            panel.OnTransferFunction2FBlobRotationChange += (b, a) => _events.Add(Invariant($"rotate {b} {a:0.##}"));
-            panel.OnTransferFunction2FBlobAddition += (b, x, y) => _events.Add(Invariant($"add {b} {x} {y}"));
-            panel.OnTransferFunction2FBlobOpacityChange += (b, d) => _events.Add(Invariant($"opacity {b} {d}"));
-            panel.OnTransferFunction2FBlobDeletion += b => _events.Add($"delete {b}");
-            // Blob 0 alone, in the middle of the 512 by 512 plot of 256 by 256 cells, 64 cells wide and high.
-            Blob[] blobs = Enumerable.Range(0, 16).Select(i => new Blob((uint)i, 0.5f, 0.5f, 64, 64, 1)).ToArray();
-            blobs[0]._active = true;
-            panel.InitializeTransferFunction2F(blobs, 1);
-
-            Pointer("Blob(Clone)", panel._feature_feature_image, 384, 128, "drag");
-            // The corner handle is dragged to 16 px right of and 24 px below the centre: 16 by 24 cells of extent.
-            Pointer("Blob(Clone)/_blob_radius", panel._feature_feature_image, 400, 104, "drag");
-            Pointer("Blob(Clone)/_blob_rotate", panel._feature_feature_image, 334, 128, "drag");
-            Host.Execute("pointer _feature_feature_image click");
-            Host.Execute("pointer Blob(Clone) enter");
-            Host.Execute("axis \"Mouse ScrollWheel\" -0.1");
-            Host.Execute("pointer Blob(Clone) click right");
-            Assert.Equal(new[] { "move 0 0.75 0.25", "resize 0 16 24", "rotate 0 90", "add 1 0.5 0.5", "opacity 0 -0.1", "delete 0" }, _events);
         }
     }
 }

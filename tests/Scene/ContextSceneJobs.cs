@@ -21,7 +21,6 @@ namespace Tests.Scene
     public class ContextSceneJobs : IDisposable
     {
         const uint W = 100, H = 64, D = 40;
-        readonly string _folder = Directory.CreateTempSubdirectory("scene-").FullName;
         readonly ContextScene<Diva.Volume.Volume> _scene;
         readonly Diva.Volume.Volume _volume = new Diva.Volume.Volume { _render_resource_handle = new RenderResourceHandle() };
 
@@ -38,7 +37,6 @@ namespace Tests.Scene
         public void Dispose()
         {
             Globals.SetVRStatus(false);
-            Directory.Delete(_folder, true);
         }
 
         static byte Value(int x, int y, int z) => (byte)(20 + (x + 3 * y + 7 * z) % 200);
@@ -101,31 +99,28 @@ namespace Tests.Scene
 
         static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
 
+        // Volumetry has no VR menu button, so the console cannot reach it: its spheres are placed here, with a ruler, both
+        // measured in the voxel size's units: (50, 32, 0) voxels of 0.5 x 0.5 x 2.
         [Fact]
-        public void RulerCounterAndVolumetryMeasureWhereTheControllerIsInVolumeCoordinates()
+        public void VolumetryAndRulerMeasureInTheVoxelSizesUnits()
         {
             RenderResourceHandle handle = Create(Value, 0.5f, 0.5f, 2);
             _scene.OnVREnabled += () => { };
             _scene.EnableVR();
             Host.Execute("frames 2");
-            Vector3 a = new Vector3(25, 16, 10), b = new Vector3(75, 48, 10);
-            // Lengths are in the voxel size's units: (50, 32, 0) voxels of 0.5 x 0.5 x 2.
+            Vector3 a = new Vector3(25, 16, 10);
             float length = Vector3.Magnitude(new Vector3(25, 16, 0));
 
             Touch(a);
-            _scene.CounterAdd(handle);
             _scene.RulerConnect(handle);
             _scene.VolumetryConnect(handle);
-            Touch(b);
+            Touch(new Vector3(75, 48, 10));
             _scene.RulerConnect(handle);
             _scene.RulerFinish(handle);
             _scene.VolumetryConnect(handle);
 
-            Near(a, _scene.GetCounterArray(handle)[0].Single());
             RulerSegment[] rulers = null;
             Assert.Equal(0, _scene.GetRulers(handle, ref rulers));
-            Near(a, rulers.Single()._volume_positions[0]);
-            Near(b, rulers.Single()._volume_positions[1]);
             Assert.Equal(length, rulers.Single()._line_scripts.Single()._line_length, 2);
             Diva.Scene.Measure.Volumetry.Volumetry[] volumetry = null;
             Assert.Equal(0, _scene.GetVolumetry(handle, ref volumetry));
@@ -142,34 +137,6 @@ namespace Tests.Scene
             Marshal.FreeHGlobal(percentage);
             Wrapper.TIFFClose(file);
             return data;
-        }
-
-        static int Index(int x, int y, int z) => (int)((z * H + y) * W + x);
-
-        [Fact]
-        public void TaggerAndSelectorWriteALabelsMaskAsATiffStack()
-        {
-            RenderResourceHandle handle = Create(Value);
-            string tags = Path.Combine(_folder, "tags.tif"), selection = Path.Combine(_folder, "selection.tif");
-
-            _scene.TaggerLoad(handle, new[] { new[] { new Vector3Int(1, 2, 3), new Vector3Int(99, 63, 39) } });
-            Assert.Equal(ExportStatus.SUCCESS, _scene.TaggerSaveMask(handle, 0, tags));
-            byte[] mask = ReadStack(tags);
-            Assert.Equal(2, mask.Count(v => v != 0));
-            Assert.Equal(255, mask[Index(1, 2, 3)]);
-            Assert.Equal(255, mask[Index(99, 63, 39)]);
-            // A label with no tag writes nothing.
-            Assert.Equal(ExportStatus.EXPORT_FAILED, _scene.TaggerSaveMask(handle, 1, Path.Combine(_folder, "none.tif")));
-
-            // A sphere 10 voxels across: the voxels whose centres lie within 5 of its centre.
-            _scene.SelectorLoad(handle, new[] { new[] { new Vector3(50.5f, 20.5f, 10.5f) } }, new[] { new uint[] { 10 } });
-            Assert.Equal(ExportStatus.SUCCESS, _scene.SelectorSaveMask(handle, 0, selection));
-            mask = ReadStack(selection);
-            Assert.Equal(_scene.GetSelectorVoxelCount(handle)[0], mask.Count(v => v == 255));
-            Assert.Equal(255, mask[Index(50, 20, 10)]);
-            Assert.Equal(255, mask[Index(55, 20, 10)]);
-            Assert.Equal(0, mask[Index(56, 20, 10)]);
-            Assert.Equal(0, mask[Index(50, 20, 16)]);
         }
     }
 }

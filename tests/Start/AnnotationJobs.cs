@@ -180,7 +180,7 @@ namespace Tests.Start
             RenderResourceHandle handle = volume._render_resource_handle;
             Host.Execute("frames 1");
             Host.Execute("click _vr_annotations_toggle");
-            Host.In = new StringReader(rulers + "\n" + rulers + "\n" + tagger + "\n" + tags + "\n" + selection + "\n");
+            Host.In = new StringReader(rulers + "\n" + rulers + "\n" + tagger + "\n" + tags + "\n" + tags + ".none\n" + selection + "\n");
 
             // Opened again, the file's rulers replace the first ones.
             Host.Execute("pointer _widgets/Ruler click");
@@ -195,6 +195,9 @@ namespace Tests.Start
             Host.Execute("click _open_annotation");
             Host.Execute("click _tagger_panel_instance/1/_save_mask_button");
             Assert.Equal(255, Mask(tags)[(5 * StartJobs.H + 4) * StartJobs.W + 3]);
+            // A label with no tag writes nothing.
+            Host.Execute("click _tagger_panel_instance/0/_save_mask_button");
+            Assert.False(File.Exists(tags + ".none"));
 
             _start._main._context_scene.VolumetryLoad(handle, new[] { new[] { new Vector4(8, 8, 8, 3), new Vector4(20, 8, 8, 2) } });
             Show(WidgetType.Volumetry, new VolumetryData { _volumetries = _start._main._context_scene.GetVolumetryArray(handle) });
@@ -206,8 +209,10 @@ namespace Tests.Start
             Show(WidgetType.Selector, Select(handle));
             Host.Execute("click _selector_panel_instance/0/_save_mask_button");
             byte[] mask = Mask(selection);
-            Assert.Equal(255, mask[(12 * StartJobs.H + 16) * StartJobs.W + 16]);
-            Assert.Equal(0, mask[(12 * StartJobs.H + 16) * StartJobs.W + 20]);
+            // The voxels whose centres lie within 2 of the selection's centre.
+            Assert.Equal(_start._main._context_scene.GetSelectorVoxelCount(handle)[0], mask.Count(v => v == 255));
+            Assert.Equal(255, mask[(12 * StartJobs.H + 16) * StartJobs.W + 18]);
+            Assert.Equal(0, mask[(12 * StartJobs.H + 16) * StartJobs.W + 19]);
 
             // Closing the volume with its metadata saves its measures.
             Host.Execute("click _delete");

@@ -139,6 +139,7 @@ namespace Tests.Start
             TrajectoriesManager.instance._render_resource_handle_DIVA = volume._render_resource_handle;
             TrajectoriesManager.instance.SelectPoint(new Vector3(9, 8, 8), 32);
             Host.Execute("frames 1");
+            Assert.Equal(new[] { 0f, 0f, 1f, 1f }, cloud.GetComponent<MeshFilter>().mesh.uv3.Select(flags => flags.x));
             Host.Execute("click _export_button");
             Assert.Equal(new[] { "trajectory,time,x,y,z", "2,0.5,8,8,8,", "2,1.5,9,8,8," }, File.ReadAllLines(exported));
             // A second CSV starts with nothing selected, for the export too.

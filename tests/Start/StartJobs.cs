@@ -79,6 +79,12 @@ namespace Tests.Start
             Assert.Equal((Value(0, 9, 17, 5), Value(1, 9, 17, 5)), (texel.r, texel.g));
             Assert.Equal((2u, 24u), (volume._volume_data._samples_per_pixel, volume._volume_data._depth));
             Assert.True(Listed("cells.tif"));
+            // An empty answer cancels the panel: nothing opens.
+            Host.In = new StringReader("\n");
+            Host.Execute("click _stack_button");
+            Host.Execute("frames 2");
+            Assert.Single(_main._volumes);
+            Assert.Contains("Open file: Open TIFF Stack", _log.ToString());
 
             // A time series of single images, as ImageJ writes it (no "slices"): a slice a frame.
             string series = Path.Combine(_folder, "series.tif");
@@ -187,6 +193,10 @@ namespace Tests.Start
             _log.GetStringBuilder().Clear();
             Host.Execute("tree _volume_side_panel");
             Assert.Single(_log.ToString().Split('\n'), l => l.Contains("VolumeWidget(Clone)"));
+            // The remaining entry's controls act on its own volume: a right click hides its channel 2.
+            Host.Execute("pointer _channel2 down");
+            Host.Execute("pointer _channel2 up right");
+            Assert.Equal(0, Render(second)._materials[0].GetFloat("_Channel2Opacity"));
         }
 
         [Fact]

@@ -77,6 +77,12 @@ namespace Tests.Start
 
         string Tool => _start._main._context_scene.GetControllerCallbacksName(SteamVR_Input_Sources.RightHand);
 
+        // The voxel of the light-sheet example (48 x 48 x 24) at the tool point of a hand at a world point: 0.05 along its laser.
+        Vector3 Voxel(Diva.Volume.Volume volume, Vector3 hand) => Diva.Utilities.Math.LocalToVolumePosition(
+            _start.Render(volume)._surrounding_box.transform.worldToLocalMatrix.MultiplyPoint3x4(hand + Globals._controller_offset_vector.z * Vector3.forward), 48, 48, 24);
+
+        static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
+
         [Fact]
         public void TheVolumeMenuPicksEachToolWhoseTrackpadActsOnTheVolume()
         {
@@ -100,16 +106,20 @@ namespace Tests.Start
 
             Pick(volume, "_parent_panel/Measure", "_parent_panel/Measure/Ruler");
             Assert.Equal("Ruler", Tool);
+            Vector3 a = Voxel(volume, Box(volume).position), b = Voxel(volume, Box(volume).position + 0.2f * Vector3.right);
             Pad("South", 0, -1);
             Hand(Box(volume).position + 0.2f * Vector3.right);
             Pad("South", 0, -1);
             Pad("East", 1, 0);
-            Assert.Single(scene.GetRulerArray(handle));
+            Diva.Scene.Measure.Ruler.RulerSegment[] rulers = null;
+            scene.GetRulers(handle, ref rulers);
+            Near(a, rulers.Single()._volume_positions[0]);
+            Near(b, rulers.Single()._volume_positions[1]);
 
             Pick(volume, "_parent_panel/Measure/Counter");
             Assert.Equal("Counter", Tool);
             Pad("South", 0, -1);
-            Assert.Single(scene.GetCounterArray(handle)[0]);
+            Near(Voxel(volume, Box(volume).position), scene.GetCounterArray(handle)[0].Single());
 
             // A point cloud of two trajectories: the selector's click at trajectory 2's first point selects it.
             string csv = Path.Combine(_start._folder, "tracks.csv");
