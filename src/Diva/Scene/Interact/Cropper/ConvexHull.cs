@@ -123,7 +123,7 @@ namespace Diva.Scene.Interact.Cropper
 
             foreach (int[] face in _faces)
             {
-                _volume += Vector3.Dot(_points[face[0]] - centre, Vector3.Cross(_points[face[1]] - centre, _points[face[2]] - centre)) / 6f;
+                _volume += Utilities.Math.Determinant3x3(_points[face[0]] - centre, _points[face[1]] - centre, _points[face[2]] - centre) / 6f;
             }
         }
 

@@ -24,13 +24,13 @@ namespace Diva.Scene.View.Scaler
             _root_gameobject.transform.position = _render_volume_info._surrounding_box.transform.position;
             _root_gameobject.transform.SetParent(_render_volume_info._surrounding_box.parent);
 
-            _spheres = new GameObject[8];
+            _spheres = new GameObject[Backend._cube_vertices.Length];
             for (int i = 0; i < _spheres.Length; i++)
             {
                 _spheres[i] = GameObject.CreatePrimitive(PrimitiveType.Sphere);
                 _spheres[i].name = "Corner " + i;
                 _spheres[i].transform.SetParent(_root_gameobject.transform);
-                _spheres[i].transform.localPosition = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
+                _spheres[i].transform.localPosition = Backend._cube_vertices[i];
                 _spheres[i].transform.localRotation = Quaternion.identity;
                 _spheres[i].transform.localScale = new Vector3(_sphere_scale.x / _root_gameobject.transform.lossyScale.x, _sphere_scale.y / _root_gameobject.transform.lossyScale.y, _sphere_scale.z / _root_gameobject.transform.lossyScale.z);
             }
