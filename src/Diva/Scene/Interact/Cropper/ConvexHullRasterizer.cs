@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Diva.Scene.Interact.Selector;
 
 namespace Diva.Scene.Interact.Cropper
 {
@@ -55,20 +56,7 @@ namespace Diva.Scene.Interact.Cropper
             }
 
             // Only the voxels of the hulls' bounding box, clamped to the volume, are tested.
-            for (int z = Mathf.Max(0, Mathf.FloorToInt(minimum.z)); z < Mathf.Min((int)_depth, (int)Mathf.Ceil(maximum.z)); z++)
-            {
-                for (int y = Mathf.Max(0, Mathf.FloorToInt(minimum.y)); y < Mathf.Min((int)_height, (int)Mathf.Ceil(maximum.y)); y++)
-                {
-                    for (int x = Mathf.Max(0, Mathf.FloorToInt(minimum.x)); x < Mathf.Min((int)_width, (int)Mathf.Ceil(maximum.x)); x++)
-                    {
-                        Vector3 centre = new Vector3(x + 0.5f, y + 0.5f, z + 0.5f);
-                        if (hulls.Exists(hull => hull.Inside(centre)))
-                        {
-                            _voxels.Add(new Vector3Int(x, y, z));
-                        }
-                    }
-                }
-            }
+            _voxels.AddRange(SelectorInstance.BoxVoxels(minimum, maximum, _width, _height, _depth, centre => hulls.Exists(hull => hull.Inside(centre))));
             Stop();
         }
     }

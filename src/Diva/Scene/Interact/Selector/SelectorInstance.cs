@@ -204,15 +204,25 @@ namespace Diva.Scene.Interact.Selector
         /// </summary>
         public static List<Vector3Int> SphereVoxels(Vector3 volume_position, uint size, uint width, uint height, uint depth)
         {
-            List<Vector3Int> voxels = new List<Vector3Int>();
             float radius = size / 2f;
-            for (int z = Mathf.Max(0, Mathf.FloorToInt(volume_position.z - radius)); z < Mathf.Min((int)depth, (int)Mathf.Ceil(volume_position.z + radius)); z++)
+            return BoxVoxels(volume_position - radius * Vector3.one, volume_position + radius * Vector3.one, width, height, depth,
+                             centre => Vector3.Distance(centre, volume_position) <= radius);
+        }
+
+        /// <summary>
+        /// The voxels of the box from minimum to maximum (volume positions), clamped to the volume, whose centres are
+        /// inside.
+        /// </summary>
+        public static List<Vector3Int> BoxVoxels(Vector3 minimum, Vector3 maximum, uint width, uint height, uint depth, Predicate<Vector3> inside)
+        {
+            List<Vector3Int> voxels = new List<Vector3Int>();
+            for (int z = Mathf.Max(0, Mathf.FloorToInt(minimum.z)); z < Mathf.Min((int)depth, (int)Mathf.Ceil(maximum.z)); z++)
             {
-                for (int y = Mathf.Max(0, Mathf.FloorToInt(volume_position.y - radius)); y < Mathf.Min((int)height, (int)Mathf.Ceil(volume_position.y + radius)); y++)
+                for (int y = Mathf.Max(0, Mathf.FloorToInt(minimum.y)); y < Mathf.Min((int)height, (int)Mathf.Ceil(maximum.y)); y++)
                 {
-                    for (int x = Mathf.Max(0, Mathf.FloorToInt(volume_position.x - radius)); x < Mathf.Min((int)width, (int)Mathf.Ceil(volume_position.x + radius)); x++)
+                    for (int x = Mathf.Max(0, Mathf.FloorToInt(minimum.x)); x < Mathf.Min((int)width, (int)Mathf.Ceil(maximum.x)); x++)
                     {
-                        if (Vector3.Distance(new Vector3(x + 0.5f, y + 0.5f, z + 0.5f), volume_position) <= radius)
+                        if (inside(new Vector3(x + 0.5f, y + 0.5f, z + 0.5f)))
                         {
                             voxels.Add(new Vector3Int(x, y, z));
                         }
