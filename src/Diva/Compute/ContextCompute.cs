@@ -59,7 +59,7 @@ namespace Diva.Compute
         {
             int channels = (int)volume_data._samples_per_pixel, bytes = (int)volume_data._bits_per_sample / 8;
             byte[] frame = volume_data.CurrentFrame();
-            ComputeBuffer data = Input(volume_data, frame, channels);
+            ComputeBuffer data = Input(volume_data, frame);
             float[] histogram = new float[256 * channels];
             cl_mem counts = Zeros(histogram.Length * 4), output = Zeros(histogram.Length * 4);
             Run("histogram", frame.Length / bytes, data._cl_buffer, channels, bytes, counts);
@@ -86,7 +86,7 @@ namespace Diva.Compute
 
             int channels = (int)volume_data._samples_per_pixel, bytes = (int)volume_data._bits_per_sample / 8;
             byte[] frame = volume_data.CurrentFrame(), result = new byte[frame.Length];
-            ComputeBuffer data = Input(volume_data, frame, channels);
+            ComputeBuffer data = Input(volume_data, frame);
             cl_mem output = Zeros(result.Length);
             Run("feature", frame.Length / bytes, data._cl_buffer, (int)volume_data._width, (int)volume_data._height, (int)volume_data._depth,
                 channels, bytes, family, size / 2, sigma, output);
@@ -105,10 +105,10 @@ namespace Diva.Compute
             Wrapper.clReleaseContext(_context);
         }
 
-        private ComputeBuffer Input(VolumeData volume_data, byte[] data, int channels)
+        private ComputeBuffer Input(VolumeData volume_data, byte[] data)
         {
             ErrorCode error = ErrorCode.CL_SUCCESS;
-            return new ComputeBuffer(volume_data._width, volume_data._height, volume_data._depth, (uint)channels, volume_data._bits_per_sample, ref data, _context, ref error);
+            return new ComputeBuffer(volume_data._width, volume_data._height, volume_data._depth, volume_data._samples_per_pixel, volume_data._bits_per_sample, ref data, _context, ref error);
         }
 
         private unsafe cl_mem Zeros(int size)
