@@ -113,13 +113,12 @@ namespace Diva.Interface.VolumeListWidget
             InterfaceEvents<T>.SelectVolumeUIEvent += SelectVolume;
         }
 
+        /// <summary>
+        /// The parent of the entries added from now on.
+        /// </summary>
         public void Reparent(RectTransform parent)
         {
             _parent = parent;
-            foreach (VolumeWidget<T> widget in _volume_widgets.Values)
-            {
-                widget._widget.transform.SetParent(parent);
-            }
         }
 
         public void AddVolume(T id, string name, uint number_of_channels)
