@@ -3,12 +3,14 @@ using System.Threading;
 namespace Diva
 {
     /// <summary>
-    /// Runs Run on its own background thread. _running is true from Start until Stop, which Run
-    /// calls itself when its work is done.
+    /// Runs Run on its own thread, a background one unless _background is false: such a thread
+    /// keeps the program from ending before its work is done. _running is true from Start until
+    /// Stop, which Run calls itself when its work is done.
     /// </summary>
     public abstract class RunnableThread
     {
         protected volatile bool _running;
+        protected bool _background = true;
         private Thread _thread;
 
         protected abstract void Run();
@@ -17,7 +19,7 @@ namespace Diva
         {
             _running = true;
             _thread = new Thread(Run);
-            _thread.IsBackground = true;
+            _thread.IsBackground = _background;
             _thread.Start();
         }
 

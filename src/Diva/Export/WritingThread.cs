@@ -3,9 +3,9 @@ using System.IO;
 namespace Diva.Export
 {
     /// <summary>
-    /// Writes a text as one line to a file (appended or replacing it) on a background thread.
+    /// Writes a text as one line to a file (appended or replacing it) on its own thread.
     /// Writes never overlap, and a thread stopped before its write begins writes nothing, so the
-    /// newest of several writes to one file wins.
+    /// newest of several writes to one file wins. The program does not end before a write is done.
     /// </summary>
     public class WritingThread : RunnableThread
     {
@@ -18,6 +18,7 @@ namespace Diva.Export
             _path = path;
             _text = text;
             _append = append;
+            _background = false;
         }
 
         protected override void Run()
