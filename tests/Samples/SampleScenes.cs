@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -116,6 +117,36 @@ namespace Tests.Samples
             Play(typeof(GameObjectPoolTests), "");
             Assert.Contains("Pool doubled its capacity.", _log.ToString());
             Assert.DoesNotContain("Error", _log.ToString());
+        }
+
+        // OpenCLSobel's GPU is Oclgrind's, through OCL_ICD_VENDORS, which ocl-icd reads once a process: the Player plays it alone.
+
+        [Fact]
+        public void OpenCLSobelShowsTheWebcamFramesEdgeInWhite()
+        {
+            var step = new Texture2D(640, 480);
+            for (int y = 0; y < 480; y++)
+                for (int x = 0; x < 640; x++) step.SetPixel(x, y, x < 320 ? Color.black : Color.white);
+            string frame = Path.Combine(_folder, "step.png"), shown = Path.Combine(_folder, "sobel.png");
+            File.WriteAllBytes(frame, step.EncodeToPNG());
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.ArgumentList.Add(typeof(PlayerHost).Assembly.Location);
+            start.ArgumentList.Add("OpenCLSobel");
+            start.Environment["OCL_ICD_VENDORS"] = Path.Combine(Application.dataPath, "..", "stubs", "GPU");
+            using (Process player = Process.Start(start))
+            {
+                player.StandardInput.Write("webcam \"" + frame + "\"\nframes 2\npng ResultGameObject \"" + shown + "\"\nquit\n");
+                player.StandardInput.Close();
+                string log = player.StandardOutput.ReadToEnd();
+                player.WaitForExit();
+                Assert.Contains("GPU Context succesfully created!", log);
+                Assert.DoesNotContain("Error", log);
+            }
+            var result = new Texture2D(1, 1);
+            Assert.True(result.LoadImage(File.ReadAllBytes(shown)));
+            for (int y = 0; y < 480; y++)
+                for (int x = 0; x < 640; x++)
+                    Assert.Equal(x == 319 || x == 320 ? Color.white : Color.black, result.GetPixel(x, y));
         }
 
         // Scripts that log once or change the scene, played alone as README.md's "Sample and test scripts" lists them.

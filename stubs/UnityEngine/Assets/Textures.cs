@@ -130,13 +130,21 @@ namespace UnityEngine
         public void Apply() { }
     }
 
-    // No camera is attached: frames are blank.
+    // No camera is attached: frames are blank until the console's `webcam FILE.png` gives the camera a picture.
     public sealed class WebCamTexture : Texture
     {
+        internal static Texture2D _picture;
+
         public WebCamTexture() { Init(640, 480, 1, TextureFormat.RGBA32); }
 
         public void Play() { }
-        public Color32[] GetPixels32() => new Color32[width * height];
+
+        public Color32[] GetPixels32()
+        {
+            var pixels = new Color32[width * height];
+            for (int i = 0; _picture != null && i < pixels.Length; i++) pixels[i] = _picture.Read(i);
+            return pixels;
+        }
     }
 
     public static class ImageConversion

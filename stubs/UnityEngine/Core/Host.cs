@@ -20,6 +20,7 @@ namespace UnityEngine
         public static void Reset()
         {
             Engine.Reset();
+            WebCamTexture._picture = null;
             _quit = false;
         }
 
@@ -121,6 +122,16 @@ namespace UnityEngine
                     do Frame(); while (clock.Elapsed.TotalSeconds < seconds && !_quit);
                     return 0;
                 case "tree": Tree(rest == "" ? null : Find(rest)); break;
+                case "webcam":
+                    var picture = new Texture2D(1, 1);
+                    if (!picture.LoadImage(File.ReadAllBytes(Arg(a, 1))) || picture.width != 640 || picture.height != 480)
+                        throw new ConsoleError(a[1] + " is not an 8-bit 640x480 PNG");
+                    WebCamTexture._picture = picture;
+                    break;
+                case "png":
+                    if (!(Find(Arg(a, 1)).GetComponent<UI.RawImage>()?.texture is Texture2D shown)) throw new ConsoleError(a[1] + " shows no Texture2D");
+                    File.WriteAllBytes(Arg(a, 2), shown.EncodeToPNG());
+                    break;
                 case "quit": _quit = true; return 0;
                 default:
                     if (Commands.TryGetValue(a[0], out Action<string[]> command)) command(a);
