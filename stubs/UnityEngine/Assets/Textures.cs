@@ -133,9 +133,10 @@ namespace UnityEngine
     // No camera is attached: frames are blank until the console's `webcam FILE.png` gives the camera a picture.
     public sealed class WebCamTexture : Texture
     {
+        internal const int WIDTH = 640, HEIGHT = 480;
         internal static Texture2D _picture;
 
-        public WebCamTexture() { Init(640, 480, 1, TextureFormat.RGBA32); }
+        public WebCamTexture() { Init(WIDTH, HEIGHT, 1, TextureFormat.RGBA32); }
 
         public void Play() { }
 

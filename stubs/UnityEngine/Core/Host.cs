@@ -124,7 +124,7 @@ namespace UnityEngine
                 case "tree": Tree(rest == "" ? null : Find(rest)); break;
                 case "webcam":
                     var picture = new Texture2D(1, 1);
-                    if (!File.Exists(Arg(a, 1)) || !picture.LoadImage(File.ReadAllBytes(a[1])) || picture.width != 640 || picture.height != 480)
+                    if (!File.Exists(Arg(a, 1)) || !picture.LoadImage(File.ReadAllBytes(a[1])) || picture.width != WebCamTexture.WIDTH || picture.height != WebCamTexture.HEIGHT)
                         throw new ConsoleError(a[1] + " is not an 8-bit 640x480 PNG");
                     WebCamTexture._picture = picture;
                     break;
