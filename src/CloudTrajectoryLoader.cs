@@ -400,6 +400,7 @@ public class CloudTrajectoryLoader : MonoBehaviour
         mesh.uv = uv0Array;
         mesh.uv2 = uv1Array;
         mesh.uv3 = uv2Array;
+        mesh.uv4 = uv3Array;
         // Point topology draws one vertex per index, and indices[i] equals i.
         mesh.SetIndices(indices, MeshTopology.Points, 0);
         root.GetComponent<MeshFilter>().mesh = mesh;

@@ -27,6 +27,7 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Vector2[] uv3 { get; set; } = new Vector2[0];
+        public Vector2[] uv4 { get; set; } = new Vector2[0];
         public Rendering.IndexFormat indexFormat { get; set; }
 
         public int[] triangles { set => SetIndices(value, MeshTopology.Triangles, 0); }
