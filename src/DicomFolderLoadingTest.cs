@@ -65,7 +65,16 @@ public class DicomFolderLoadingTest : MonoBehaviour
         for (int i = 0; i < filenames.Length; i++)
         {
             // Read the dicom file
-            var dicomDataset = DicomFile.Open(filenames[i]).Dataset;
+            DicomDataset dicomDataset;
+            try
+            {
+                dicomDataset = DicomFile.Open(filenames[i]).Dataset;
+            }
+            catch (Exception)
+            {
+                Debug.Log("Skipping unreadable file: " + filenames[i]);
+                continue;
+            }
 
             // Acquisition Number
             int ac = int.Parse(dicomDataset.Get<string>(DicomTag.AcquisitionNumber, "0"),
