@@ -52,11 +52,11 @@ public class DicomLoadingTest : MonoBehaviour
         public DicomTags(DicomDataset dataset)
         {
             // (0008,0070)	LO	Manufacturer
-            this.manufacturer = dataset.Get<string>(DicomTag.Manufacturer);
+            this.manufacturer = dataset.Get<string>(DicomTag.Manufacturer, "");
 
             // (0008,103E)	LO	Series Description
 
-            this.series_description = dataset.Get<string>(DicomTag.SeriesDescription);
+            this.series_description = dataset.Get<string>(DicomTag.SeriesDescription, "");
 
             // (0008,0060)	CS	Modality
 
@@ -64,39 +64,39 @@ public class DicomLoadingTest : MonoBehaviour
 
             // (0008, 0020)	DA	Study Date
 
-            this.study_date = dataset.Get<string>(DicomTag.StudyDate);
+            this.study_date = dataset.Get<string>(DicomTag.StudyDate, "");
 
             // (0010,1010)	AS	Patient's Age
 
-            this.patient_age = dataset.Get<string>(DicomTag.PatientAge);
+            this.patient_age = dataset.Get<string>(DicomTag.PatientAge, "");
 
             // (0010,0020)	LO	Patient ID
 
-            this.patient_id = dataset.Get<string>(DicomTag.PatientID);
+            this.patient_id = dataset.Get<string>(DicomTag.PatientID, "");
 
             // (0010,0040)	CS	Patient's Sex
 
-            this.patient_sex = dataset.Get<string>(DicomTag.PatientSex);
+            this.patient_sex = dataset.Get<string>(DicomTag.PatientSex, "");
 
             // (0010,1020)	DS	Patient's Size
 
-            this.patient_height = dataset.Get<string>(DicomTag.PatientSize);
+            this.patient_height = dataset.Get<string>(DicomTag.PatientSize, "");
 
             // (0010,1030)	DS	Patient's Weight
 
-            this.patient_weight = dataset.Get<string>(DicomTag.PatientWeight);
+            this.patient_weight = dataset.Get<string>(DicomTag.PatientWeight, "");
 
             // (0018,0088)	DS	Spacing Between Slices
 
-            this.spacing_between_slices = dataset.Get<float>(DicomTag.SpacingBetweenSlices);
+            this.spacing_between_slices = dataset.Get<float>(DicomTag.SpacingBetweenSlices, 0.0f);
 
             // (0020,0011)	IS	Series Number
 
-            this.series_number = dataset.Get<string>(DicomTag.SeriesNumber);
+            this.series_number = dataset.Get<string>(DicomTag.SeriesNumber, "");
 
             // (0020,0012)	IS	Acquisition Number
 
-            this.acquisition_number = dataset.Get<string>(DicomTag.AcquisitionNumber);
+            this.acquisition_number = dataset.Get<string>(DicomTag.AcquisitionNumber, "");
 
             // (0028,0002)	US	Samples per Pixel
             samples_per_pixel = dataset.Get<int>(DicomTag.SamplesPerPixel);
