@@ -283,7 +283,14 @@ namespace Diva.Communication
 						// As soon as we have all the data we send, we receive an inference from the ML method
 						// Receive the data back
 						byte[] receivedData = new byte[_data_list[0].Length];
-						Read(_network_stream, ref receivedData);
+						if (Read(_network_stream, ref receivedData) != 0)
+						{
+							_network_stream.Close();
+							_tcp_client.Close();
+							_tcp_listener.Stop();
+							this.Stop();
+							return;
+						}
 
 						// The shared list holds only the latest result; the host has to copy it in
 						// the callback before the next packet replaces it.
