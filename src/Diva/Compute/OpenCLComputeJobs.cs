@@ -50,10 +50,10 @@ namespace Diva.Compute {
         public override bool IsComplete()
         {
             int output;
-            // Status 0 is CL_COMPLETE. Error codes are negative, so a failed command is never
+            // Status 0 is CL_COMPLETE. Error codes are negative, so a failed command is also
             // reported complete.
             Wrapper.clGetEventInfo(_job_status, cl_event_info.CL_EVENT_COMMAND_EXECUTION_STATUS, (size_t)sizeof(int), out output, IntPtr.Zero);
-            return output == 0;
+            return output <= 0;
         }
 
         public override void Terminate()
@@ -88,7 +88,7 @@ namespace Diva.Compute {
         {
             int output;
             Wrapper.clGetEventInfo(_job_status, cl_event_info.CL_EVENT_COMMAND_EXECUTION_STATUS, (size_t)sizeof(int), out output, IntPtr.Zero);
-            return output == 0;
+            return output <= 0;
         }
 
         public override void Terminate()
@@ -124,7 +124,7 @@ namespace Diva.Compute {
         {
             int output;
             Wrapper.clGetEventInfo(_job_status, cl_event_info.CL_EVENT_COMMAND_EXECUTION_STATUS, (size_t)sizeof(int), out output, IntPtr.Zero);
-            return output == 0;
+            return output <= 0;
         }
 
         public override void Terminate()
@@ -161,7 +161,7 @@ namespace Diva.Compute {
         {
            int output;
            Wrapper.clGetEventInfo(_job_status, cl_event_info.CL_EVENT_COMMAND_EXECUTION_STATUS, (size_t)sizeof(int), out output, IntPtr.Zero);
-           return output == 0;
+           return output <= 0;
         }
 
         public override void Terminate()
