@@ -97,6 +97,13 @@ namespace Tests.Start
             Host.Execute("click _colors_parent/0/CountEntry(Clone)/_delete_button");
             Host.Execute("click _yes_yn_button");
             Assert.Equal(new[] { new Vector3(30, 4, 12) }, _start._main._context_scene.GetCounterArray(handle)[0]);
+            // The summary of the selected volume lists a first colour that holds one count.
+            Host.Execute("click _widget_button");
+            string results = Path.Combine(_start._folder, "data/Export/cells", volume._volume_data._md5, "results.html");
+            DesktopInterfaceEvents.LaunchSummaryEvent.Invoke();
+            for (int i = 0; i < 500 && !File.Exists(results); i++)
+                Host.Execute("wait 0.01");
+            Assert.Contains("<h2>Counts</h2>", File.ReadAllText(results));
             Host.Execute("click _save_annotation");
             Host.Execute("click _colors_parent/1/CountEntry(Clone)/_delete_button");
             Host.Execute("click _yes_yn_button");

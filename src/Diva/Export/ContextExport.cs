@@ -1380,7 +1380,7 @@ namespace Diva.Export {
             lines.Add("<td><img alt=\"Embedded Image\" src=\"data: image/png; base64,"+ tex_string + "\" /></td>\n</tr>");
             lines.Add("</table>\n<br>");
 
-            if (measure_instance._counter_instance._count_array[0]._volume_positions.Count > 1) {
+            if (measure_instance._counter_instance._count_array[0]._volume_positions.Count > 0) {
                 lines.Add("<h2>Counts</h2>");
                 lines.Add("<table><tr><td><b><center>Count</center></b></td><td><b><center>x</center></b></td><td><b><center>y</center></b></td><td><b><center>z</center></b></td></tr>");
                 for (int i = 0; i < measure_instance._counter_instance._count_array.Length; i++) {
