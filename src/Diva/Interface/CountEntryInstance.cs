@@ -54,7 +54,7 @@ namespace Diva.Interface
 
 			_toggle.group = toggle_group;
 
-			transform.SetParent( parent );
+			transform.SetParent( parent, false );
 		}
 
 		private void CountDelete()
