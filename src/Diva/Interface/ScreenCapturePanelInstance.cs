@@ -82,6 +82,7 @@ namespace Diva.Interface
         {
             ScreenCaptureEntryInstance sce = (ScreenCaptureEntryInstance)screen_capture_object;
             Destroy(sce.gameObject);
+            _capture_hashset.Remove(sce._file_path);
             // Listeners identify the deleted capture by its file path.
             OnScreenCaptureDelete?.Invoke(sce._file_path);
         }
