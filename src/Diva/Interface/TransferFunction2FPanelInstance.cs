@@ -569,14 +569,14 @@ namespace Diva.Interface
 
         private void BlobOpacityScroll(uint point_index, float delta, bool left_side)
         {
-            // Zero deltas are dropped. The change targets the selected blob, not point_index.
+            // Zero deltas are dropped. The change targets the blob under the cursor, point_index.
             if (delta != 0)
-                OnTransferFunction2FBlobOpacityChange?.Invoke(_current_blob, delta);
+                OnTransferFunction2FBlobOpacityChange?.Invoke(point_index, delta);
         }
 
         /// <summary>
         /// Any of the three blob handles selects the blob. This decides whose emission points the
-        /// next refresh shows and which blob colour and opacity edits go to.
+        /// next refresh shows and which blob colour edits go to.
         /// </summary>
         private void SelectBlob(uint point_index)
         {
