@@ -367,11 +367,15 @@ namespace Diva.Interface {
                     image.color = color;
 
                     // Each shown button gets an emitter carrying its 0-based index. Clicks reach
-                    // OnChannelPointerClickEvent with that index. A button gets another emitter
-                    // every time this method shows it.
-                    var channel_click_event = btn.gameObject.AddComponent(typeof(ChannelClickEventEmitter)) as ChannelClickEventEmitter;
+                    // OnChannelPointerClickEvent with that index. A button keeps one emitter
+                    // however often this method shows it.
+                    var channel_click_event = btn.gameObject.GetComponent(typeof(ChannelClickEventEmitter)) as ChannelClickEventEmitter;
+                    if (channel_click_event == null) {
+                        channel_click_event = btn.gameObject.AddComponent(typeof(ChannelClickEventEmitter)) as ChannelClickEventEmitter;
+                    }
                     channel_click_event._channel = i;
 
+                    channel_click_event.OnPointerClickEvent -= OnChannelPointerClickEvent;
                     channel_click_event.OnPointerClickEvent += OnChannelPointerClickEvent;
 
                     active_channels++;
@@ -397,10 +401,9 @@ namespace Diva.Interface {
             _volume_widget_instance._filename_text.GetComponent<RectTransform>().sizeDelta
                 = new Vector2(filename_rect.width + (4 - active_channels) * channel_width, channel_height);
 
-            // This runs after the loop, so it alone decides whether the second channel button is
-            // shown. When single_channel is true the button is hidden, and when it is false the
-            // button is shown, whatever number_of_channels set for it above.
-            _volume_widget_instance._channel2.gameObject.SetActive(single_channel == true ? false : true);
+            // This runs after the loop. When single_channel is true the second channel button is
+            // hidden, and when it is false the button is shown only if number_of_channels covers it.
+            _volume_widget_instance._channel2.gameObject.SetActive(single_channel == true ? false : number_of_channels > 1);
 
         }
 
