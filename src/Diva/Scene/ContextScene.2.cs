@@ -270,7 +270,7 @@ namespace Diva.Scene
 
                                             // The sample is rebuilt as a little-endian 16-bit
                                             // value before the threshold test.
-                                            if(!valid_consumption[cc + xx] && (data[(init + kk) / 2 + 1] << 8 | data[(init + kk) / 2]) > (byte)threshold)
+                                            if(!valid_consumption[cc + xx] && (data[(init + kk) / 2 + 1] << 8 | data[(init + kk) / 2]) > threshold)
                                             {
                                                 valid_consumption[cc + xx] = true;
                                             }
@@ -552,7 +552,11 @@ namespace Diva.Scene
                         return -1;
                     }
 
-                    _transfer_function_texture_pool.HasSpace(aligned_channels);
+                    if(!_transfer_function_texture_pool.HasSpace(aligned_channels + 1))
+                    {
+                        Debug.LogError("Not enough transfer function textures in pool!");
+                        return -1;
+                    }
 
                     GameObjectReference volume_game_object_reference = new GameObjectReference();
                     _go_pool.Allocate(ref volume_game_object_reference);
@@ -588,14 +592,14 @@ namespace Diva.Scene
                     _transfer_function_texture_pool.GetObject(transfer_function_2d_channel_texture_reference,
                                                               out transfer_function_2d_channel_texture);
 
-                    IntPtr transfer_function_2d_channel_texture_pointer = 
-                                                             transfer_function_2d_channel_texture.GetNativeTexturePtr();
-
                     transfer_function_2d_channel_texture = new Texture2D(Constants.TRANSFER_FUNCTION_WIDTH, 
                                                              Constants.TRANSFER_FUNCTION_HEIGHT);
 
                     transfer_function_2d_channel_texture.wrapMode = TextureWrapMode.Clamp;
                     transfer_function_2d_channel_texture.filterMode = FilterMode.Bilinear;
+
+                    IntPtr transfer_function_2d_channel_texture_pointer = 
+                                                             transfer_function_2d_channel_texture.GetNativeTexturePtr();
 
                     // Index 0 is the two-channel shader. 16-bit stacks, including single-channel
                     // ones promoted to two channels, use a dedicated shader instead.
@@ -1048,10 +1052,7 @@ namespace Diva.Scene
                 _transfer_function_texture_pool.Deallocate(v._1d_transfer_function_texture_references[ii]);
             }
 
-            if(v._is_single_channel)
-            {
-                _transfer_function_texture_pool.Deallocate(v._2d_transfer_function_texture_references);
-            }
+            _transfer_function_texture_pool.Deallocate(v._2d_transfer_function_texture_references);
 
             for(int ii = 0; ii < v._number_of_bricks; ++ii)
             {
