@@ -548,19 +548,25 @@ namespace Diva.Scene
 
 
 			// Builds one byte mask of brick_size cubed entries for each touched brick, keyed by a
-			// z-major brick id. Brick coordinates are voxel / _brick_size and in-brick coordinates
-			// are voxel % _brick_size. A voxel listed twice just sets the same flag again.
+			// z-major brick id. Bricks start every _brick_size - 1 voxels, so a voxel on a shared
+			// face is marked in every brick that holds it. A voxel listed twice just sets the same
+			// flag again.
 			for (int i = 0; i < erased_voxels.Length; i++)
 
 			{
-				//calculate which brickID this voxel corresponds to
-				uint brick_x = (uint)(erased_voxels[i].x) / _brick_size;
-				uint brick_y = (uint)(erased_voxels[i].y) / _brick_size;
-				uint brick_z = (uint)(erased_voxels[i].z) / _brick_size;
+				//calculate which brickIDs this voxel corresponds to
+				uint step = _brick_size - 1;
+				uint vx = (uint)(erased_voxels[i].x);
+				uint vy = (uint)(erased_voxels[i].y);
+				uint vz = (uint)(erased_voxels[i].z);
 
-				uint brick_voxel_x = (uint)(erased_voxels[i].x) % _brick_size;
-				uint brick_voxel_y = (uint)(erased_voxels[i].y) % _brick_size;
-				uint brick_voxel_z = (uint)(erased_voxels[i].z) % _brick_size;
+				for (uint brick_z = (vz == 0) ? 0 : (vz - 1) / step; brick_z <= Math.Min(vz / step, render_volume._z_bricks - 1); brick_z++)
+				for (uint brick_y = (vy == 0) ? 0 : (vy - 1) / step; brick_y <= Math.Min(vy / step, render_volume._y_bricks - 1); brick_y++)
+				for (uint brick_x = (vx == 0) ? 0 : (vx - 1) / step; brick_x <= Math.Min(vx / step, render_volume._x_bricks - 1); brick_x++)
+				{
+				uint brick_voxel_x = vx - brick_x * step;
+				uint brick_voxel_y = vy - brick_y * step;
+				uint brick_voxel_z = vz - brick_z * step;
 
 
 				uint brick_id = brick_z * render_volume._y_bricks * render_volume._x_bricks + brick_y * render_volume._x_bricks + brick_x;
@@ -578,6 +584,7 @@ namespace Diva.Scene
 				else
 				{
 					erased_volume_bricks[brick_id][(int)inner_brick_id] = 1;
+				}
 				}
 			}
 
