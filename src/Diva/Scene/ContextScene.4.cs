@@ -675,7 +675,7 @@ namespace Diva.Scene
 
                         // Clamps the row so that a brick near the right edge copies no more than
                         // the remaining volume width plus its halo.
-                        copy_length = Math.Min(brick_width_in_byte, (width - narrowed_brick_id_x * brick_size + OFFSET) * byte_per_voxel);
+                        copy_length = Math.Min(brick_width_in_byte, (width - narrowed_brick_id_x * brick_size + narrowed_brick_id_x * BRICK_OFFSET + OFFSET) * byte_per_voxel);
 
                         // In the first brick column the left halo would start before the row, so
                         // both offsets skip it and it stays zero.
@@ -761,7 +761,7 @@ namespace Diva.Scene
                                 brick_4_channel_data[4 * dst_buffer_index + 1] = new_data[src_buffer_index];
                                 // full_data is the caller's own array and gets the new value. Only
                                 // indices past its end are skipped.
-                                int full_data_index = (brick_z - OFFSET + narrowed_brick_id_z * BRICK_SIZE) * (height * width) + (brick_y - OFFSET + narrowed_brick_id_y * BRICK_SIZE) * width + (brick_x - OFFSET + narrowed_brick_id_x * BRICK_SIZE);
+                                int full_data_index = (brick_z - OFFSET + narrowed_brick_id_z * (BRICK_SIZE - 1)) * (height * width) + (brick_y - OFFSET + narrowed_brick_id_y * (BRICK_SIZE - 1)) * width + (brick_x - OFFSET + narrowed_brick_id_x * (BRICK_SIZE - 1));
                                 if (full_data_index < full_data.Length)
                                 {
                                     full_data[full_data_index] = new_data[src_buffer_index];
@@ -794,7 +794,7 @@ namespace Diva.Scene
                                 brick_4_channel_data[4 * dst_buffer_index + 2] = high_channel_1;
                                 brick_4_channel_data[4 * dst_buffer_index + 3] = high_channel_2;
 
-                                int full_data_index = (brick_z - OFFSET + narrowed_brick_id_z * BRICK_SIZE) * (height * width) + (brick_y - OFFSET + narrowed_brick_id_y * BRICK_SIZE) * width + (brick_x - OFFSET + narrowed_brick_id_x * BRICK_SIZE);
+                                int full_data_index = (brick_z - OFFSET + narrowed_brick_id_z * (BRICK_SIZE - 1)) * (height * width) + (brick_y - OFFSET + narrowed_brick_id_y * (BRICK_SIZE - 1)) * width + (brick_x - OFFSET + narrowed_brick_id_x * (BRICK_SIZE - 1));
                                 // For 16-bit volumes full_data receives the scaled new value, two
                                 // bytes per voxel, low byte first.
                                 if (2 * full_data_index + 1 < full_data.Length)
