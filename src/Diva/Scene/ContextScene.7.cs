@@ -438,7 +438,10 @@ namespace Diva.Scene
                     // and rotations that include the new connection.
                     SplineSegment spline_segment = null;
                     GetSpline(render_resource_handle, ref spline_segment);
-                    OnSplinePanelUpdate(render_resource_handle, spline_segment._volume_positions.ToArray(), spline_segment._local_rotations.ToArray());
+                    if (spline_segment != null)
+                    {
+                        OnSplinePanelUpdate?.Invoke(render_resource_handle, spline_segment._volume_positions.ToArray(), spline_segment._local_rotations.ToArray());
+                    }
                     OnUpdateWidgetPanelData?.Invoke(render_resource_handle, WidgetType.Spline);
                     break;
                 case TrackpadPosition.East:
