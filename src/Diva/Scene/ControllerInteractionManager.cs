@@ -625,7 +625,7 @@ namespace Diva.Scene {
                     }
                     return;
                 } else if (_collision_parameters._colliding_object != colliding_object) {
-                    OnLaserExit(colliding_object);
+                    OnLaserExit(_collision_parameters._colliding_object);
 
                     if (_collision_parameters.Update(
                                 colliding_object,
@@ -746,7 +746,7 @@ namespace Diva.Scene {
                 // instead, and that only acts when inside a volume.
                 if (!_collision_parameters._laser_pointed_outside &&
                         !_collision_parameters._controller_inside_volume &&
-                        _controller_callback.OnTriggerDownAndLaser != null) {
+                        _controller_callback?.OnTriggerDownAndLaser != null) {
                     _controller_callback.OnTriggerDownAndLaser(
                                 source, _collision_parameters);
                 } else {
@@ -765,7 +765,7 @@ namespace Diva.Scene {
                     }
                     // The callback's collision handler fires only while inside a volume.
                     if (_collision_parameters._controller_inside_volume &&
-                        _controller_callback.OnTriggerDownAndCollision != null) {
+                        _controller_callback?.OnTriggerDownAndCollision != null) {
                         _controller_callback.OnTriggerDownAndCollision(
                                 source, _collision_parameters);
                     }
@@ -799,7 +799,7 @@ namespace Diva.Scene {
 
                 if (!_collision_parameters._laser_pointed_outside &&
                         !_collision_parameters._controller_inside_volume &&
-                        _controller_callback.OnTriggerUpAndLaser != null) {
+                        _controller_callback?.OnTriggerUpAndLaser != null) {
                     _controller_callback.OnTriggerUpAndLaser(
                             source, _collision_parameters);
                 } else {
@@ -817,7 +817,7 @@ namespace Diva.Scene {
                                 _collision_parameters);
                     }
                     if (_collision_parameters._controller_inside_volume &&
-                            _controller_callback.OnTriggerUpAndCollision != null) {
+                            _controller_callback?.OnTriggerUpAndCollision != null) {
                          _controller_callback.OnTriggerUpAndCollision(
                                 source, _collision_parameters);
                         return;
