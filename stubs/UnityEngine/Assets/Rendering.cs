@@ -40,6 +40,14 @@ namespace UnityEngine
 
         public int[] GetIndices(int submesh) => _submeshes[submesh].indices;
 
+        // Empties the vertex data and the indices of every submesh.
+        public void Clear()
+        {
+            vertices = normals = new Vector3[0];
+            uv = uv2 = uv3 = uv4 = new Vector2[0];
+            for (int i = 0; i < _submeshes.Count; i++) _submeshes[i] = (new int[0], _submeshes[i].topology);
+        }
+
         internal IEnumerable<int[]> Triangles()
         {
             foreach (var (indices, topology) in _submeshes)

@@ -456,7 +456,7 @@ namespace Diva.Scene.Film.Spline
 
             if (pos < 0)
             {
-                corrected_pos = 0;
+                corrected_pos = this._spline_segment._volume_positions.Count - 1;
             }
             else
             {
@@ -547,6 +547,9 @@ namespace Diva.Scene.Film.Spline
                     GameObject last = this._spline_segment._spline_scripts[this._spline_segment._spline_scripts.Count - 1].gameObject;
                     this._spline_segment._spline_scripts.RemoveAt(this._spline_segment._spline_scripts.Count - 1);
                     Destroy(last);
+
+                    if (this._spline_segment._volume_positions.Count < 4) this._spline_segment._spline_section.GetComponent<MeshFilter>().mesh.Clear();
+                    DrawSpline();
                 }
 
                 this._segment_initiated = true;
