@@ -93,7 +93,7 @@ namespace Diva.Scene.Interact.Cropper{
                 _convex_hull_array[i]._root_go = new GameObject("Label " + i.ToString());
                 _convex_hull_array[i]._root_go.transform.SetParent(_root_gameobject.transform);
                 _convex_hull_array[i]._root_go.transform.localScale = Vector3.one;
-                _convex_hull_array[i]._root_go.transform.rotation = Quaternion.identity;
+                _convex_hull_array[i]._root_go.transform.localRotation = Quaternion.identity;
                 _convex_hull_array[i]._root_go.transform.localPosition = Vector3.zero;
 
                 // Create convex hull instance
@@ -237,9 +237,14 @@ namespace Diva.Scene.Interact.Cropper{
                 return;
             }
 
-            // The mesh always comes from the ConvexHull of the current label, whatever list is
-            // passed in.
-            mesh = _convex_hull_array[_current_label]._convex_hull.GenerateMesh(positions.ToArray());
+            // The mesh comes from the ConvexHull of the label that owns the list passed in, or
+            // the current label when no label owns it.
+            int hull_index = (int)_current_label;
+            for(int i = 0; i < _convex_hull_array.Length; i++){
+                if(_convex_hull_array[i]._local_positions == positions)
+                    hull_index = i;
+            }
+            mesh = _convex_hull_array[hull_index]._convex_hull.GenerateMesh(positions.ToArray());
             
             // Update the icon
             Globals.GetControllerWidgetManager()?.SetIcon(ControllerIcon.East, Diva.Interface.IconCache.GetIcon("tag"), Constants.LABEL_COLORS[(int)_current_label]);
@@ -343,7 +348,7 @@ namespace Diva.Scene.Interact.Cropper{
             // Check if a save request has been called
             if(_save_request){
                 // Check if the rasterization thread has ever been called
-                if(_convex_hull_rasterizer == null)
+                if(_convex_hull_rasterizer == null && _convex_hull_saver == null)
                     RasterizeConvexHull();
 
                 // Check if the rasterization is finished
