@@ -115,7 +115,7 @@ namespace Diva.Scene.Measure.Volumetry
                 _volumetry_array[i]._root_go = new GameObject("Label " + i);
                 _volumetry_array[i]._root_go.transform.SetParent(_root_gameobject.transform);
                 _volumetry_array[i]._root_go.transform.localScale = Vector3.one;
-                _volumetry_array[i]._root_go.transform.rotation = Quaternion.identity;
+                _volumetry_array[i]._root_go.transform.localRotation = Quaternion.identity;
                 _volumetry_array[i]._root_go.transform.localPosition = Vector3.zero;
             }
         }
