@@ -230,6 +230,10 @@ namespace Diva.Scene
 				_button_released = true;
 				SetInteracting(false);
 			}
+			if (Input.GetMouseButtonUp(1))
+			{
+				SetInteracting(false);
+			}
 			if (r_click && IsInteracting())
 			{
 				// The volume's screen depth is fixed at the right click, so the drag stays in a
@@ -298,6 +302,7 @@ namespace Diva.Scene
 			{
 				if (_volume == _diva_render_resource_handle._volume)
 				{
+					_previous_position = Globals._camera.transform.position;
 					Vector3 new_position = Globals._camera.transform.position + Globals._camera.transform.forward * _scroll_speed;
 
 					// The camera advances only while the volume stays in front of it along the
