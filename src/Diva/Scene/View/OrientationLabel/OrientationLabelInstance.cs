@@ -49,6 +49,7 @@ namespace Diva.Scene.View.OrientationLabel {
             _orientation_script = _orientation_label.GetComponent<OrientationLabelScript>();
             // (0, 0, -0.5) is the centre of the front face of a unit cube in the root's space.
             _orientation_script.transform.localPosition = new Vector3(0, 0, -0.5f);
+            ChangeOrientationLabelPosition(_box_face);
 
             // Volumes without an orientation get no label at all.
             _root_gameobject.SetActive(_render_volume_info._volume_orientation != ImageOrientation.None);
@@ -56,7 +57,7 @@ namespace Diva.Scene.View.OrientationLabel {
         public override void Enable()
         {
             // Re-syncs with the box, which may have been moved or scaled since Setup.
-            _root_gameobject.transform.localScale = _render_volume_info._surrounding_box.transform.lossyScale;
+            _root_gameobject.transform.localScale = _render_volume_info._surrounding_box.transform.localScale;
             _root_gameobject.transform.rotation = _render_volume_info._surrounding_box.transform.rotation;
             _root_gameobject.transform.position = _render_volume_info._surrounding_box.transform.position;
             _root_gameobject.transform.SetParent(_render_volume_info._surrounding_box.parent);
