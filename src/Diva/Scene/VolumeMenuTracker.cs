@@ -79,6 +79,7 @@ namespace Diva.Scene {
 
                 _timer = 0.0f;
                 _deactivate_lerping = true;
+                _activate_lerping = false;
                 _volume_transform?.GetComponent<Draggable>().SetBoxUnselected();
             }
 
