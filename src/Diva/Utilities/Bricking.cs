@@ -58,6 +58,8 @@ namespace Diva.Utilities
             uint z_segments = (uint)System.Math.Ceiling((float)depth / brick_size);
             depth += brick_overlap * (z_segments - 1);
             info._z_bricks = (uint)System.Math.Ceiling((float)depth / brick_size);
+            info._brick_size = brick_size;
+            info._brick_overlap = brick_overlap;
 
             return 0;
         }
