@@ -135,6 +135,8 @@ namespace Tests.Start
                     slice[0x00200011] = ("IS", DicomSeriesTests.Text(series.ToString()));
                     // The slices' instance numbers, not their files' names, give their order.
                     slice[0x00200013] = ("IS", DicomSeriesTests.Text((2 - z).ToString()));
+                    // The intercept is a decimal string, which scanners often write with a fraction.
+                    slice[0x00281052] = ("DS", DicomSeriesTests.Text("-1024.0"));
                     DicomSeriesTests.WriteDicom(Path.Combine(folder, $"s{series}-{z}.dcm"), slice);
                 }
 

@@ -198,7 +198,7 @@ namespace Diva.Utilities
                 
                 // intercept is an unsigned 16-bit integer value. It's retrieved as if it were SIGNED, meaning
                 // a negative value (corresponding to signed) indicated that our sample was in the range of (1, 65536) instead of (-32768, 32768)
-                output._rescale_intercept = int.Parse(dataset.Get<string>(DicomTag.RescaleIntercept, "0"), System.Globalization.CultureInfo.InvariantCulture);
+                output._rescale_intercept = (System.Int32)System.Math.Round(double.Parse(dataset.Get<string>(DicomTag.RescaleIntercept, "0"), System.Globalization.CultureInfo.InvariantCulture));
 
                 // Capping value
                 output._pixel_padding_value = ((output._pixel_padding_value == 65536) ? 62512 : output._pixel_padding_value );
