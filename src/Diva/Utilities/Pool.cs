@@ -109,6 +109,7 @@ namespace Diva.Utilities
                 _freelist_dequeue = _capacity; // Set the dequeue to our initial capacity space (i.e. ignore the enqueued indices)
             }
 
+            new_freelist[_freelist_enqueue] = _capacity; // Link the old tail to the start of the new region
             _freelist_enqueue = new_size - 1;       // Set our enqueue index to our new size
 
             // Reassign our pointers...
