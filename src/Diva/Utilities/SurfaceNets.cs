@@ -33,6 +33,7 @@ namespace Diva.Utilities
             _normals.Clear();
             _indices.Clear();
 
+            _mesh.Clear();
             // 32-bit indices lift the 65,535-vertex limit of the default 16-bit format.
             _mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 
@@ -100,7 +101,7 @@ namespace Diva.Utilities
                         // visited earlier. Every cell around a crossing edge has mixed corners, so
                         // none was skipped. flip reverses winding when corner 0 is the filled
                         // side.
-                        if (y > 0 && z > 0 && (values[0] > _min_threshold != values[1] > _min_threshold))
+                        if (y > min_dimensions.y && z > min_dimensions.z && (values[0] > _min_threshold != values[1] > _min_threshold))
                         {
                             Quad(flip,
                                 cube_indexes[Offset3DSlab(new Vector3Int(x, y, z) - min_dimensions, dimensions)],
@@ -108,7 +109,7 @@ namespace Diva.Utilities
                                 cube_indexes[Offset3DSlab(new Vector3Int(x, y - 1, z - 1) - min_dimensions, dimensions)],
                                 cube_indexes[Offset3DSlab(new Vector3Int(x, y - 1, z) - min_dimensions, dimensions)]);
                         }
-                        if (x > 0 && z > 0 && (values[0] > _min_threshold != values[2] > _min_threshold))
+                        if (x > min_dimensions.x && z > min_dimensions.z && (values[0] > _min_threshold != values[2] > _min_threshold))
                         {
                             Quad(flip,
                                 cube_indexes[Offset3DSlab(new Vector3Int(x, y, z) - min_dimensions, dimensions)],
@@ -116,7 +117,7 @@ namespace Diva.Utilities
                                 cube_indexes[Offset3DSlab(new Vector3Int(x - 1, y, z - 1) - min_dimensions, dimensions)],
                                 cube_indexes[Offset3DSlab(new Vector3Int(x, y, z - 1) - min_dimensions, dimensions)]);
                         }
-                        if (x > 0 && y > 0 && (values[0] > _min_threshold != values[4] > _min_threshold))
+                        if (x > min_dimensions.x && y > min_dimensions.y && (values[0] > _min_threshold != values[4] > _min_threshold))
                         {
                             Quad(flip,
                                 cube_indexes[Offset3DSlab(new Vector3Int(x, y, z) - min_dimensions, dimensions)],
