@@ -310,12 +310,12 @@ namespace Diva.Utilities
             if (Wrapper.TIFFSetDirectory(file, start_frame * (depth * 2)) == -1) return -1;
 
             for (int d = 0; d < depth; ++d) {
-                ReadDirectory(file, d, 2, 0, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 2, 0, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Step to the second channel's directory of the same slice.
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 2, 1, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 2, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
@@ -341,11 +341,11 @@ namespace Diva.Utilities
 
                 if (Wrapper.TIFFSetDirectory(file, start_frame * 2) == -1) return -1;
 
-                ReadDirectory(file, d, 2, 0, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 2, 0, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 2, 1, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 2, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
@@ -373,15 +373,15 @@ namespace Diva.Utilities
 
                 if (Wrapper.TIFFSetDirectory(file, start_frame * 3) == -1) return -1;
 
-                ReadDirectory(file, d, 3, 0, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 3, 0, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 3, 1, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 3, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 3, 2, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 3, 2, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
@@ -406,15 +406,15 @@ namespace Diva.Utilities
             if (Wrapper.TIFFSetDirectory(file, start_frame * (depth * 3)) == -1) return -1;
 
             for (int d = 0; d < depth; ++d) {
-                ReadDirectory(file, d, 3, 0, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 3, 0, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 3, 1, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 3, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 3, 2, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 3, 2, height, scanline_size, scanline, output_data) == -1) return -1;
                 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
@@ -440,19 +440,19 @@ namespace Diva.Utilities
 
                 if (Wrapper.TIFFSetDirectory(file, start_frame * 4) == -1) return -1;
 
-                ReadDirectory(file, d, 4, 0, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 0, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 4, 1, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 4, 2, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 2, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 4, 3, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 3, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
@@ -477,19 +477,19 @@ namespace Diva.Utilities
             if (Wrapper.TIFFSetDirectory(file, start_frame * (depth * 4)) == -1) return -1;
 
             for (int d = 0; d < depth; ++d) {
-                ReadDirectory(file, d, 4, 0, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 0, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 4, 1, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 4, 2, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 2, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                ReadDirectory(file, d, 4, 3, height, scanline_size, scanline, output_data);
+                if (ReadDirectory(file, d, 4, 3, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
@@ -513,11 +513,11 @@ namespace Diva.Utilities
             if (Wrapper.TIFFSetDirectory(file, start_frame * (depth * 2)) == -1) return -1;
 
             for (int d = 0; d < depth; ++d) {
-                Read16bitDoubleChannelDirectory(file, d, 0, height, scanline_size, scanline, output_data);
+                if (Read16bitDoubleChannelDirectory(file, d, 0, height, scanline_size, scanline, output_data) == -1) return -1;
                 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                Read16bitDoubleChannelDirectory(file, d, 1, height, scanline_size, scanline, output_data);
+                if (Read16bitDoubleChannelDirectory(file, d, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
@@ -543,11 +543,11 @@ namespace Diva.Utilities
 
                 if (Wrapper.TIFFSetDirectory(file, start_frame * 2) == -1) return -1;
 
-                Read16bitDoubleChannelDirectory(file, d, 0, height, scanline_size, scanline, output_data);
+                if (Read16bitDoubleChannelDirectory(file, d, 0, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 if (Wrapper.TIFFReadDirectory(file) == -1) return -1;
 
-                Read16bitDoubleChannelDirectory(file, d, 1, height, scanline_size, scanline, output_data);
+                if (Read16bitDoubleChannelDirectory(file, d, 1, height, scanline_size, scanline, output_data) == -1) return -1;
 
                 // Update the percentage for each slice...
                 Marshal.WriteInt32(percentage, (int)(((float)d / (float)depth) * 100));
