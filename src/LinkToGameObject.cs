@@ -19,7 +19,7 @@ public class LinkToGameObject : MonoBehaviour
             transform.LookAt(Globals._camera.transform);
             
             // to make the line orient towards the camera.
-            direction_to_camera = Vector3.Normalize(Globals._camera.transform.localPosition - target.transform.localPosition);
+            direction_to_camera = Vector3.Normalize(Globals._camera.transform.position - target.transform.position);
             // Sits 1/50 of a unit from the target toward the camera so the marker is drawn in
             // front of it.
             transform.position = target.transform.position + direction_to_camera / 50;
