@@ -283,7 +283,7 @@ namespace OpenCL
         /// <param name="func_name">The function address to query.</param>
         /// <returns> The address of the extension function named by func_name for a given platform. Returns NULL if the function is not supported.</returns>
         [DllImport(Library, EntryPoint = "clGetExtensionFunctionAddressForPlatform")]
-        public static extern ErrorCode clGetExtensionFunctionAddressForPlatform(cl_platform_id platform, [MarshalAs(UnmanagedType.LPStr)] string func_name);
+        public static extern IntPtr clGetExtensionFunctionAddressForPlatform(cl_platform_id platform, [MarshalAs(UnmanagedType.LPStr)] string func_name);
 
         /// <summary>
         /// Retrieve the device and corresponding host timer values as a pair of atomically correlated unsigned 64-bit values. The first value 
@@ -982,7 +982,7 @@ namespace OpenCL
         /// <param name="errcode_ret">Returns an appropriate error code.</param>
         /// <returns>A valid program object.</returns>
         [DllImport(Library, EntryPoint = "clCreateProgramWithBinary")]
-        public static extern cl_program clCreateProgramWithBinary(cl_context context, uint num_devices, cl_device_id[] device_list, size_t lengths, byte[][] binaries, out ErrorCode[] binary_status, out ErrorCode errcode_ret);
+        public static extern cl_program clCreateProgramWithBinary(cl_context context, uint num_devices, cl_device_id[] device_list, size_t[] lengths, IntPtr[] binaries, [Out] ErrorCode[] binary_status, out ErrorCode errcode_ret);
 
         /// <summary>
         /// Creates a program object for a context, and loads the binary bits specified by binary into the program object.
@@ -1066,7 +1066,7 @@ namespace OpenCL
         /// <param name="errcode_ret">Returns an appropriate error code.</param>
         ///<returns>A valid non-zero program object.</returns>
         [DllImport(Library, EntryPoint = "clLinkProgram")]
-        public static extern ErrorCode clLinkProgram(cl_context context, uint num_devices, [In] [MarshalAs(UnmanagedType.LPArray)] cl_device_id[] device_list, [MarshalAs(UnmanagedType.LPStr)] string options, uint num_input_programs, [In] [MarshalAs(UnmanagedType.LPArray)] cl_program[] input_programs, IntPtr pfn_notify, IntPtr user_data, out ErrorCode errcode_ret);
+        public static extern cl_program clLinkProgram(cl_context context, uint num_devices, [In] [MarshalAs(UnmanagedType.LPArray)] cl_device_id[] device_list, [MarshalAs(UnmanagedType.LPStr)] string options, uint num_input_programs, [In] [MarshalAs(UnmanagedType.LPArray)] cl_program[] input_programs, IntPtr pfn_notify, IntPtr user_data, out ErrorCode errcode_ret);
 
         /// <summary>
         /// Registers a user callback function for a specific program object.
@@ -1262,7 +1262,7 @@ namespace OpenCL
         /// <param name="param_value_size_ret">The actual size in bytes of the data being queried by param_value.</param>
         /// <returns>A CL_SUCCESS if the function is executed successfully.</returns>
         [DllImport(Library, EntryPoint = "clGetKernelInfo")]
-        public static extern ErrorCode clGetKernelInfo(cl_kernel kernel, cl_kernel_info param_name, size_t param_value_size, out System.Text.StringBuilder param_value, [Out] IntPtr param_value_size_ret);
+        public static extern ErrorCode clGetKernelInfo(cl_kernel kernel, cl_kernel_info param_name, size_t param_value_size, [MarshalAs(UnmanagedType.LPStr)][Out] System.Text.StringBuilder param_value, [Out] IntPtr param_value_size_ret);
 
         /// <summary>
         /// Returns information about the kernel object.
@@ -1338,7 +1338,7 @@ namespace OpenCL
         /// <param name="param_value_size_ret">The actual size in bytes of the data being queried by param_value.</param>
         /// <returns>A CL_SUCCESS if the function is executed successfully.</returns>
         [DllImport(Library, EntryPoint = "clGetKernelArgInfo")]
-        public static extern ErrorCode clGetKernelArgInfo(cl_kernel kernel, uint arg_indx, cl_kernel_arg_info param_name, size_t param_value_size, out System.Text.StringBuilder param_value, [Out] IntPtr param_value_size_ret);
+        public static extern ErrorCode clGetKernelArgInfo(cl_kernel kernel, uint arg_indx, cl_kernel_arg_info param_name, size_t param_value_size, [MarshalAs(UnmanagedType.LPStr)][Out] System.Text.StringBuilder param_value, [Out] IntPtr param_value_size_ret);
 
         /// <summary>
         /// Returns information about the arguments of a kernel.
@@ -1375,7 +1375,7 @@ namespace OpenCL
         /// <param name="param_value">A pointer to memory where the appropriate result being queried is returned.</param>
         /// <param name="param_value_size_ret">The actual size in bytes of the data being queried by param_value.</param>
         [DllImport(Library, EntryPoint = "clGetKernelWorkGroupInfo")]
-        public static extern ErrorCode clGetKernelWorkGroupInfo(cl_kernel kernel, cl_device_id device, cl_kernel_work_group_info param_name, size_t param_value_size, [MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] out uint[] param_value, [Out] IntPtr param_value_size_ret);
+        public static extern ErrorCode clGetKernelWorkGroupInfo(cl_kernel kernel, cl_device_id device, cl_kernel_work_group_info param_name, size_t param_value_size, [MarshalAs(UnmanagedType.LPArray, SizeConst = 3)][Out] uint[] param_value, [Out] IntPtr param_value_size_ret);
 
         /// <summary>
         /// Return information about the kernel that is executed on a device.
@@ -1444,7 +1444,7 @@ namespace OpenCL
         /// <param name="param_value_size_ret">The actual size in bytes of data being queried by param_value.</param>
         /// <returns>CL_SUCCESS if function is executed successfully or a result detailing why not.</returns>
         [DllImport(Library, EntryPoint = "clGetKernelSubGroupInfo")]
-        public static extern ErrorCode clGetKernelSubGroupInfo(cl_kernel kernel, cl_device_id device, cl_kernel_sub_group_info param_name, size_t input_value_size, uint[][] input_value, size_t param_value_size, out uint[] param_value, [Out] IntPtr param_value_size_ret);
+        public static extern ErrorCode clGetKernelSubGroupInfo(cl_kernel kernel, cl_device_id device, cl_kernel_sub_group_info param_name, size_t input_value_size, uint[] input_value, size_t param_value_size, [Out] uint[] param_value, [Out] IntPtr param_value_size_ret);
 
         #endregion
 
