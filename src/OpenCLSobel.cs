@@ -22,6 +22,8 @@ public class OpenCLSobel : MonoBehaviour
 
     private WebCamTexture _WebcamTexture;
 
+    private bool setup_done;
+
     private cl_context context;
 
     private cl_command_queue queue;
@@ -56,17 +58,25 @@ public class OpenCLSobel : MonoBehaviour
 
         _WebcamTexture = new WebCamTexture();
         // Play comes before SetupCL, which sizes every image and buffer from the webcam's width
-        // and height.
+        // and height. SetupCL runs in Update once the first frame has arrived.
         _WebcamTexture.Play();
 
         OriginalGameObject.GetComponent<RawImage>().texture = _WebcamTexture;
-
-        SetupCL();
     }
 
     // Update is called once per frame
     void Update()
     {
+        if (!setup_done) {
+            if (!_WebcamTexture.didUpdateThisFrame) {
+                return;
+            }
+            setup_done = true;
+            SetupCL();
+            if (!this.gameObject.activeSelf) {
+                return;
+            }
+        }
         ProcessImage();
     }
 
@@ -279,12 +289,12 @@ public class OpenCLSobel : MonoBehaviour
             new size_t[] { (size_t)0, (size_t)0, (size_t)0 }, new size_t[] { (size_t)_WebcamTexture.width, (size_t)_WebcamTexture.height, (size_t)1 },
             (size_t)(_WebcamTexture.width * sizeof(Int32)), (size_t)0, input_pixels_pointer, 0, null, null);
 
+        input_pixels_handle.Free();
         if (error != ErrorCode.CL_SUCCESS) {
             Debug.LogError("Could not write to input image buffer!");
             Debug.LogError(error);
             return;
         }
-        input_pixels_handle.Free();
 
         // Set the kernel arguments
 

@@ -138,7 +138,10 @@ namespace UnityEngine
 
         public WebCamTexture() { Init(WIDTH, HEIGHT, 1, TextureFormat.RGBA32); }
 
-        public void Play() { }
+        // A playing camera is taken to deliver a frame every frame.
+        public bool didUpdateThisFrame { get; private set; }
+
+        public void Play() { didUpdateThisFrame = true; }
 
         public Color32[] GetPixels32()
         {
