@@ -72,7 +72,7 @@ namespace Diva.Scene.Measure.Counter
                 _count_array[i]._root_go = new GameObject("Label " + i);
                 _count_array[i]._root_go.transform.SetParent(_root_gameobject.transform);
                 _count_array[i]._root_go.transform.localScale = Vector3.one;
-                _count_array[i]._root_go.transform.rotation = Quaternion.identity;
+                _count_array[i]._root_go.transform.localRotation = Quaternion.identity;
                 _count_array[i]._root_go.transform.localPosition = Vector3.zero;
             }
         }
