@@ -243,12 +243,12 @@ namespace Diva.Scene.View.DesktopClipper
             }
 
             // Set up the root gameobject reference frame
-            _root_gameobject.transform.localScale = _render_volume_info._surrounding_box.transform.lossyScale;
+            _root_gameobject.transform.localScale = _render_volume_info._surrounding_box.transform.localScale;
             _root_gameobject.transform.rotation = _render_volume_info._surrounding_box.transform.rotation;
             _root_gameobject.transform.position = _render_volume_info._surrounding_box.transform.position;
             // Re-syncs the frame to the box, which may have moved, turned or been rescaled
-            // meanwhile. The order matches Setup: world values first, then a reparent that keeps
-            // them.
+            // meanwhile. Setup already put the root beside the box, so it takes the box's local
+            // scale; rotation and position are world values, which the reparent keeps.
             _root_gameobject.transform.SetParent(_render_volume_info._surrounding_box.parent);
         }
 
