@@ -20,7 +20,7 @@ namespace Diva.Interface
 			_feature_label.text = filter_type + "";
 			_toggle.group = toggle_group;
 
-			transform.SetParent( parent );
+			transform.SetParent( parent, false );
 		}
 
 		public Volume.FeatureType GetFilter()

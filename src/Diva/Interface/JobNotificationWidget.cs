@@ -38,7 +38,7 @@ namespace Diva.Interface
             }
 
             Notification entry = new Notification { _text = Instantiate(_notification_prefab), _label = text, _progress = progress };
-            entry._text.transform.SetParent(transform);
+            entry._text.transform.SetParent(transform, false);
             _notifications.Add(notification._id, entry);
             ShowProgress(entry);
             return (int)status;

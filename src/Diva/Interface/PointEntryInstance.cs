@@ -28,7 +28,7 @@ namespace Diva.Interface
             _z.text = volume_position.z.ToString("0.0");
             _distance.text = distance.ToString("0.0");
 
-            transform.SetParent(parent);
+            transform.SetParent(parent, false);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Diva.Interface
             // The stored number is zero-based while the label is one-based, so ruler 0 reads "1".
             _ruler_number_text.text = (ruler_number + 1).ToString();
             _toggle.group = toggle_group;
-            this.transform.SetParent(parent_transform);
+            this.transform.SetParent(parent_transform, false);
         }
 
         public void SetPointEntry(int point_number, Vector3 volume_position, float distance)

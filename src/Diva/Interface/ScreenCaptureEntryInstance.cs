@@ -43,7 +43,7 @@ namespace Diva.Interface
             _outline_image.rectTransform.sizeDelta = new Vector2(thumbnail_rect.width * normalized_dimensions.x, thumbnail_rect.height * normalized_dimensions.y);
             _thumbnail_image.texture = texture;
 
-            this.transform.SetParent(parent);
+            this.transform.SetParent(parent, false);
         }
 
         private void ScreenCaptureDelete()

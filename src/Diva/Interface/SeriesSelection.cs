@@ -62,7 +62,7 @@ namespace Diva.Interface
 		{
 			// instantiate entry
 			GameObject series_entry_go = Instantiate(_series_entry_prefab);
-			series_entry_go.transform.SetParent(_series_parent.transform);
+			series_entry_go.transform.SetParent(_series_parent.transform, false);
 
 			// increase series entries height and resize parent
 			series_content_height += series_entry_go.GetComponent<RectTransform>().rect.height;

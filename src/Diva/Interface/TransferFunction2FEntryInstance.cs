@@ -25,7 +25,7 @@ namespace Diva.Interface
             _feature_label.text = filter_type.ToString();
             // Sharing the ToggleGroup makes the entries mutually exclusive.
             _toggle.group = toggle_group;
-            transform.SetParent(parent);
+            transform.SetParent(parent, false);
         }
     }
 }

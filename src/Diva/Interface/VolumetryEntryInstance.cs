@@ -57,7 +57,7 @@ namespace Diva.Interface
 
             _toggle.group = toggle_group;
 
-            transform.SetParent(parent);
+            transform.SetParent(parent, false);
         }
 
         void VolumetryDelete()
