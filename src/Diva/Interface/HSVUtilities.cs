@@ -29,18 +29,17 @@ namespace Diva.Interface
         public static Color HSLColor(float hue, float saturation, float luminosity)
         {
             float red = 0f;
-            float blue = 0f;
             float green = 0f;
+            float blue = 0f;
 
             // Zero lightness stays black. Zero saturation gives a grey equal to the lightness.
             if (luminosity != 0f)
             {
                 if (saturation == 0f)
                 {
-                    float num = luminosity;
-                    green = num;
-                    blue = num;
-                    red = num;
+                    blue = luminosity;
+                    green = luminosity;
+                    red = luminosity;
                 }
                 else
                 {
@@ -50,12 +49,12 @@ namespace Diva.Interface
                     // Values go into Color in argument order: hue+1/3 feeds r, hue feeds g and
                     // hue−1/3 feeds b.
                     red = GetColorComponent(temp1, temp2, hue + 0.33333334f);
-                    blue = GetColorComponent(temp1, temp2, hue);
-                    green = GetColorComponent(temp1, temp2, hue - 0.33333334f);
+                    green = GetColorComponent(temp1, temp2, hue);
+                    blue = GetColorComponent(temp1, temp2, hue - 0.33333334f);
                 }
             }
 
-            return new Color(red, blue, green, 1f);
+            return new Color(red, green, blue, 1f);
         }
 
         /// <summary>
