@@ -1163,8 +1163,8 @@ namespace Diva.Export {
                 cp_array._clipper_parameters[i] = cp;
             }
 
-            string json_convex_array = JsonUtility.ToJson(cp_array);
-            writer.WriteLine(json_convex_array);
+            string json_clipper_array = JsonUtility.ToJson(cp_array);
+            writer.WriteLine(json_clipper_array);
             writer.Close();
             return ExportStatus.SUCCESS;
         }
@@ -1186,9 +1186,9 @@ namespace Diva.Export {
             catch (DirectoryNotFoundException) {
                 return ExportStatus.FILE_DOES_NOT_EXIST;
             }
-            string json_counter_array = reader.ReadToEnd();
+            string json_clipper_array = reader.ReadToEnd();
             reader.Close();
-            ClipperArray clipper_array = JsonUtility.FromJson<ClipperArray>(json_counter_array);
+            ClipperArray clipper_array = JsonUtility.FromJson<ClipperArray>(json_clipper_array);
             // JsonUtility returns null for input it cannot read as an object, such as an empty
             // file. That case is reported as INVALID_FILE.
             if (clipper_array == null) {
@@ -1243,9 +1243,9 @@ namespace Diva.Export {
             catch (DirectoryNotFoundException) {
                 return ExportStatus.FILE_DOES_NOT_EXIST;
             }
-            string json_counter_array = reader.ReadToEnd();
+            string json_convex_array = reader.ReadToEnd();
             reader.Close();
-            ConvexHullArray convex_array = JsonUtility.FromJson<ConvexHullArray>(json_counter_array);
+            ConvexHullArray convex_array = JsonUtility.FromJson<ConvexHullArray>(json_convex_array);
 
             // Hull points are local positions and are copied without any bounds check against the
             // volume.
