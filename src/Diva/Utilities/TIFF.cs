@@ -564,24 +564,23 @@ namespace Diva.Utilities
         }
 
         /// <summary>
-        /// Copies one directory, a single channel, into interleaved output. bytes_per_sample is
-        /// passed the channel count and acts as the stride between pixels; channel picks the byte
-        /// within each pixel.
+        /// Copies one directory, a single channel, into interleaved output. The channel count is
+        /// the stride between pixels; channel picks the byte within each pixel.
         /// </summary>
-        private static int ReadDirectory(TIFFFile file, int depth, int bytes_per_sample, int channel, uint height, int scanline_size, byte[] scanline, byte[] output_data) {
+        private static int ReadDirectory(TIFFFile file, int slice, int channels, int channel, uint height, int scanline_size, byte[] scanline, byte[] output_data) {
             for(int y = 0; y < height; y++) {
                 if (Wrapper.TIFFReadScanline(file, scanline, y) == -1) return -1;
 
                 // Example: scanline 100, height 50, stride 3, slice 2, row 1 gives 2*50*100*3 +
                 // 100*1*3 = 30300.
-                long addressing = (long)depth * height * scanline_size * bytes_per_sample + ((long)scanline_size * y * bytes_per_sample);
+                long addressing = (long)slice * height * scanline_size * channels + ((long)scanline_size * y * channels);
 
                 // Checks the whole row at once, up to its last written byte at (scanline_size - 1)
                 // * stride + channel. An empty row writes nothing and is not checked.
-                if (scanline_size > 0 && !FitsInOutput(addressing, (long)(scanline_size - 1) * bytes_per_sample + channel + 1, output_data)) return -1;
+                if (scanline_size > 0 && !FitsInOutput(addressing, (long)(scanline_size - 1) * channels + channel + 1, output_data)) return -1;
 
                 for(int x = 0; x < scanline_size; x++) {
-                    output_data[addressing + x * bytes_per_sample + channel] = scanline[x];
+                    output_data[addressing + x * channels + channel] = scanline[x];
                 }
             }
 
@@ -592,13 +591,13 @@ namespace Diva.Utilities
         /// Each 2-byte sample goes to a 4-byte output pixel at offset channel * 2, so every row
         /// doubles to 2 * scanline_size bytes. The two bytes keep the file's order.
         /// </summary>
-        private static int Read16bitDoubleChannelDirectory(TIFFFile file, int depth, int channel, uint height, int scanline_size, byte[] scanline, byte[] output_data) {
+        private static int Read16bitDoubleChannelDirectory(TIFFFile file, int slice, int channel, uint height, int scanline_size, byte[] scanline, byte[] output_data) {
             for (int y = 0; y < height; y++) {
                 if (Wrapper.TIFFReadScanline(file, scanline, y) == -1) return -1;
 
                 // Example: scanline 200, height 10, slice 1, row 3 gives 1*10*200*2 + 200*3*2 =
                 // 5200.
-                long addressing = (long)depth * height * scanline_size * 2 + ((long)scanline_size * y * 2);
+                long addressing = (long)slice * height * scanline_size * 2 + ((long)scanline_size * y * 2);
 
                 // x counts bytes in steps of 2, so an odd trailing byte is dropped.
                 for (int x = 0; x + 1 < scanline_size; x += 2) {
