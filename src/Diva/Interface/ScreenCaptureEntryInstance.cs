@@ -29,10 +29,10 @@ namespace Diva.Interface
         public void SetEntry(string file_path, Texture2D texture, Transform parent)
         {
             // Calculate where to place the image and the image's outline
-            float tex_height = Mathf.Max(texture.width, texture.height);
+            float longer_side = Mathf.Max(texture.width, texture.height);
             // Both sides are divided by the longer one, so the longer side becomes 1. For example,
             // 1920x1080 gives 1 x 0.5625.
-            Vector3 normalized_dimensions = new Vector3(texture.width, texture.height, 1f) / tex_height;
+            Vector3 normalized_dimensions = new Vector3(texture.width, texture.height, 1f) / longer_side;
             // This is read before any sizeDelta is set, so scaling starts from the prefab's rect.
             Rect thumbnail_rect = _thumbnail_image.transform.GetComponent<RectTransform>().rect;
 

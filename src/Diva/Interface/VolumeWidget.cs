@@ -876,8 +876,8 @@ namespace Diva.Interface {
             OnTransferFunction2FBlobRotationChange?.Invoke((T)_volume_id, blob_index, angle);
         }
 
-        private void TransferFunction2FBlobOpacityChange(uint blob_index, float angle) {
-            OnTransferFunction2FBlobOpacityChange?.Invoke((T)_volume_id, blob_index, angle);
+        private void TransferFunction2FBlobOpacityChange(uint blob_index, float delta) {
+            OnTransferFunction2FBlobOpacityChange?.Invoke((T)_volume_id, blob_index, delta);
         }
 
         private void TransferFunction2FAlphaChange(float alpha) {
