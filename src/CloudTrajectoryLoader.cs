@@ -57,7 +57,7 @@ public class CloudTrajectoryLoader : MonoBehaviour
         parent = p;
         V = volume;
         string[] lines = File.ReadAllLines(file_path);
-        List<List<float>> global = new List<List<float>>();
+        List<List<float>> column_values = new List<List<float>>();
         // new column will be initialized when reading file, it will read the first line to know the number of columns
         int column;
 
@@ -71,7 +71,7 @@ public class CloudTrajectoryLoader : MonoBehaviour
             column = lines[0].Split(Separator).Length;
             for (int i = 0; i < column; i++)
             {
-                global.Add(new List<float>());
+                column_values.Add(new List<float>());
             }
         }
 
@@ -107,15 +107,15 @@ public class CloudTrajectoryLoader : MonoBehaviour
                 {
                     // The cast cannot fail here, because allowAdding is true only when every entry
                     // was parsed.
-                    global[k].Add((float)toParse[k]);
+                    column_values[k].Add((float)toParse[k]);
                 }
             }
         }
 
         cloudDataList = new List<float[]>();
-        foreach (var lists in global)
+        foreach (var values in column_values)
         {
-            cloudDataList.Add(lists.ToArray());
+            cloudDataList.Add(values.ToArray());
         }
 
         newCloudPoint = CreateCloudPoint(cloudDataList, file_path);
@@ -137,7 +137,7 @@ public class CloudTrajectoryLoader : MonoBehaviour
 
         // Each entry is a column index, read by position through (int)DataDims in LoadCloudData.
         // The largest index here is 4, so the file needs at least five numeric columns.
-        int[] array = new int[9]{
+        int[] display_columns = new int[9]{
             2,
             3,
             4,
@@ -148,7 +148,7 @@ public class CloudTrajectoryLoader : MonoBehaviour
             0,
             0
         };
-        cloudDataRoot.globalMetaData.displayCollumnsConfiguration = array;
+        cloudDataRoot.globalMetaData.displayCollumnsConfiguration = display_columns;
         for (int i = 0; i < columnDataList.Count; i++)
         {
             ColumnMetadata colMeta = new ColumnMetadata();
@@ -171,14 +171,14 @@ public class CloudTrajectoryLoader : MonoBehaviour
             cloudDataRoot.CreatePointMetaData(i, 0f, -1);
             for (int j = 0; j < columnDataList.Count; j++)
             {
-                float num2 = columnDataList[j][i];
-                if (num2 < cloudDataRoot.globalMetaData.columnMetaDataList[j].MinValue)
+                float column_value = columnDataList[j][i];
+                if (column_value < cloudDataRoot.globalMetaData.columnMetaDataList[j].MinValue)
                 {
-                    cloudDataRoot.globalMetaData.columnMetaDataList[j].MinValue = num2;
+                    cloudDataRoot.globalMetaData.columnMetaDataList[j].MinValue = column_value;
                 }
-                if (num2 > cloudDataRoot.globalMetaData.columnMetaDataList[j].MaxValue)
+                if (column_value > cloudDataRoot.globalMetaData.columnMetaDataList[j].MaxValue)
                 {
-                    cloudDataRoot.globalMetaData.columnMetaDataList[j].MaxValue = num2;
+                    cloudDataRoot.globalMetaData.columnMetaDataList[j].MaxValue = column_value;
                 }
             }
             // This runs after every row, and only the pass after the last row lasts. For column
@@ -203,18 +203,18 @@ public class CloudTrajectoryLoader : MonoBehaviour
 
     public void LoadCloudData(CloudData cloud_data, string file_path = null, bool isJSON = false)
     {
-        int num = cloud_data.columnData[0].Length;
-        int[] indices = new int[num];
-        UnityEngine.Vector3[] array = new UnityEngine.Vector3[num];
-        float[] array2 = new float[num];
-        float[] array4 = new float[num];
-        float[] array5 = new float[num];
-        Color[] array6 = new Color[num];
+        int point_count = cloud_data.columnData[0].Length;
+        int[] indices = new int[point_count];
+        UnityEngine.Vector3[] point_positions = new UnityEngine.Vector3[point_count];
+        float[] point_intensities = new float[point_count];
+        float[] point_times = new float[point_count];
+        float[] point_trajectories = new float[point_count];
+        Color[] point_colors = new Color[point_count];
         List<Vector2> uv = new List<Vector2>();
         List<Vector2> uv_1 = new List<Vector2>();
         List<Vector2> uv2 = new List<Vector2>();
         List<Vector2> uv3 = new List<Vector2>();
-        Vector3[] array7 = new Vector3[num];
+        Vector3[] normed_positions = new Vector3[point_count];
         Debug.Log(cloud_data.globalMetaData.columnMetaDataList.Count);
 
         var columns = cloud_data.globalMetaData.displayCollumnsConfiguration;
@@ -244,7 +244,7 @@ public class CloudTrajectoryLoader : MonoBehaviour
         
         
         List<float> data_timeList = new List<float>();
-        float[] time_temp = new float[num];
+        float[] time_temp = new float[point_count];
         // Distinct plus Sort turns each time into its rank. Times 0.5, 0.2, 0.5 give the list
         // [0.2, 0.5] and frames 1, 0, 1.
         cloud_data.columnData[columns[(int)DataDims.time]].CopyTo(time_temp, 0);
@@ -259,77 +259,77 @@ public class CloudTrajectoryLoader : MonoBehaviour
             timeMapping.Add(data_timeList[i], i);
         }
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < point_count; i++)
         {
-            array[i] = new UnityEngine.Vector3(cloud_data.columnData[columns[(int) DataDims.x]][i],
+            point_positions[i] = new UnityEngine.Vector3(cloud_data.columnData[columns[(int) DataDims.x]][i],
                 cloud_data.columnData[columns[(int) DataDims.y]][i],
                 cloud_data.columnData[columns[(int) DataDims.z]][i]);
-            array5[i] = cloud_data.columnData[columns[(int) DataDims.trajectory]][i];
-            array4[i] = cloud_data.columnData[columns[(int) DataDims.time]][i];
+            point_trajectories[i] = cloud_data.columnData[columns[(int) DataDims.trajectory]][i];
+            point_times[i] = cloud_data.columnData[columns[(int) DataDims.time]][i];
             indices[i] = i;
             // transform into a volume normed array
-            array7[i] = Diva.Utilities.Math.VolumeToLocalPosition(array[i],
+            normed_positions[i] = Diva.Utilities.Math.VolumeToLocalPosition(point_positions[i],
                 this.V._volume_data._width, this.V._volume_data._height, this.V._volume_data._depth);
             // Here is where time is being map to the color mapping of the colormap
-            array6[i] = new Color((array4[i] - time_min) / (time_max - time_min),
-                (array4[i] - time_min) / time_max - time_min, (array4[i] - time_min) / time_max - time_min, 1f);
-            cloud_data.pointDataTable[i].position = array[i];
-            cloud_data.pointDataTable[i].normed_position = array7[i];
-            cloud_data.pointDataTable[i].intensity = array2[i];
-            cloud_data.pointDataTable[i].time = array4[i];
-            cloud_data.pointDataTable[i].frame = timeMapping[array4[i]];
-            cloud_data.pointDataTable[i].trajectory = array5[i];
+            point_colors[i] = new Color((point_times[i] - time_min) / (time_max - time_min),
+                (point_times[i] - time_min) / time_max - time_min, (point_times[i] - time_min) / time_max - time_min, 1f);
+            cloud_data.pointDataTable[i].position = point_positions[i];
+            cloud_data.pointDataTable[i].normed_position = normed_positions[i];
+            cloud_data.pointDataTable[i].intensity = point_intensities[i];
+            cloud_data.pointDataTable[i].time = point_times[i];
+            cloud_data.pointDataTable[i].frame = timeMapping[point_times[i]];
+            cloud_data.pointDataTable[i].trajectory = point_trajectories[i];
             // Only the red channel is kept as the point's colour index.
-            cloud_data.pointDataTable[i]._color_index = array6[i].r;
+            cloud_data.pointDataTable[i]._color_index = point_colors[i].r;
             uv.Add(new Vector2(cloud_data.pointDataTable[i].size, 0f));
             // The point index travels as a float. This is exact for whole numbers up to
             // 16,777,216.
             uv_1.Add(new Vector2(cloud_data.pointDataTable[i]._color_index, (float) i));
 
-            cloud_data.pointDataTable[i].depth = array[i].z;
-            float num13 = 0f;
-            float num14 = 0f;
+            cloud_data.pointDataTable[i].depth = point_positions[i].z;
+            float selected_flag = 0f;
+            float hidden_flag = 0f;
             // Selection and hidden flags go to the shader as 0 or 1.
             if (cloud_data.pointMetaDataTable[i].isSelected)
             {
-                num13 = 1f;
+                selected_flag = 1f;
             }
 
             if (cloud_data.pointMetaDataTable[i].isHidden)
             {
-                num14 = 1f;
+                hidden_flag = 1f;
             }
 
-            uv2.Add(new Vector2(num13, num14));
+            uv2.Add(new Vector2(selected_flag, hidden_flag));
             uv3.Add(new Vector2(cloud_data.pointDataTable[i].trajectory, cloud_data.pointDataTable[i].frame));
-            if (normXMax < array7[i].x)
+            if (normXMax < normed_positions[i].x)
             {
-                normXMax = array7[i].x;
+                normXMax = normed_positions[i].x;
             }
 
-            if (normXMin > array7[i].x)
+            if (normXMin > normed_positions[i].x)
             {
-                normXMin = array7[i].x;
+                normXMin = normed_positions[i].x;
             }
 
-            if (normZMax < array7[i].z)
+            if (normZMax < normed_positions[i].z)
             {
-                normZMax = array7[i].z;
+                normZMax = normed_positions[i].z;
             }
 
-            if (normZMin > array7[i].z)
+            if (normZMin > normed_positions[i].z)
             {
-                normZMin = array7[i].z;
+                normZMin = normed_positions[i].z;
             }
 
-            if (normYMax < array7[i].y)
+            if (normYMax < normed_positions[i].y)
             {
-                normYMax = array7[i].y;
+                normYMax = normed_positions[i].y;
             }
 
-            if (normYMin > array7[i].y)
+            if (normYMin > normed_positions[i].y)
             {
-                normYMin = array7[i].y;
+                normYMin = normed_positions[i].y;
             }
         }
 
@@ -358,11 +358,11 @@ public class CloudTrajectoryLoader : MonoBehaviour
         Debug.Log("NormedZMAX" + normZMax);
         if (file_path == null)
         {
-            cloud_data.globalMetaData.fileName = "Cloud - " + num + " points";
+            cloud_data.globalMetaData.fileName = "Cloud - " + point_count + " points";
         }
         else
         {
-            cloud_data.globalMetaData.fileName = Path.GetFileName(file_path) + " - " + num + " points";
+            cloud_data.globalMetaData.fileName = Path.GetFileName(file_path) + " - " + point_count + " points";
         }
 
         // Each axis range is divided by the largest one. Ranges 10, 5, 2 give (1, 0.5, 0.2), and
@@ -374,7 +374,7 @@ public class CloudTrajectoryLoader : MonoBehaviour
         cloud_data.globalMetaData.scale = Vector3.one;
         cloud_data.InitGlobalCloudConstant(xMax, xMin, yMax, yMin, zMax, zMin, intenMax, intenMin, time_max, time_min,
             10000000f, 0f);
-        LoadCloudMesh(cloud_data, array7, indices, uv.ToArray(), uv_1.ToArray(), uv2.ToArray(), uv3.ToArray());
+        LoadCloudMesh(cloud_data, normed_positions, indices, uv.ToArray(), uv_1.ToArray(), uv2.ToArray(), uv3.ToArray());
     }
 
     private void LoadCloudMesh(CloudData root, Vector3[] vertices, int[] indices,
