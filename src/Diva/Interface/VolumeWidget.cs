@@ -163,7 +163,7 @@ namespace Diva.Interface {
             _volume_widget_instance._widget_button.onClick.AddListener(
                 () => {
                     // The lambdas read the stored id field rather than a captured argument.
-                    OnVolumeSelection((T)_volume_id);
+                    OnVolumeSelection(_volume_id);
                 }
             );
 
@@ -181,7 +181,7 @@ namespace Diva.Interface {
                 () => {
                     // Delete always goes through the confirmation dialog, never straight to
                     // OnVolumeDeletion.
-                    VolumeDeletionDialog((T)_volume_id);
+                    VolumeDeletionDialog(_volume_id);
                 }
             );
 
@@ -314,12 +314,12 @@ namespace Diva.Interface {
             // the deletion handlers.
             Globals.YesNoCancelChoice("Save metadata?",
                 () => {
-                    OnSaveVolumeMetadata((T)volume_id);
-                    OnVolumeDeletion((T)volume_id);
+                    OnSaveVolumeMetadata(volume_id);
+                    OnVolumeDeletion(volume_id);
                 },
                 () => {
-                    OnDeleteVolumeMetadata((T)volume_id);
-                    OnVolumeDeletion((T)volume_id);
+                    OnDeleteVolumeMetadata(volume_id);
+                    OnVolumeDeletion(volume_id);
                 },
                 () => {
 
@@ -332,11 +332,11 @@ namespace Diva.Interface {
         /// With no subscribers the null-conditional invoke does nothing.
         /// </summary>
         private void EmitPointerEnterEvent() {
-            OnVolumeMouseEnter?.Invoke((T)_volume_id);
+            OnVolumeMouseEnter?.Invoke(_volume_id);
         }
 
         private void EmitPointerExitEvent() {
-            OnVolumeMouseLeave?.Invoke((T)_volume_id);
+            OnVolumeMouseLeave?.Invoke(_volume_id);
         }
 
         public void ActivateChannels(uint number_of_channels, bool single_channel = false) {
@@ -490,141 +490,141 @@ namespace Diva.Interface {
 
         private void JSONOpen(Enum widget_type_enum) {
             // These four relays are bound to each annotation icon in AddWidgetIcon.
-            OnVolumeJSONOpen?.Invoke((T)_volume_id, widget_type_enum);
+            OnVolumeJSONOpen?.Invoke(_volume_id, widget_type_enum);
         }
 
         private void JSONSave(Enum widget_type_enum) {
-            OnVolumeJSONSave?.Invoke((T)_volume_id, widget_type_enum);
+            OnVolumeJSONSave?.Invoke(_volume_id, widget_type_enum);
         }
 
         private void JSONExport(Enum widget_type_enum) {
-            OnVolumeJSONExport?.Invoke((T)_volume_id, widget_type_enum);
+            OnVolumeJSONExport?.Invoke(_volume_id, widget_type_enum);
         }
 
         private void JSONDelete(Enum widget_type_enum) {
-            OnVolumeJSONDelete?.Invoke((T)_volume_id, widget_type_enum);
+            OnVolumeJSONDelete?.Invoke(_volume_id, widget_type_enum);
         }
 
         // anotation widgets
 
         private void TaggerSaveMask(uint color_index) {
-            OnTaggerSaveMask?.Invoke((T)_volume_id, color_index);
+            OnTaggerSaveMask?.Invoke(_volume_id, color_index);
         }
 
         private void SelectorSaveMask(uint color_index) {
-            OnSelectorSaveMask?.Invoke((T)_volume_id, color_index);
+            OnSelectorSaveMask?.Invoke(_volume_id, color_index);
         }
 
         private void SelectorSaveErase(uint color_index) {
-            OnSelectorSaveErase?.Invoke((T)_volume_id, color_index);
+            OnSelectorSaveErase?.Invoke(_volume_id, color_index);
         }
 
         private void SelectorSaveCrop(uint color_index) {
-            OnSelectorSaveCrop?.Invoke((T)_volume_id, color_index);
+            OnSelectorSaveCrop?.Invoke(_volume_id, color_index);
         }
 
         private void SelectorCrop(uint color_index) {
-            OnSelectorCrop?.Invoke((T)_volume_id, color_index);
+            OnSelectorCrop?.Invoke(_volume_id, color_index);
         }
 
         private void SelectorErase(uint color_index) {
-            OnSelectorErase?.Invoke((T)_volume_id, color_index);
+            OnSelectorErase?.Invoke(_volume_id, color_index);
         }
 
         // volume panel
 
         private void VolumeToggleBox(bool active) {
-            OnVolumeToggleBox?.Invoke((T)_volume_id, active);
+            OnVolumeToggleBox?.Invoke(_volume_id, active);
         }
 
         private void VolumeToggleGrids(bool active) {
-            OnVolumeToggleGrids?.Invoke((T)_volume_id, active);
+            OnVolumeToggleGrids?.Invoke(_volume_id, active);
         }
 
         private void VolumeToggleScaler(bool active) {
-            OnVolumeToggleScaler?.Invoke((T)_volume_id, active);
+            OnVolumeToggleScaler?.Invoke(_volume_id, active);
         }
         private void VolumeToggleOrientationLabel(bool active) {
-            OnVolumeToggleOrientationLabel?.Invoke((T)_volume_id, active);
+            OnVolumeToggleOrientationLabel?.Invoke(_volume_id, active);
         }
 
         // player panel
 
         private void PlayerPlay() {
-            OnPlayerPlay?.Invoke((T)_volume_id);
+            OnPlayerPlay?.Invoke(_volume_id);
         }
 
         private void PlayerPause() {
-            OnPlayerPause?.Invoke((T)_volume_id);
+            OnPlayerPause?.Invoke(_volume_id);
         }
 
         private void PlayerNext() {
-            OnPlayerNext?.Invoke((T)_volume_id);
+            OnPlayerNext?.Invoke(_volume_id);
         }
 
         private void PlayerPrevious() {
-            OnPlayerPrevious?.Invoke((T)_volume_id);
+            OnPlayerPrevious?.Invoke(_volume_id);
         }
 
         private void PlayerFrame(uint frame) {
-            OnPlayerFrame?.Invoke((T)_volume_id, frame);
+            OnPlayerFrame?.Invoke(_volume_id, frame);
         }
 
         // spline panel
 
         private void SplinePlay() {
-            OnSplinePlay?.Invoke((T)_volume_id);
+            OnSplinePlay?.Invoke(_volume_id);
         }
 
         private void SplineStop() {
-            OnSplineStop?.Invoke((T)_volume_id);
+            OnSplineStop?.Invoke(_volume_id);
         }
 
         private void SplineSpeedChange(float speed) {
-            OnSplineSpeedChange?.Invoke((T)_volume_id, speed);
+            OnSplineSpeedChange?.Invoke(_volume_id, speed);
         }
 
         private void SplineDurationChange(float duration) {
-            OnSplineDurationChange?.Invoke((T)_volume_id, duration);
+            OnSplineDurationChange?.Invoke(_volume_id, duration);
         }
 
         private void SplineCameraLinkToggle(bool active) {
             // The file buttons follow the camera-link state. They are shown while the link is on
             // and hidden while it is off. The visibility is set before listeners are told.
             _volume_widget_instance._annotation_panel._file_buttons.SetActive(active);
-            OnSplineCameraLink?.Invoke((T)_volume_id, active);
+            OnSplineCameraLink?.Invoke(_volume_id, active);
         }
 
         private void SplineLoopToggle(bool active) {
-            OnSplineLoopToggle?.Invoke((T)_volume_id, active);
+            OnSplineLoopToggle?.Invoke(_volume_id, active);
         }
 
         // filter panel
 
         private void FilterApply(Enum filter) {
-            OnFilterApply?.Invoke((T)_volume_id, filter);
+            OnFilterApply?.Invoke(_volume_id, filter);
         }
 
         private void FilterReset() {
-            OnFilterReset?.Invoke((T)_volume_id);
+            OnFilterReset?.Invoke(_volume_id);
         }
 
         // trajectory panel
 
         private void OpenTrajectory() {
-            OnOpenTrajectory?.Invoke((T)_volume_id);
+            OnOpenTrajectory?.Invoke(_volume_id);
         }
         private void ExportTrajectory() {
-            OnExportTrajectory?.Invoke((T)_volume_id);
+            OnExportTrajectory?.Invoke(_volume_id);
         }
         /// <summary>
         /// The time step is sent as a range, with the lower bound first.
         /// </summary>
         private void TimeStepChange(float value_min, float value_max) {
-            OnTimeStepChange?.Invoke((T)_volume_id, value_min, value_max);
+            OnTimeStepChange?.Invoke(_volume_id, value_min, value_max);
         }
         private void PointSizeChange(float value) {
-            OnPointSizeChange?.Invoke((T)_volume_id, value);
+            OnPointSizeChange?.Invoke(_volume_id, value);
         }
 
         /// <summary>
@@ -638,73 +638,73 @@ namespace Diva.Interface {
         /// The payload is forwarded as given, without inspection.
         /// </summary>
         private void VoxelLearningTrain(object strings) {
-            OnVoxelLearningTrain?.Invoke((T)_volume_id, strings);
+            OnVoxelLearningTrain?.Invoke(_volume_id, strings);
         }
 
         private void VoxelLearningInfer(object strings) {
-            OnVoxelLearningInfer?.Invoke((T)_volume_id, strings);
+            OnVoxelLearningInfer?.Invoke(_volume_id, strings);
         }
 
         // parameters panel
 
         private void ParametersXScaleChange(float value) {
-            OnXScaleChange?.Invoke((T)_volume_id, value);
+            OnXScaleChange?.Invoke(_volume_id, value);
         }
 
         private void ParametersYScaleChange(float value) {
-            OnYScaleChange?.Invoke((T)_volume_id, value);
+            OnYScaleChange?.Invoke(_volume_id, value);
         }
 
         private void ParametersZScaleChange(float value) {
-            OnZScaleChange?.Invoke((T)_volume_id, value);
+            OnZScaleChange?.Invoke(_volume_id, value);
         }
 
         private void ParametersGlobalScaleChange(float value) {
-            OnGlobalScaleChange?.Invoke((T)_volume_id, value);
+            OnGlobalScaleChange?.Invoke(_volume_id, value);
         }
 
         private void ParametersBrightnessChange(float value) {
-            OnBrightnessChange?.Invoke((T)_volume_id, value);
+            OnBrightnessChange?.Invoke(_volume_id, value);
         }
 
         private void ParametersDiffuseChange(float value) {
-            OnDiffuseChange?.Invoke((T)_volume_id, value);
+            OnDiffuseChange?.Invoke(_volume_id, value);
         }
 
         private void ParametersQualityChange(uint value) {
-            OnQualityChange?.Invoke((T)_volume_id, value);
+            OnQualityChange?.Invoke(_volume_id, value);
         }
 
         private void ParametersBricksChange(uint value) {
-            OnBricksChange?.Invoke((T)_volume_id, value);
+            OnBricksChange?.Invoke(_volume_id, value);
         }
 
         // screen capture panel
 
         private void ScreenCaptureDelete(string file_path) {
-            OnScreenCaptureDelete?.Invoke((T)_volume_id, file_path);
+            OnScreenCaptureDelete?.Invoke(_volume_id, file_path);
         }
 
         // counter
 
         private void CounterDelete(int color_index, Vector3 position) {
-            OnCounterDelete?.Invoke((T)_volume_id, color_index, position);
+            OnCounterDelete?.Invoke(_volume_id, color_index, position);
         }
 
         // ruler
 
         private void RulerDelete(Vector3 position) {
-            OnRulerDelete?.Invoke((T)_volume_id, position);
+            OnRulerDelete?.Invoke(_volume_id, position);
         }
 
         // volumetry
 
         private void VolumetryDelete(int color_index, Vector3 position) {
-            OnVolumetryDelete?.Invoke((T)_volume_id, color_index, position);
+            OnVolumetryDelete?.Invoke(_volume_id, color_index, position);
         }
 
         private void SaveChannel(uint channel) {
-            OnVolumeChannelSave((T)_volume_id, channel);
+            OnVolumeChannelSave(_volume_id, channel);
         }
 
         // parameter panel
@@ -751,63 +751,63 @@ namespace Diva.Interface {
         private void TransferFunctionAbsorptionPointAddition(uint channel, float alpha, int iso_value) {
             // The transfer function relays keep the panel's argument order, with the id placed in
             // front.
-            OnTransferFunctionAbsorptionPointAddition?.Invoke((T)_volume_id, channel, alpha, iso_value);
+            OnTransferFunctionAbsorptionPointAddition?.Invoke(_volume_id, channel, alpha, iso_value);
         }
 
         private void TransferFunctionAbsorptionPointChange(uint channel, uint point_index, float alpha, int iso_value) {
-            OnTransferFunctionAbsorptionPointChange?.Invoke((T)_volume_id, channel, point_index, alpha, iso_value);
+            OnTransferFunctionAbsorptionPointChange?.Invoke(_volume_id, channel, point_index, alpha, iso_value);
         }
 
         private void TransferFunctionChannelChange(uint channel) {
-            OnVolumeChannelSelection?.Invoke((T)_volume_id, channel);
+            OnVolumeChannelSelection?.Invoke(_volume_id, channel);
         }
 
         private void TransferFunctionAbsorptionPointDeletion(uint channel, uint point_index) {
-            OnTransferFunctionAbsorptionPointDeletion?.Invoke((T)_volume_id, channel, point_index);
+            OnTransferFunctionAbsorptionPointDeletion?.Invoke(_volume_id, channel, point_index);
         }
 
         private void TransferFunctionAbsorptionPointParameterChange(uint channel, uint point_index, float delta, bool left_side) {
-            OnTransferFunctionAbsorptionPointParameterChange?.Invoke((T)_volume_id, channel, point_index, delta, left_side);
+            OnTransferFunctionAbsorptionPointParameterChange?.Invoke(_volume_id, channel, point_index, delta, left_side);
         }
 
         private void TransferFunctionChangeAbsorptionCurve(uint channel, Enum curve_type) {
-            OnTransferFunctionChangeAbsorptionCurve?.Invoke((T)_volume_id, channel, curve_type);
+            OnTransferFunctionChangeAbsorptionCurve?.Invoke(_volume_id, channel, curve_type);
         }
 
         private void TransferFunctionChannelAlphaChange(uint channel, float alpha) {
-            OnTransferFunctionChannelAlphaChange?.Invoke((T)_volume_id, channel, alpha);
+            OnTransferFunctionChannelAlphaChange?.Invoke(_volume_id, channel, alpha);
         }
 
         private void TransferFunctionColormapChange(uint channel, Color[] colormap, Enum transfer_function_type) {
-            OnTransferFunctionColormapChange?.Invoke((T)_volume_id, channel, colormap, transfer_function_type);
+            OnTransferFunctionColormapChange?.Invoke(_volume_id, channel, colormap, transfer_function_type);
         }
 
         private void TransferFunctionEmissionPointAddition(uint channel, Color color, int iso_value, Enum transfer_function_type) {
-            OnTransferFunctionEmissionPointAddition?.Invoke((T)_volume_id, channel, color, iso_value, transfer_function_type);
+            OnTransferFunctionEmissionPointAddition?.Invoke(_volume_id, channel, color, iso_value, transfer_function_type);
         }
 
         private void TransferFunctionEmissionPointChange(uint channel, uint point_index, int iso_value, Enum transfer_function_type) {
-            OnTransferFunctionEmissionPointChange?.Invoke((T)_volume_id, channel, point_index, iso_value, transfer_function_type);
+            OnTransferFunctionEmissionPointChange?.Invoke(_volume_id, channel, point_index, iso_value, transfer_function_type);
         }
 
         private void TransferFunctionEmissionPointColorChange(uint channel, uint point_index, Color color, Enum transfer_function_type) {
-            OnTransferFunctionEmissionPointColorChange?.Invoke((T)_volume_id, channel, point_index, color, transfer_function_type);
+            OnTransferFunctionEmissionPointColorChange?.Invoke(_volume_id, channel, point_index, color, transfer_function_type);
         }
 
         private void TransferFunctionEmissionPointDeletion(uint channel, uint point_index) {
-            OnTransferFunctionEmissionPointDeletion?.Invoke((T)_volume_id, channel, point_index);
+            OnTransferFunctionEmissionPointDeletion?.Invoke(_volume_id, channel, point_index);
         }
 
         private void TransferFunctionEmissionPointOpacityChange(uint channel, uint point_index, float delta, Enum transfer_function_type) {
-            OnTransferFunctionEmissionPointOpacityChange?.Invoke((T)_volume_id, channel, point_index, delta, transfer_function_type);
+            OnTransferFunctionEmissionPointOpacityChange?.Invoke(_volume_id, channel, point_index, delta, transfer_function_type);
         }
 
         private void TransferFunctionMouseLeave() {
-            OnTransferFunctionMouseLeave?.Invoke((T)_volume_id);
+            OnTransferFunctionMouseLeave?.Invoke(_volume_id);
         }
 
         private void TransferFunctionLockInitialization(uint channel, bool status) {
-            OnTransferFunctionLockInitialization?.Invoke((T)_volume_id, channel, status);
+            OnTransferFunctionLockInitialization?.Invoke(_volume_id, channel, status);
         }
 
         /// <summary>
@@ -815,78 +815,78 @@ namespace Diva.Interface {
         /// in the same order.
         /// </summary>
         private void TransferFunctionLockSamplingChange(uint channel, Texture2D color_texture, float right_sampling_rate, float left_sampling_rate) {
-            OnTransferFunctionLockSamplingChange?.Invoke((T)_volume_id, channel, color_texture, right_sampling_rate, left_sampling_rate);
+            OnTransferFunctionLockSamplingChange?.Invoke(_volume_id, channel, color_texture, right_sampling_rate, left_sampling_rate);
         }
 
         private void TransferFunctionLockEmissionPointColorChange(uint channel) {
-            OnTransferFunctionLockEmissionPointColorChange?.Invoke((T)_volume_id, channel);
+            OnTransferFunctionLockEmissionPointColorChange?.Invoke(_volume_id, channel);
         }
 
         // transfer function 2f panel
 
         private void TransferFunction2F() {
-            OnTransferFunction2F?.Invoke((T)_volume_id);
+            OnTransferFunction2F?.Invoke(_volume_id);
         }
 
         /// <summary>
         /// In the 2F relays the first index names a blob, not a channel.
         /// </summary>
         private void TransferFunction2FEmissionPointAddition(uint blob_index, int value, Color color) {
-            OnTransferFunction2FEmissionPointAddition?.Invoke((T)_volume_id, blob_index, value, color);
+            OnTransferFunction2FEmissionPointAddition?.Invoke(_volume_id, blob_index, value, color);
         }
 
         private void TransferFunction2FEmissionPointChange(uint blob_index, uint point_index, int iso_value) {
-            OnTransferFunction2FEmissionPointChange?.Invoke((T)_volume_id, blob_index, point_index, iso_value);
+            OnTransferFunction2FEmissionPointChange?.Invoke(_volume_id, blob_index, point_index, iso_value);
         }
 
         private void TransferFunction2FEmissionPointColorChange(uint blob_index, uint point_index, Color color) {
-            OnTransferFunction2FEmissionPointColorChange?.Invoke((T)_volume_id, blob_index, point_index, color);
+            OnTransferFunction2FEmissionPointColorChange?.Invoke(_volume_id, blob_index, point_index, color);
         }
 
         private void TransferFunction2FEmissionPointOpacityChange(uint blob_index, uint point_index, float delta) {
-            OnTransferFunction2FEmissionPointOpacityChange?.Invoke((T)_volume_id, blob_index, point_index, delta);
+            OnTransferFunction2FEmissionPointOpacityChange?.Invoke(_volume_id, blob_index, point_index, delta);
         }
 
         private void TransferFunction2FColormapChange(uint blob_index, Color[] colors) {
-            OnTransferFunction2FColormapChange?.Invoke((T)_volume_id, blob_index, colors);
+            OnTransferFunction2FColormapChange?.Invoke(_volume_id, blob_index, colors);
         }
 
         private void TransferFunction2FEmissionPointDeletion(uint blob_index, uint point_index) {
-            OnTransferFunction2FEmissionPointDeletion?.Invoke((T)_volume_id, blob_index, point_index);
+            OnTransferFunction2FEmissionPointDeletion?.Invoke(_volume_id, blob_index, point_index);
         }
 
 
         private void TransferFunction2FBlobAddition(uint blob_index, float feature_1, float feature_2) {
-            OnTransferFunction2FBlobAddition?.Invoke((T)_volume_id, blob_index, feature_1, feature_2);
+            OnTransferFunction2FBlobAddition?.Invoke(_volume_id, blob_index, feature_1, feature_2);
         }
 
         private void TransferFunction2FBlobChange(uint blob_index, float feature_1, float feature_2) {
-            OnTransferFunction2FBlobChange?.Invoke((T)_volume_id, blob_index, feature_1, feature_2);
+            OnTransferFunction2FBlobChange?.Invoke(_volume_id, blob_index, feature_1, feature_2);
         }
 
         private void TransferFunction2FBlobDeletion(uint blob_index) {
-            OnTransferFunction2FBlobDeletion?.Invoke((T)_volume_id, blob_index);
+            OnTransferFunction2FBlobDeletion?.Invoke(_volume_id, blob_index);
         }
 
         private void TransferFunction2FBlobRadiusChange(uint blob_index, float radius_x, float radius_y) {
-            OnTransferFunction2FBlobRadiusChange?.Invoke((T)_volume_id, blob_index, radius_x, radius_y);
+            OnTransferFunction2FBlobRadiusChange?.Invoke(_volume_id, blob_index, radius_x, radius_y);
         }
 
         private void TransferFunction2FBlobRotationChange(uint blob_index, float angle) {
-            OnTransferFunction2FBlobRotationChange?.Invoke((T)_volume_id, blob_index, angle);
+            OnTransferFunction2FBlobRotationChange?.Invoke(_volume_id, blob_index, angle);
         }
 
         private void TransferFunction2FBlobOpacityChange(uint blob_index, float delta) {
-            OnTransferFunction2FBlobOpacityChange?.Invoke((T)_volume_id, blob_index, delta);
+            OnTransferFunction2FBlobOpacityChange?.Invoke(_volume_id, blob_index, delta);
         }
 
         private void TransferFunction2FAlphaChange(float alpha) {
-            OnTransferFunction2FAlphaChange?.Invoke((T)_volume_id, alpha);
+            OnTransferFunction2FAlphaChange?.Invoke(_volume_id, alpha);
         }
 
 
         private void TransferFunction2FComputeHistogram(Enum feature_1, Enum feature_2) {
-            OnTransferFunction2FComputeHistogram?.Invoke((T)_volume_id, feature_1, feature_2);
+            OnTransferFunction2FComputeHistogram?.Invoke(_volume_id, feature_1, feature_2);
         }
 
         // setters
