@@ -482,9 +482,9 @@ namespace Diva.Utilities
         public static Vector3 VolumeToLocalPosition(Vector3 volume_position, uint width, uint height, uint depth)
         {
             var local_position = Vector3.zero;
-            local_position.x = ((float)volume_position.x / width - 0.5f);
-            local_position.y = ((float)volume_position.y / height - 0.5f);
-            local_position.z = ((float)volume_position.z / depth - 0.5f);
+            local_position.x = (volume_position.x / width - 0.5f);
+            local_position.y = (volume_position.y / height - 0.5f);
+            local_position.z = (volume_position.z / depth - 0.5f);
             return local_position;
         }
 

@@ -75,18 +75,18 @@ namespace Diva.Utilities
                         // with only corner 0 filled the result is (x+1/6, y+1/6, z+1/6), in voxel
                         // coordinates not shifted by min_dimensions.
                         float average_n = 0f;
-                        DoEdgeBinary(values[0], values[1], 0, (Vector3Int)new Vector3Int(x, y, z), ref average, ref average_n);
-                        DoEdgeBinary(values[2], values[3], 0, (Vector3Int)new Vector3Int(x, y + 1, z), ref average, ref average_n);
-                        DoEdgeBinary(values[4], values[5], 0, (Vector3Int)new Vector3Int(x, y, z + 1), ref average, ref average_n);
-                        DoEdgeBinary(values[6], values[7], 0, (Vector3Int)new Vector3Int(x, y + 1, z + 1), ref average, ref average_n);
-                        DoEdgeBinary(values[0], values[2], 1, (Vector3Int)new Vector3Int(x, y, z), ref average, ref average_n);
-                        DoEdgeBinary(values[1], values[3], 1, (Vector3Int)new Vector3Int(x + 1, y, z), ref average, ref average_n);
-                        DoEdgeBinary(values[4], values[6], 1, (Vector3Int)new Vector3Int(x, y, z + 1), ref average, ref average_n);
-                        DoEdgeBinary(values[5], values[7], 1, (Vector3Int)new Vector3Int(x + 1, y, z + 1), ref average, ref average_n);
-                        DoEdgeBinary(values[0], values[4], 2, (Vector3Int)new Vector3Int(x, y, z), ref average, ref average_n);
-                        DoEdgeBinary(values[1], values[5], 2, (Vector3Int)new Vector3Int(x + 1, y, z), ref average, ref average_n);
-                        DoEdgeBinary(values[2], values[6], 2, (Vector3Int)new Vector3Int(x, y + 1, z), ref average, ref average_n);
-                        DoEdgeBinary(values[3], values[7], 2, (Vector3Int)new Vector3Int(x + 1, y + 1, z), ref average, ref average_n);
+                        DoEdgeBinary(values[0], values[1], 0, new Vector3Int(x, y, z), ref average, ref average_n);
+                        DoEdgeBinary(values[2], values[3], 0, new Vector3Int(x, y + 1, z), ref average, ref average_n);
+                        DoEdgeBinary(values[4], values[5], 0, new Vector3Int(x, y, z + 1), ref average, ref average_n);
+                        DoEdgeBinary(values[6], values[7], 0, new Vector3Int(x, y + 1, z + 1), ref average, ref average_n);
+                        DoEdgeBinary(values[0], values[2], 1, new Vector3Int(x, y, z), ref average, ref average_n);
+                        DoEdgeBinary(values[1], values[3], 1, new Vector3Int(x + 1, y, z), ref average, ref average_n);
+                        DoEdgeBinary(values[4], values[6], 1, new Vector3Int(x, y, z + 1), ref average, ref average_n);
+                        DoEdgeBinary(values[5], values[7], 1, new Vector3Int(x + 1, y, z + 1), ref average, ref average_n);
+                        DoEdgeBinary(values[0], values[4], 2, new Vector3Int(x, y, z), ref average, ref average_n);
+                        DoEdgeBinary(values[1], values[5], 2, new Vector3Int(x + 1, y, z), ref average, ref average_n);
+                        DoEdgeBinary(values[2], values[6], 2, new Vector3Int(x, y + 1, z), ref average, ref average_n);
+                        DoEdgeBinary(values[3], values[7], 2, new Vector3Int(x + 1, y + 1, z), ref average, ref average_n);
                         average = average / average_n;
 
                         // Add vertex to buffer

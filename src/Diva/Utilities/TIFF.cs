@@ -152,7 +152,7 @@ namespace Diva.Utilities
             // Retrieve the ImageJ descriptions
             StringField description = new StringField();
             // The description tag is optional; without it the file takes the plain path below.
-            int retval2 = (int)Wrapper.TIFFGetField(file, TiffTag.IMAGEDESCRIPTION, ref description);
+            int retval2 = Wrapper.TIFFGetField(file, TiffTag.IMAGEDESCRIPTION, ref description);
 
             // Retrieve the description...
             bool imagej_tiff = false;

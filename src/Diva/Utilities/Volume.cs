@@ -28,11 +28,11 @@ namespace Diva.Utilities
                                                 render_resource_handle._system_id,
                                                 volume);
 
-            BoxCollider collider= go.AddComponent<BoxCollider>() as BoxCollider;
+            BoxCollider collider= go.AddComponent<BoxCollider>();
             // rigid_body_center and scale must each hold at least three values, read as x, y, z.
             collider.center = new Vector3(rigid_body_center[0], rigid_body_center[1], rigid_body_center[2]);
             collider.size = new Vector3(scale[0], scale[1], scale[2]);
-            var rigidbody = go.AddComponent<Rigidbody>() as Rigidbody;
+            var rigidbody = go.AddComponent<Rigidbody>();
             // The body is non-kinematic so physics can push it, and without gravity so it floats
             // where it is left.
             rigidbody.isKinematic = false;
@@ -89,7 +89,7 @@ namespace Diva.Utilities
             brickMaterial.SetFloat(Constants.SHADER_ID_CHANNEL_3_OPACITY, 0.0f);
             brickMaterial.SetFloat(Constants.SHADER_ID_CHANNEL_4_OPACITY, 0.0f);
 
-            var meshRenderer = brick.AddComponent<MeshRenderer>() as MeshRenderer;
+            var meshRenderer = brick.AddComponent<MeshRenderer>();
             meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             meshRenderer.receiveShadows = false;
 
@@ -143,13 +143,10 @@ namespace Diva.Utilities
             }
             meshRenderer.material = brickMaterial;
 
-            float pos_x = position[0];
-            float pos_y = position[1];
-            float pos_z = position[2];
             // localPosition is set before parenting, and assigning transform.parent keeps the
             // world pose. The final local position and scale are therefore recomputed against
             // parent, relative to wherever the brick sat before.
-            brick.transform.localPosition = new Vector3(pos_x, pos_y, pos_z);
+            brick.transform.localPosition = new Vector3(position[0], position[1], position[2]);
             brick.transform.localScale = Vector3.one;
             brick.transform.parent = parent.transform;
             // The out value is the same material instance the renderer uses.
