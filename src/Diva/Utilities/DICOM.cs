@@ -92,7 +92,6 @@ namespace Diva.Utilities
             try {
                 // Example: a 512 x 512 slice is 524,288 bytes.
                 int size = height * width * 2; // 2 bytes per pixel = 16-sample
-                byte[] buffer = new byte[size];
 
                 // Files are grouped by frame with depth files each: frame 2 at depth 40 uses
                 // filenames[80..119].
@@ -106,17 +105,17 @@ namespace Diva.Utilities
                     DicomPixelData pixelData = DicomPixelData.Create(file.Dataset.Clone(DicomTransferSyntax.ExplicitVRLittleEndian), false);
                     IByteBuffer pixels = pixelData.GetFrame(0); // population buffer
 
-                    byte[] bufferx = pixels.Data;
+                    byte[] frame_bytes = pixels.Data;
                     // Rejects a frame shorter than one slice or a slice that would run past
                     // output_data. Frame bytes beyond size are ignored.
-                    if (bufferx == null || bufferx.Length < size || (long)i * size + size > output_data.Length) {
+                    if (frame_bytes == null || frame_bytes.Length < size || (long)i * size + size > output_data.Length) {
                         UnityEngine.Debug.LogError(width + "\t" + height + "\t" + depth);
                         return -1;
                     }
                     // Assign to "output" array
                     // LSB  = Lower bits of the picture
                     // HSB  = Higher bits allow for 16 bits per sample
-                    System.Buffer.BlockCopy(bufferx, 0, output_data, (i * size), size);
+                    System.Buffer.BlockCopy(frame_bytes, 0, output_data, (i * size), size);
 
                     // Update the percentage for each slice...
                     Marshal.WriteInt32(percentage, (int)(((float)i / (float)depth) * 100));
