@@ -111,13 +111,13 @@ namespace Diva.Communication
             string arguments = "\"" + StripQuotes(file_path) + "\"" + " --server-name " + "\"" + StripQuotes(server) + "\"" +
                             " --server-port " + server_info._port + " --classifier " +
                             "\"" + StripQuotes(classifier_path) + "\"" + " --classification-strength " + _training_classification_strength;
-            string path = "/K python " + arguments;
-            Debug.Log(path);
+            string command_line = "/K python " + arguments;
+            Debug.Log(command_line);
 
             // Appending "& exit" closes the window once Python returns. This is added after
             // logging, so the logged line never shows it.
             if (close_cmd)
-                path += " & exit";
+                command_line += " & exit";
 
             _process = new Process();
             _process.StartInfo.UseShellExecute = true;
@@ -125,7 +125,7 @@ namespace Diva.Communication
             bool cmd = OperatingSystem.IsWindows();
             _process.StartInfo.FileName = cmd ? "cmd.exe" : "python3";
             _process.StartInfo.CreateNoWindow = false;
-            _process.StartInfo.Arguments = cmd ? path : arguments;
+            _process.StartInfo.Arguments = cmd ? command_line : arguments;
             _process.Start();
 
             // Close releases the process handle only; the script keeps running in its own window.
@@ -276,7 +276,7 @@ namespace Diva.Communication
 						// First we send the necessary features and receive back a resulting inference
 						for (int i = 0; i < _data_list.Count; i++)
 						{
-							WriteStringToBytes(_network_stream, _feature_list[i].ToString());
+							WriteStringToBytes(_network_stream, _feature_list[i]);
 							_network_stream.Write(_data_list[i], 0, _data_list[i].Length); // Features Data
 						}
 
@@ -333,11 +333,11 @@ namespace Diva.Communication
 		/// </summary>
 		private void WriteStringToBytes(NetworkStream network_stream, string string_to_send)
         {
-			byte[] size_of_step_in_bytes = System.Text.Encoding.ASCII.GetBytes(string_to_send);
+			byte[] text_bytes = System.Text.Encoding.ASCII.GetBytes(string_to_send);
 			byte[] bytes_to_send = new byte[DEFAULT_BUFFER_SIZE];
-			for (int i = 0; i < size_of_step_in_bytes.Length; i++)
+			for (int i = 0; i < text_bytes.Length; i++)
 			{
-				bytes_to_send[i] = size_of_step_in_bytes[i];
+				bytes_to_send[i] = text_bytes[i];
 			}
 			network_stream.Write(bytes_to_send, 0, bytes_to_send.Length);
 		}
@@ -428,7 +428,7 @@ namespace Diva.Communication
 				// Transfer all the feature data
 				for (int i = 0; i < _data_list.Count; i++)
 				{
-					WriteStringToBytes(_network_stream, _feature_list[i].ToString());
+					WriteStringToBytes(_network_stream, _feature_list[i]);
 					_network_stream.Write(_data_list[i], 0, _data_list[i].Length); // Features Data
 				}
 
@@ -448,11 +448,11 @@ namespace Diva.Communication
 		}
 		private void WriteStringToBytes(NetworkStream network_stream, string string_to_send)
         {
-			byte[] size_of_step_in_bytes = System.Text.Encoding.ASCII.GetBytes(string_to_send);
+			byte[] text_bytes = System.Text.Encoding.ASCII.GetBytes(string_to_send);
 			byte[] bytes_to_send = new byte[DEFAULT_BUFFER_SIZE];
-			for (int i = 0; i < size_of_step_in_bytes.Length; i++)
+			for (int i = 0; i < text_bytes.Length; i++)
 			{
-				bytes_to_send[i] = size_of_step_in_bytes[i];
+				bytes_to_send[i] = text_bytes[i];
 			}
 			network_stream.Write(bytes_to_send, 0, bytes_to_send.Length);
 		}
