@@ -256,13 +256,13 @@ namespace Diva.Scene
 									// one texel is subtracted for each earlier brick. With
 									// brick_size 64, brick 1 starts at voxel 63, which is also the
 									// last voxel of brick 0.
-									long stuff = tmp_offset + (x * brick_length) - (loop_inc * x * number_of_bytes);
+									long source_offset = tmp_offset + (x * brick_length) - (loop_inc * x * number_of_bytes);
 									for (long i = 0; i < actual_copy_length; i += 4)
 									{
 										// For 8-bit input, R gets channel_1 and G gets channel_2;
 										// B and A stay zero.
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = channel_1[(stuff + i) / 4];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = channel_2[(stuff + i) / 4];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = channel_1[(source_offset + i) / 4];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = channel_2[(source_offset + i) / 4];
 									}
 								}
 
@@ -296,15 +296,15 @@ namespace Diva.Scene
 							{
 								if (extracted_data[tmp_texture_offset + x] != null)
 								{
-									long stuff = tmp_offset + (x * brick_length) - loop_inc * x * number_of_bytes;
+									long source_offset = tmp_offset + (x * brick_length) - loop_inc * x * number_of_bytes;
 									for (long i = 0; i < actual_copy_length; i += 4)
 									{
 										// For 16-bit input, both bytes of channel_1 go to R and G,
 										// and both bytes of channel_2 go to B and A.
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = channel_1[(stuff + i) / 2];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = channel_1[((stuff + i) / 2) + 1];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = channel_2[(stuff + i) / 2];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = channel_2[((stuff + i) / 2) + 1];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = channel_1[(source_offset + i) / 2];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = channel_1[((source_offset + i) / 2) + 1];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = channel_2[(source_offset + i) / 2];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = channel_2[((source_offset + i) / 2) + 1];
 									}
 								}
 
@@ -427,14 +427,14 @@ namespace Diva.Scene
 							{
 								if (extracted_data[tmp_texture_offset + x] != null)
 								{
-									long stuff = tmp_offset + (x * brick_length) - (loop_inc * x * number_of_bytes);
+									long source_offset = tmp_offset + (x * brick_length) - (loop_inc * x * number_of_bytes);
 									for (long i = 0; i < actual_copy_length; i += 4)
 									{
 										// For 8-bit input, R holds the original value, B holds
 										// feature_1 and A holds feature_2; G stays zero.
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = original_data[(stuff + i) / 4];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = feature_1[(stuff + i) / 4];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = feature_2[(stuff + i) / 4];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = original_data[(source_offset + i) / 4];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = feature_1[(source_offset + i) / 4];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = feature_2[(source_offset + i) / 4];
 									}
 								}
 
@@ -462,16 +462,16 @@ namespace Diva.Scene
 							{
 								if (extracted_data[tmp_texture_offset + x] != null)
 								{
-									long stuff = tmp_offset + (x * brick_length) - loop_inc * x * number_of_bytes;
+									long source_offset = tmp_offset + (x * brick_length) - loop_inc * x * number_of_bytes;
 									for (long i = 0; i < actual_copy_length; i += 4)
 									{
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = original_data[(stuff + i) / 2];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = original_data[((stuff + i) / 2) + 1];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = original_data[(source_offset + i) / 2];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = original_data[((source_offset + i) / 2) + 1];
 										// Feature bytes are read at one byte per voxel (offset
 										// divided by 4), while the original is read at two bytes
 										// per voxel (offset divided by 2).
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = feature_1[(stuff + i) / 4];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = feature_2[(stuff + i) / 4];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = feature_1[(source_offset + i) / 4];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = feature_2[(source_offset + i) / 4];
 									}
 								}
 
@@ -656,7 +656,7 @@ namespace Diva.Scene
 									if (extracted_data[tmp_texture_offset + x] != null)
 									{
 
-										long stuff = tmp_offset + (x * brick_length) - (long)(x * number_of_bytes);
+										long source_offset = tmp_offset + (x * brick_length) - (long)(x * number_of_bytes);
 										//New vox data chunk check logic
 										if (erased_volume_bricks.ContainsKey((uint)(tmp_texture_offset + x)))
 										{
@@ -671,7 +671,7 @@ namespace Diva.Scene
 												}
 												else
 												{
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 4];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 4];
 													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = 0;
 												}
 
@@ -681,7 +681,7 @@ namespace Diva.Scene
 										{
 											for (long i = 0; i < actual_copy_length; i += 4)
 											{
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 4];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 4];
 												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = 0;
 
 											}
@@ -712,7 +712,7 @@ namespace Diva.Scene
 								{
 									if (extracted_data[tmp_texture_offset + x] != null)
 									{
-										long stuff = tmp_offset + (x * brick_length) - x * number_of_bytes;
+										long source_offset = tmp_offset + (x * brick_length) - x * number_of_bytes;
 										if (erased_volume_bricks.ContainsKey((uint)(tmp_texture_offset + x)))
 										{
 											for (long i = 0; i < actual_copy_length; i += 4)
@@ -726,8 +726,8 @@ namespace Diva.Scene
 												}
 												else
 												{
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 2];
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((stuff + i) / 2) + 1];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 2];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((source_offset + i) / 2) + 1];
 													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = 0;
 													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = 0;
 												}
@@ -738,8 +738,8 @@ namespace Diva.Scene
 										{
 											for (long i = 0; i < actual_copy_length; i += 4)
 											{
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 2];
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((stuff + i) / 2) + 1];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 2];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((source_offset + i) / 2) + 1];
 												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = 0;
 												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = 0;
 											}
@@ -779,7 +779,7 @@ namespace Diva.Scene
 								{
 									if (extracted_data[tmp_texture_offset + x] != null)
 									{
-										long stuff = tmp_offset + (x * brick_length) - (long)(x * number_of_bytes);
+										long source_offset = tmp_offset + (x * brick_length) - (long)(x * number_of_bytes);
 										if (erased_volume_bricks.ContainsKey((uint)(tmp_texture_offset + x)))
 										{
 											for (long i = 0; i < actual_copy_length; i += 4)
@@ -791,10 +791,10 @@ namespace Diva.Scene
 												}
 												else
 												{
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 4];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 4];
 													// With a filter, G carries the filter byte and R
 													// carries the voxel value.
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = filter[(stuff + i) / 4];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = filter[(source_offset + i) / 4];
 												}
 
 											}
@@ -803,8 +803,8 @@ namespace Diva.Scene
 										{
 											for (long i = 0; i < actual_copy_length; i += 4)
 											{
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 4];
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = filter[(stuff + i) / 4];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 4];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = filter[(source_offset + i) / 4];
 											}
 										}
 
@@ -834,7 +834,7 @@ namespace Diva.Scene
 								{
 									if (extracted_data[tmp_texture_offset + x] != null)
 									{
-										long stuff = tmp_offset + (x * brick_length) - x * number_of_bytes;
+										long source_offset = tmp_offset + (x * brick_length) - x * number_of_bytes;
 										if (erased_volume_bricks.ContainsKey((uint)(tmp_texture_offset + x)))
 										{
 											for (long i = 0; i < actual_copy_length; i += 4)
@@ -848,11 +848,11 @@ namespace Diva.Scene
 												}
 												else
 												{
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 2];
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((stuff + i) / 2) + 1];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 2];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((source_offset + i) / 2) + 1];
 													// 16-bit filter values fill B and A.
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = filter[(stuff + i) / 2];
-													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = filter[((stuff + i) / 2) + 1];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = filter[(source_offset + i) / 2];
+													extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = filter[((source_offset + i) / 2) + 1];
 												}
 											}
 										}
@@ -860,10 +860,10 @@ namespace Diva.Scene
 										{
 											for (long i = 0; i < actual_copy_length; i += 4)
 											{
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 2];
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((stuff + i) / 2) + 1];
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = filter[(stuff + i) / 2];
-												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = filter[((stuff + i) / 2) + 1];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 2];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((source_offset + i) / 2) + 1];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = filter[(source_offset + i) / 2];
+												extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = filter[((source_offset + i) / 2) + 1];
 											}
 										}
 
@@ -900,7 +900,7 @@ namespace Diva.Scene
 						{
 							if (extracted_data[tmp_texture_offset + x] != null)
 							{
-								long stuff = tmp_offset + (x * brick_length) - x * number_of_bytes;
+								long source_offset = tmp_offset + (x * brick_length) - x * number_of_bytes;
 								if (erased_volume_bricks.ContainsKey((uint)(tmp_texture_offset + x)))
 								{
 									for (long i = 0; i < actual_copy_length; i += 4)
@@ -914,8 +914,8 @@ namespace Diva.Scene
 										{
 											// Two interleaved 8-bit channels take 2 source bytes
 											// per voxel, so the texel-scaled offset is halved.
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 2];
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((stuff + i) / 2) + 1];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 2];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((source_offset + i) / 2) + 1];
 										}
 									}
 								}
@@ -924,8 +924,8 @@ namespace Diva.Scene
 								{
 									for (long i = 0; i < actual_copy_length; i += 4)
 									{
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(stuff + i) / 2];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((stuff + i) / 2) + 1];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[(source_offset + i) / 2];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[((source_offset + i) / 2) + 1];
 									}
 								}
 							}
@@ -965,7 +965,7 @@ namespace Diva.Scene
 								// Three channels make a source row 3 * width bytes, so this branch
 								// counts source offsets in bytes, not in texels. Brick x starts at
 								// source voxel x * (brick_size - 1), which is 3 bytes per voxel.
-								long stuff = tmp_offset + (x * number_of_rows_per_brick_2d_corrected) - (long)x * 3;
+								long source_offset = tmp_offset + (x * number_of_rows_per_brick_2d_corrected) - (long)x * 3;
 
 								uint data_index = 0;
 								if (erased_volume_bricks.ContainsKey((uint)(tmp_texture_offset + x)))
@@ -981,10 +981,10 @@ namespace Diva.Scene
 										}
 										else
 										{
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[stuff + data_index];
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(stuff + data_index) + 1];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[source_offset + data_index];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(source_offset + data_index) + 1];
 											// A stays zero in this layout.
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(stuff + data_index) + 2];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(source_offset + data_index) + 2];
 
 										}
 
@@ -999,9 +999,9 @@ namespace Diva.Scene
 								{
 									for (long i = 0; i < actual_copy_length; i += 4)
 									{
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[stuff + data_index];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(stuff + data_index) + 1];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(stuff + data_index) + 2];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[source_offset + data_index];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(source_offset + data_index) + 1];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(source_offset + data_index) + 2];
 
 										data_index += 3;
 									}
@@ -1035,7 +1035,7 @@ namespace Diva.Scene
 						{
 							if (extracted_data[tmp_texture_offset + x] != null)
 							{
-								long stuff = tmp_offset + (x * brick_length) - x * number_of_bytes;
+								long source_offset = tmp_offset + (x * brick_length) - x * number_of_bytes;
 
 								if (erased_volume_bricks.ContainsKey((uint)(tmp_texture_offset + x)))
 								{
@@ -1053,10 +1053,10 @@ namespace Diva.Scene
 											// Four 8-bit channels or two 16-bit channels are
 											// already 4 bytes per voxel, so source bytes and texel
 											// bytes line up one to one.
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[stuff + i];
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(stuff + i) + 1];
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(stuff + i) + 2];
-											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = data[(stuff + i) + 3];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[source_offset + i];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(source_offset + i) + 1];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(source_offset + i) + 2];
+											extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = data[(source_offset + i) + 3];
 										}
 									}
 								}
@@ -1065,10 +1065,10 @@ namespace Diva.Scene
 								{
 									for (long i = 0; i < actual_copy_length; i += 4)
 									{
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[stuff + i];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(stuff + i) + 1];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(stuff + i) + 2];
-										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = data[(stuff + i) + 3];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i] = data[source_offset + i];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 1] = data[(source_offset + i) + 1];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 2] = data[(source_offset + i) + 2];
+										extracted_data[tmp_texture_offset + x][extracted_brick_offset + i + 3] = data[(source_offset + i) + 3];
 									}
 
 								}
