@@ -545,7 +545,7 @@ namespace Diva.Scene
             rv._film_instance._spline_instance.LinkCameraToDesktop();
         }
 
-        public void SplineSetSpeed(RenderResourceHandle render_resource_handle, float duration)
+        public void SplineSetSpeed(RenderResourceHandle render_resource_handle, float speed)
         {
             RenderVolume<T> rv = _render_volumes[render_resource_handle._system_id];
             if (rv == null)
@@ -553,7 +553,7 @@ namespace Diva.Scene
                 Debug.Log("RenderVolume not found");
                 return;
             }
-            rv._film_instance._spline_instance.SetSplineSpeed(duration);
+            rv._film_instance._spline_instance.SetSplineSpeed(speed);
         }
 
         public void SplineSetDuration(RenderResourceHandle render_resource_handle, float duration)

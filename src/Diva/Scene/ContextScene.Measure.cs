@@ -615,14 +615,14 @@ namespace Diva.Scene
 		{
 			if (collision_parameters._colliding_object != null)
 			{
-				VolumetryScript count_script = collision_parameters._colliding_object.GetComponent<VolumetryScript>();
-				if (count_script != null)
+				VolumetryScript volumetry_script = collision_parameters._colliding_object.GetComponent<VolumetryScript>();
+				if (volumetry_script != null)
 				{
-					if (!count_script.enabled)
+					if (!volumetry_script.enabled)
 					{
 						return;
 					}
-					count_script.SetCollisionColor();
+					volumetry_script.SetCollisionColor();
 				}
 			}
 		}
@@ -631,10 +631,10 @@ namespace Diva.Scene
 		{
 			if (collision_parameters._colliding_object != null)
 			{
-				VolumetryScript count_script = collision_parameters._colliding_object.GetComponent<VolumetryScript>();
-				if (count_script != null)
+				VolumetryScript volumetry_script = collision_parameters._colliding_object.GetComponent<VolumetryScript>();
+				if (volumetry_script != null)
 				{
-					count_script.UnsetCollisionColor();
+					volumetry_script.UnsetCollisionColor();
 				}
 			}
 		}

@@ -457,15 +457,14 @@ namespace Diva.Scene
                             continue;
                         }
                         
-                        bool use_brick = false;
+                        bool discard_brick = false;
 
-                        // Bricks that are mostly outside the volume are dropped. Here, as in the
-                        // multi-channel branch, use_brick being true means the brick is discarded
-                        // and its buffer released.
+                        // Bricks that are mostly outside the volume are dropped: their buffer is
+                        // released.
                         if((float)brick_consumed_length[i] / (float)brick_array_length < 
                            _fill_threshold_percentage)
                         {
-                            use_brick = true;
+                            discard_brick = true;
                             arrays[i] = null;
                         }
                         else if(channels == 1)
@@ -484,14 +483,14 @@ namespace Diva.Scene
                             // Multi-channel bricks are rescanned over the whole buffer: 8-bit data
                             // byte by byte, 16-bit data as little-endian pairs. Any value above
                             // the threshold keeps the brick.
-                            use_brick = true;
+                            discard_brick = true;
                             if(bits_per_sample == 8)
                             {
                                 for(int jj = 0; jj < brick_array_length; ++jj)
                                 {
                                     if(arrays[i][jj] > threshold)
                                     {
-                                        use_brick = false;
+                                        discard_brick = false;
                                         break;
                                     }
                                 }
@@ -502,17 +501,17 @@ namespace Diva.Scene
                                 {
                                     if((arrays[i][jj + 1] << 8 | arrays[i][jj]) > threshold)
                                     {
-                                        use_brick = false;
+                                        discard_brick = false;
                                         break;
                                     }
                                 }
                             }
 
-                            if(use_brick)
+                            if(discard_brick)
                             {
                                 arrays[i] = null;
                             }
-                            else if(!use_brick)
+                            else if(!discard_brick)
                             {
                                 bricks_to_be_loaded.Add((uint)i);
                             }

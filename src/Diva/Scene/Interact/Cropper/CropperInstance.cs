@@ -253,23 +253,23 @@ namespace Diva.Scene.Interact.Cropper{
         }
 
         // Called to destroy a point and rebuild the hull
-        public void DeletePoint(GameObject counter_go){
+        public void DeletePoint(GameObject point_go){
             // Capture the script
-            ConvexHullPointScript temp_script = counter_go.GetComponent<ConvexHullPointScript>();
+            ConvexHullPointScript point_script = point_go.GetComponent<ConvexHullPointScript>();
             // Objects without a point script are ignored.
-            if(temp_script == null)
+            if(point_script == null)
                 return;
             // List.Remove drops the first position exactly equal to the sphere's. If positions are
             // duplicated, one copy remains for each sphere still present.
-            _convex_hull_array[temp_script._number]._local_positions.Remove(temp_script._local_position);
-            _convex_hull_array[temp_script._number]._point_scripts.Remove(temp_script);
-            GameObject.Destroy(temp_script.gameObject);
+            _convex_hull_array[point_script._number]._local_positions.Remove(point_script._local_position);
+            _convex_hull_array[point_script._number]._point_scripts.Remove(point_script);
+            GameObject.Destroy(point_script.gameObject);
 
             // Create a new hull
             Mesh new_hull = new Mesh();
-            GenerateConvexHull(_convex_hull_array[temp_script._number]._local_positions, ref new_hull);
-            _convex_hull_meshes[temp_script._number].GetComponent<MeshFilter>().mesh = new_hull;
-            _convex_hull_meshes[temp_script._number].GetComponent<MeshRenderer>().material.SetColor(Constants.SHADER_ID_COLOR, Constants.LABEL_COLORS[temp_script._number]);
+            GenerateConvexHull(_convex_hull_array[point_script._number]._local_positions, ref new_hull);
+            _convex_hull_meshes[point_script._number].GetComponent<MeshFilter>().mesh = new_hull;
+            _convex_hull_meshes[point_script._number].GetComponent<MeshRenderer>().material.SetColor(Constants.SHADER_ID_COLOR, Constants.LABEL_COLORS[point_script._number]);
         }
 
         // Called by the script when the text is clicked, generates the convex hull and thresholds the voxels
