@@ -298,13 +298,13 @@ namespace Diva.Scene.View
 
                     mesh_renderer.material = mat;
 
-                    Diva.Scene.View.Sampler.SampleXZInstance intance = render_volume._view_instance._basic_sampler_instance._xz_panels[plane_idx].AddComponent<Diva.Scene.View.Sampler.SampleXZInstance>();
-                    intance._x_index = x_index;
-                    intance._y_brick = 9999u;
+                    Diva.Scene.View.Sampler.SampleXZInstance instance = render_volume._view_instance._basic_sampler_instance._xz_panels[plane_idx].AddComponent<Diva.Scene.View.Sampler.SampleXZInstance>();
+                    instance._x_index = x_index;
+                    instance._y_brick = 9999u;
                     // Reversed like the panel's Z position, matching the YZ panels.
-                    intance._z_index = render_volume._z_bricks - 1 - z_index;
-                    intance._material = mesh_renderer.material;
-                    render_volume._view_instance._basic_sampler_instance._xz_instance[plane_idx] = intance;
+                    instance._z_index = render_volume._z_bricks - 1 - z_index;
+                    instance._material = mesh_renderer.material;
+                    render_volume._view_instance._basic_sampler_instance._xz_instance[plane_idx] = instance;
 
                     plane_idx++;
                 }
@@ -553,12 +553,12 @@ namespace Diva.Scene.View
 
                     mesh_renderer.material = mat;
 
-                    Diva.Scene.View.Sampler.SampleYZInstance intance = render_volume._view_instance._sampler_instance._yz_panels[plane_idx].AddComponent<Diva.Scene.View.Sampler.SampleYZInstance>();
-                    intance._x_brick = 9999u;
-                    intance._y_index = y_index;
-                    intance._z_index = render_volume._z_bricks - 1 - z_index;
-                    intance._material = mesh_renderer.material;
-                    render_volume._view_instance._sampler_instance._yz_instance[plane_idx] = intance;
+                    Diva.Scene.View.Sampler.SampleYZInstance instance = render_volume._view_instance._sampler_instance._yz_panels[plane_idx].AddComponent<Diva.Scene.View.Sampler.SampleYZInstance>();
+                    instance._x_brick = 9999u;
+                    instance._y_index = y_index;
+                    instance._z_index = render_volume._z_bricks - 1 - z_index;
+                    instance._material = mesh_renderer.material;
+                    render_volume._view_instance._sampler_instance._yz_instance[plane_idx] = instance;
 
                     plane_idx++;
                 }
@@ -624,12 +624,12 @@ namespace Diva.Scene.View
 
                     mesh_renderer.material = mat;
 
-                    Diva.Scene.View.Sampler.SampleXZInstance intance = render_volume._view_instance._sampler_instance._xz_panels[plane_idx].AddComponent<Diva.Scene.View.Sampler.SampleXZInstance>();
-                    intance._x_index = x_index;
-                    intance._y_brick = 9999u;
-                    intance._z_index = render_volume._z_bricks - 1 - z_index;
-                    intance._material = mesh_renderer.material;
-                    render_volume._view_instance._sampler_instance._xz_instance[plane_idx] = intance;
+                    Diva.Scene.View.Sampler.SampleXZInstance instance = render_volume._view_instance._sampler_instance._xz_panels[plane_idx].AddComponent<Diva.Scene.View.Sampler.SampleXZInstance>();
+                    instance._x_index = x_index;
+                    instance._y_brick = 9999u;
+                    instance._z_index = render_volume._z_bricks - 1 - z_index;
+                    instance._material = mesh_renderer.material;
+                    render_volume._view_instance._sampler_instance._xz_instance[plane_idx] = instance;
 
                     plane_idx++;
                 }

@@ -178,7 +178,7 @@ namespace Diva.Scene.Volume
         {
             if (_mesh_renderer != null)
             {
-                _local_position = value;
+                _local_scale = value;
 
                 _mesh_renderer.material.SetVector(Constants.SHADER_ID_LOCAL_SCALE, value);
             }

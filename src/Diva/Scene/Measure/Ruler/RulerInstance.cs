@@ -166,13 +166,13 @@ namespace Diva.Scene.Measure.Ruler
                     for (int j = 0; j < volume_positions[i].Length; j++)
                     {
                         // NORMALIZE THE POSITION
-                        Vector3 norm_pos = volume_positions[i][j];
+                        Vector3 voxel_position = volume_positions[i][j];
                         Vector3 local_pos = Vector3.zero;
                         // Voxel coordinate to box-local coordinate in [-0.5, 0.5]. Example: width
                         // 256, x 64 gives 64/256 - 0.5 = -0.25.
-                        local_pos.x = norm_pos.x / _render_volume_info._width - 0.5f;
-                        local_pos.y = norm_pos.y / _render_volume_info._height - 0.5f;
-                        local_pos.z = norm_pos.z / _render_volume_info._depth - 0.5f;
+                        local_pos.x = voxel_position.x / _render_volume_info._width - 0.5f;
+                        local_pos.y = voxel_position.y / _render_volume_info._height - 0.5f;
+                        local_pos.z = voxel_position.z / _render_volume_info._depth - 0.5f;
 
                         // INITIALIZE THE SEGMENT
                         if (!_segment_initiated)
