@@ -28,7 +28,7 @@ namespace Diva.Scene
         public int SetCroppedVolumeData(RenderResourceHandle render_resource_handle, Vector3Int[] cropped_voxels, byte[] data, uint color_index, byte[] filter = null)
         {
             // An id past the end of the list throws. Only a null slot returns the error code.
-            RenderVolume<T> render_volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null)
             {
                 return (int)ErrorCode.DIVA_ERROR_CODE;
@@ -497,7 +497,7 @@ namespace Diva.Scene
                 return (int)ErrorCode.DIVA_ERROR_CODE;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null)
             {
                 return (int)ErrorCode.DIVA_ERROR_CODE;
@@ -580,12 +580,12 @@ namespace Diva.Scene
         public bool IsSingleChannel(RenderResourceHandle render_resource_handle)
         {
             // Has no null check, so a null slot throws here.
-            return _render_volumes[(int)render_resource_handle._system_id]._is_single_channel;
+            return _render_volumes[render_resource_handle._system_id]._is_single_channel;
         }
 
         public uint[] GetBrickIndices(RenderResourceHandle render_resource_handle)
         {
-            RenderVolume<T> volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> volume = _render_volumes[render_resource_handle._system_id];
             if (volume == null)
             {
                 UnityEngine.Debug.Log("Invalid volume");
@@ -597,7 +597,7 @@ namespace Diva.Scene
 
         public uint GetNumberOfBricks(RenderResourceHandle render_resource_handle)
         {
-            RenderVolume<T> volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> volume = _render_volumes[render_resource_handle._system_id];
             if (volume == null)
             {
                 UnityEngine.Debug.Log("Invalid volume");
@@ -608,7 +608,7 @@ namespace Diva.Scene
 
         public int GetBrick(RenderResourceHandle render_resource_handle, int index, byte[] data, ref byte[] brick_data)
         {
-            RenderVolume<T> volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> volume = _render_volumes[render_resource_handle._system_id];
             if (volume == null)
             {
                 UnityEngine.Debug.Log("Invalid volume");
@@ -708,7 +708,7 @@ namespace Diva.Scene
 
         public int ApplyBrick(RenderResourceHandle render_resource_handle, int index, byte[] original_data, byte[] new_data, ref byte[] full_data)
         {
-            RenderVolume<T> volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> volume = _render_volumes[render_resource_handle._system_id];
             if (volume == null)
             {
                 UnityEngine.Debug.Log("Invalid volume");
@@ -834,7 +834,7 @@ namespace Diva.Scene
                 return null;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)volume._system_id];
+            RenderVolume<T> render_volume = _render_volumes[volume._system_id];
             if (render_volume == null)
             {
                 return null;
@@ -849,7 +849,7 @@ namespace Diva.Scene
                 return;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)volume._system_id];
+            RenderVolume<T> render_volume = _render_volumes[volume._system_id];
             if (render_volume == null)
             {
                 return;
@@ -922,7 +922,7 @@ namespace Diva.Scene
 
         public int EnableVRFunction(RenderResourceHandle render_resource_handle, SteamVR_Input_Sources steam_vr_input_source, ControllerState controller_state)
         {
-            RenderVolume<T> render_volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null)
             {
                 return (int)ErrorCode.DIVA_ERROR_CODE;
@@ -940,7 +940,7 @@ namespace Diva.Scene
 
         public int DisableVRFunction(RenderResourceHandle render_resource_handle, SteamVR_Input_Sources steam_vr_input_source, ControllerState controller_state)
         {
-            RenderVolume<T> render_volume = _render_volumes[(int)render_resource_handle._system_id];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null)
             {
                 return (int)ErrorCode.DIVA_ERROR_CODE;

@@ -37,7 +37,7 @@ namespace Diva.Scene
             if(render_resource_handle._type == RenderResourceType.Volume && 
                render_resource_handle._system_id < _render_volumes.Count)
             {
-                RenderVolume<T> volume = _render_volumes[(int)render_resource_handle._system_id];
+                RenderVolume<T> volume = _render_volumes[render_resource_handle._system_id];
 
                 if(volume == null)
                 {
@@ -58,7 +58,7 @@ namespace Diva.Scene
                 return -1;
             }
 
-            GameObject go = objects[(int)render_resource_handle._system_id];
+            GameObject go = objects[render_resource_handle._system_id];
             if(go == null)
             {
                 gameobject = null;
@@ -974,7 +974,7 @@ namespace Diva.Scene
                 return -1;
             }
 
-            RenderVolume<T> v = _render_volumes[(int)volume._system_id];
+            RenderVolume<T> v = _render_volumes[volume._system_id];
 
             if(v == null)
             {
@@ -1072,7 +1072,7 @@ namespace Diva.Scene
             _go_pool.Deallocate(v._surrounding_box_reference);
             _scene_context.DestroyBoxCollider(_go_pool, v._parent_reference);
 
-            _render_volumes.RemoveAt((int)volume._system_id);
+            _render_volumes.RemoveAt(volume._system_id);
 
             // clean up UI
             if (_render_volumes.Count == 0)
@@ -1090,7 +1090,7 @@ namespace Diva.Scene
             switch(render_resource._type)
             {
                 case RenderResourceType.VR_DUMMY:
-                    return DestroyGameObject((int)render_resource._system_id, ref _vr_render_dummy);
+                    return DestroyGameObject(render_resource._system_id, ref _vr_render_dummy);
 
                 default:
                     return -1;

@@ -34,7 +34,7 @@ namespace Diva.Scene
 			}
 			else
 			{
-				RenderVolume<T> render_volume_object = _render_volumes[(int)render_resource._system_id];
+				RenderVolume<T> render_volume_object = _render_volumes[render_resource._system_id];
 
 				if(render_volume_object == null)
 				{
@@ -84,7 +84,7 @@ namespace Diva.Scene
 		/// </summary>
 		public void SetVolumeBox(RenderResourceHandle render_resource, bool active)
 		{
-			_render_volumes[(int) render_resource._system_id]._surrounding_box.SetActive(active); 
+			_render_volumes[render_resource._system_id]._surrounding_box.SetActive(active); 
 		}
 
 	
@@ -105,7 +105,7 @@ namespace Diva.Scene
 				return -1;
 			}
 
-			RenderVolume<T> volume = _render_volumes[(int)render_resource_handle._system_id];
+			RenderVolume<T> volume = _render_volumes[render_resource_handle._system_id];
 
 			if (volume == null)
 			{
@@ -174,7 +174,7 @@ namespace Diva.Scene
 				return -1;
 			}
 
-			RenderVolume<T> v = _render_volumes[(int)volume._system_id];
+			RenderVolume<T> v = _render_volumes[volume._system_id];
 
 			if (v == null)
 			{
@@ -368,7 +368,7 @@ namespace Diva.Scene
 			}
 
 
-			RenderVolume<T> render_volume = _render_volumes[(int)render_resource_handle._system_id];
+			RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
 
 			if (render_volume == null)
 			{
@@ -520,7 +520,7 @@ namespace Diva.Scene
 		/// </summary>
 		public int SetErasedVolumeData(RenderResourceHandle render_resource_handle, Vector3Int[] erased_voxels, byte[] data, uint color_index, byte[] filter = null)
 		{	
-			RenderVolume<T> render_volume = _render_volumes[(int)render_resource_handle._system_id];
+			RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
 
 			if (render_volume == null)
 			{

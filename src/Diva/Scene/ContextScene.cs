@@ -570,7 +570,7 @@ namespace Diva.Scene {
 
             // _system_id indexes _render_volumes directly and must lie inside the list. A slot
             // emptied by DestroyGameObject-style release holds null and yields -1.
-            RenderVolume<T> render_volume = _render_volumes[(int)(render_resource_handle._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if(render_volume == null) {
                 return -1;
             }
@@ -594,7 +594,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(render_resource_handle._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null) {
                 return -1;
             }
@@ -615,7 +615,7 @@ namespace Diva.Scene {
                 return;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(render_resource_handle._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if(render_volume == null) {
                 return;
             }
@@ -630,7 +630,7 @@ namespace Diva.Scene {
                 return;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(render_resource_handle._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null) {
                 return;
             }
@@ -646,7 +646,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(render_resource_handle._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if(render_volume == null) {
                 return -1;
             }
@@ -667,7 +667,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(rrh._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[rrh._system_id];
             if (render_volume == null) {
                 return -1;
             }
@@ -695,7 +695,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(render_resource_handle._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null) {
                 return -1;
             }
@@ -714,7 +714,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(render_resource_handle._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
             if (render_volume == null) {
                 return -1;
             }
@@ -733,7 +733,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[(int)(rrh._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[rrh._system_id];
             if (render_volume == null) { return -1; }
 
 
@@ -764,7 +764,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[((int)volume._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[volume._system_id];
             if (render_volume == null)
             {
                 return -1;
@@ -783,7 +783,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[((int)volume._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[volume._system_id];
             if (render_volume == null)
             {
                 return -1;
@@ -800,7 +800,7 @@ namespace Diva.Scene {
                 return -1;
             }
 
-            RenderVolume<T> render_volume = _render_volumes[((int)volume._system_id)];
+            RenderVolume<T> render_volume = _render_volumes[volume._system_id];
             if (render_volume == null)
             {
                 return -1;
@@ -826,7 +826,7 @@ namespace Diva.Scene {
                     continue;
                 }
 
-                if(i == (int)volume._system_id) {
+                if(i == volume._system_id) {
                     render_volume._parent.GetComponent<MouseballRotation>().enabled = true;
                 } else {
                     render_volume._parent.GetComponent<MouseballRotation>().ResetPosition(false);
