@@ -623,7 +623,7 @@ namespace Diva.Scene
 
             int OFFSET = Constants.KERNEL_OFFSET;
             int BRICK_OFFSET = 1;
-            int brick_size = 64;
+            int brick_size = (int)_brick_size;
 
             int x_bricks_count = (int)volume._x_bricks;
             int y_bricks_count = (int)volume._y_bricks;
@@ -721,7 +721,7 @@ namespace Diva.Scene
                 return (int)ErrorCode.DIVA_INVALID_BRICK_INDEX;
             }
             int OFFSET = Constants.KERNEL_OFFSET;
-            int BRICK_SIZE = 64;
+            int BRICK_SIZE = (int)_brick_size;
             int brick_width_with_offset = BRICK_SIZE + 2 * OFFSET;
             int byte_per_voxel = (int)(volume._bits_per_sample / 8);
             int brick_4_channel_size_in_bytes = 4 * BRICK_SIZE;

@@ -110,7 +110,7 @@ namespace Diva.Scene
                     render_volume._external_id = external_id;
 
                     BrickInfo brick_info = new BrickInfo();
-                    ComputeBrickInformationWithOverlap(width, height, depth, _brick_size, 1, ref brick_info);
+                    ComputeBrickInformationWithOverlap(width, height, depth, _brick_size, _brick_render_overlap, ref brick_info);
 
                     uint x_bricks = brick_info._x_bricks;
                     uint y_bricks = brick_info._y_bricks;

@@ -445,8 +445,8 @@ namespace Diva.Scene
         
         public ViewInstance GetViewInstance(RenderResourceHandle render_resource_handle)
         {
-            // Only handles whose _type is 0 are looked up; any other type returns null.
-            if (render_resource_handle._type == 0)
+            // Only volume handles are looked up; any other type returns null.
+            if (render_resource_handle._type == RenderResourceType.Volume)
             {
                 RenderVolume<T> render_volume = _render_volumes[render_resource_handle._system_id];
                 if (render_volume == null)

@@ -118,7 +118,7 @@ namespace Diva.Scene
 
 			// This replaces any earlier job held in _set_volume, so VolumeLoadingStatus only
 			// tracks the latest one.
-			_set_volume = new SetVolume(data, volume._width, volume._height, volume._depth, volume._bits_per_sample, volume._number_of_channels, volume._number_of_bricks, 1, volume._bricks,
+			_set_volume = new SetVolume(data, volume._width, volume._height, volume._depth, volume._bits_per_sample, volume._number_of_channels, volume._number_of_bricks, _brick_render_overlap, volume._bricks,
 				 (int)_brick_size, volume._x_bricks, volume._y_bricks, volume._z_bricks, volume._brick_indices, volume._is_single_channel, volume._current_buffer,
 				 volume._buffers, volume._texture_pointers, volume._second_texture_pointers, current_frame, render_resource_handle, volume_set);
 

@@ -195,7 +195,7 @@ namespace Diva.Scene {
             // 128 transfer-function tables, each 256 by 1 texels. Point filtering stops
             // neighbouring entries from blending, and clamping makes lookups outside 0 to 1 take
             // the edge colour.
-            _transfer_function_texture_pool = new Texture2DPool(128, 256, 1, TextureFormat.ARGB32,
+            _transfer_function_texture_pool = new Texture2DPool(128, Constants.TRANSFER_FUNCTION_WIDTH, 1, TextureFormat.ARGB32,
                                             FilterMode.Point, TextureWrapMode.Clamp);
 
             // shaders
