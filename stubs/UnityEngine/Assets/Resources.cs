@@ -128,11 +128,11 @@ namespace UnityEngine
             Component c = go._components.FirstOrDefault(x => Names(x.GetType()).Contains(cls));
             // Else a static class of the program, such as Diva.Globals, whose fields a root script would set.
             Type type = c?.GetType() ?? (FindType(cls) is Type s && s.IsAbstract ? s : throw Error(file, n, "no component " + cls));
-            BindingFlags ANY = (c == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public | BindingFlags.NonPublic;
+            BindingFlags member_flags = (c == null ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public | BindingFlags.NonPublic;
             for (Type t = type; t != null; t = t.BaseType)
             {
-                FieldInfo f = t.GetField(member, ANY | BindingFlags.DeclaredOnly);
-                PropertyInfo p = t.GetProperty(member, ANY | BindingFlags.DeclaredOnly);
+                FieldInfo f = t.GetField(member, member_flags | BindingFlags.DeclaredOnly);
+                PropertyInfo p = t.GetProperty(member, member_flags | BindingFlags.DeclaredOnly);
                 try
                 {
                     if (f != null && text == "none" && typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(c, null); empty.Add((c, f)); return; }

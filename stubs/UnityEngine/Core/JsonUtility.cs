@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions TEXT = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+        static readonly JsonSerializerOptions RELAXED_ESCAPING = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         public static string ToJson(object obj) => ToJson(obj, false);
 
@@ -50,7 +50,7 @@ namespace UnityEngine
                 if (!first) sb.Append(',');
                 first = false;
                 Break(sb, indent < 0 ? -1 : indent + 1);
-                sb.Append(JsonSerializer.Serialize(f.Name, TEXT)).Append(indent < 0 ? ":" : ": ");
+                sb.Append(JsonSerializer.Serialize(f.Name, RELAXED_ESCAPING)).Append(indent < 0 ? ":" : ": ");
                 WriteValue(sb, f.GetValue(obj), f.FieldType, indent < 0 ? -1 : indent + 1);
             }
             if (!first) Break(sb, indent);
@@ -60,7 +60,7 @@ namespace UnityEngine
         static void WriteValue(StringBuilder sb, object v, Type type, int indent)
         {
             Type element = Serialization.Element(type);
-            if (type == typeof(string)) sb.Append(JsonSerializer.Serialize((string)v ?? "", TEXT));
+            if (type == typeof(string)) sb.Append(JsonSerializer.Serialize((string)v ?? "", RELAXED_ESCAPING));
             else if (type == typeof(bool)) sb.Append((bool)v ? "true" : "false");
             else if (type == typeof(float) || type == typeof(double))
             {

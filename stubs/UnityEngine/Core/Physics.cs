@@ -215,14 +215,14 @@ namespace UnityEngine
         {
             Collider[] live = Colliders();
             var now = new HashSet<(Collider, Collider)>();
-            var box = new Dictionary<Collider, Bounds>();
+            var bounds = new Dictionary<Collider, Bounds>();
             foreach (Collider a in live.Where(c => c.attachedRigidbody != null))
                 foreach (Collider b in live)
                 {
                     if (a == b || !(a.isTrigger || b.isTrigger)) continue;
-                    if (!box.TryGetValue(a, out Bounds x)) box[a] = x = a.bounds;
-                    if (!box.TryGetValue(b, out Bounds y)) box[b] = y = b.bounds;
-                    if (x.min.x <= y.max.x && y.min.x <= x.max.x && x.min.y <= y.max.y && y.min.y <= x.max.y && x.min.z <= y.max.z && y.min.z <= x.max.z)
+                    if (!bounds.TryGetValue(a, out Bounds a_bounds)) bounds[a] = a_bounds = a.bounds;
+                    if (!bounds.TryGetValue(b, out Bounds b_bounds)) bounds[b] = b_bounds = b.bounds;
+                    if (a_bounds.min.x <= b_bounds.max.x && b_bounds.min.x <= a_bounds.max.x && a_bounds.min.y <= b_bounds.max.y && b_bounds.min.y <= a_bounds.max.y && a_bounds.min.z <= b_bounds.max.z && b_bounds.min.z <= a_bounds.max.z)
                         now.Add(a._id < b._id ? (a, b) : (b, a));
                 }
             foreach (var pair in now) Notify(pair, _touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");

@@ -51,7 +51,7 @@ namespace UnityEngine
     internal static class Cloner
     {
         static readonly object KEEP = new object();
-        static readonly string[] LIFE = { "_game_object", "_awoken", "_live", "_started", "_id", "_parent", "_children" };
+        static readonly string[] NOT_CLONED = { "_game_object", "_awoken", "_live", "_started", "_id", "_parent", "_children" };
 
         internal static Object Instantiate(Object original)
         {
@@ -77,9 +77,9 @@ namespace UnityEngine
             map[original] = copy;
             foreach (Component c in original._components)
             {
-                Component n = c is Transform ? copy.AddComponent(c.GetType()) : (Component)Activator.CreateInstance(c.GetType(), true);
-                if (!(c is Transform)) copy.Attach(n);
-                map[c] = n;
+                Component clone = c is Transform ? copy.AddComponent(c.GetType()) : (Component)Activator.CreateInstance(c.GetType(), true);
+                if (!(c is Transform)) copy.Attach(clone);
+                map[c] = clone;
             }
             if (parent != null)
             {
@@ -91,18 +91,18 @@ namespace UnityEngine
         }
 
         // Engine components keep all their state; the program's scripts keep what Unity serializes.
-        static IEnumerable<FieldInfo> AllFields(Type type)
+        static IEnumerable<FieldInfo> FieldsToCopy(Type type)
         {
             for (Type t = type; t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (IsEngineField(f) ? !LIFE.Contains(f.Name) : Serialization.Fields(type).Contains(f)) yield return f;
+                    if (IsEngineField(f) ? !NOT_CLONED.Contains(f.Name) : Serialization.Fields(type).Contains(f)) yield return f;
         }
 
         static bool IsEngineField(FieldInfo f) => Serialization.IsEngine(f.DeclaringType);
 
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
-            foreach (FieldInfo f in from is Component ? AllFields(from.GetType()) : Serialization.Fields(from.GetType()))
+            foreach (FieldInfo f in from is Component ? FieldsToCopy(from.GetType()) : Serialization.Fields(from.GetType()))
             {
                 object v = Copy(f.GetValue(from), map);
                 if (v != KEEP) f.SetValue(to, v);
