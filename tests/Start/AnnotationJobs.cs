@@ -173,6 +173,21 @@ namespace Tests.Start
             Assert.Contains("<h2>cells.tif</h2>", html);
             Assert.Contains("<td>32 x 32 x 24</td>", html);
             Assert.Contains("data: image/png; base64,", html);
+
+            // A 4-channel stack three bricks wide whose middle bricks hold nothing: the reset refills its last brick
+            // only as far as the image's rows go.
+            const int width = 150, channels = 4;
+            string wide = Path.Combine(_start._folder, "wide.tif");
+            byte[] Page(int channel) => Enumerable.Range(0, width * StartJobs.H).Select(i => (byte)(i % width < 63 || i % width > 127 ? 100 + channel : 0)).ToArray();
+            LibTiffWrapperTests.WriteTiff(wide, width, StartJobs.H, Enumerable.Range(0, channels * StartJobs.H).Select(p => Page(p % channels)).ToArray(),
+                $"ImageJ=1.53 images={channels * StartJobs.H} channels={channels} slices={StartJobs.H} hyperstack=true");
+            volume = _start.Open("click _stack_button", wide);
+            Assert.Equal(new uint[] { 0, 2 }, _start.Render(volume)._brick_indices);
+            Color32 Last(int x) => ((Texture3D)_start.Render(volume)._materials[1].GetTexture("_VolumeTex")).GetPixels()[(5 * 64 + 5) * 64 + x];
+            Host.Execute("click VolumeWidget(Clone)[1]/_widget_button");
+            DesktopInterfaceEvents.ResetVolumeEvent.Invoke();
+            Host.Execute("wait 0.1");
+            Assert.Equal((100, 103, 0), (Last(20).r, Last(20).a, Last(30).a));
         }
 
         [Fact]

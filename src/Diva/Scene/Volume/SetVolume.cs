@@ -301,8 +301,9 @@ namespace Diva.Scene.Volume
                                 long source_index_xyz = source_index_xy_without_overlap + brick_x * index_x - overlap * brick_x * bytes_per_voxel;
 
                                 Buffer.BlockCopy(_data, (int)source_index_xyz, segmented_data[brick_index + brick_x], (int)brick_y_index + (int)brick_z_index, (int)current_index);
-                                current_index = Math.Min(index_x, size_x + ((long)x - 1) * bytes_per_voxel - index_x * (brick_x + 1));
                             }
+
+                            current_index = Math.Min(index_x, size_x + ((long)x - 1) * bytes_per_voxel - index_x * (brick_x + 1));
                         }
                     }
                 }
