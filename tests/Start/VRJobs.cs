@@ -110,9 +110,13 @@ namespace Tests.Start
             Pad("South", 0, -1);
             Hand(Box(volume).position + 0.2f * Vector3.right);
             Pad("South", 0, -1);
+            // West undoes the second point with its line's collider; South places it again.
+            Pad("West", -1, 0);
+            Pad("South", 0, -1);
             Pad("East", 1, 0);
             Diva.Scene.Measure.Ruler.RulerSegment[] rulers = null;
             scene.GetRulers(handle, ref rulers);
+            Assert.Single(rulers.Single()._colliders_go);
             Near(a, rulers.Single()._volume_positions[0]);
             Near(b, rulers.Single()._volume_positions[1]);
 

@@ -367,8 +367,8 @@ namespace Diva.Scene.Measure.Ruler
             _intermediate_line_go.SetActive(true);
         }
         /// <summary>
-        /// Removes the last position, sphere and line object. A segment with a single point is left
-        /// unchanged.
+        /// Removes the last position, sphere and line with its collider, script and distance. A
+        /// segment with a single point is left unchanged.
         /// </summary>
         public void UndoSegment()
         {
@@ -389,6 +389,11 @@ namespace Diva.Scene.Measure.Ruler
                         GameObject line_go = _current_segment._lines[_current_segment._lines.Count - 1];
                         _current_segment._lines.RemoveAt(_current_segment._lines.Count - 1);
                         Destroy(line_go);
+                        // The line's collider carries its LineScript; both go, with the line's distance.
+                        Destroy(_current_segment._colliders_go[_current_segment._colliders_go.Count - 1]);
+                        _current_segment._colliders_go.RemoveAt(_current_segment._colliders_go.Count - 1);
+                        _current_segment._line_scripts.RemoveAt(_current_segment._line_scripts.Count - 1);
+                        _current_segment._distances.RemoveAt(_current_segment._distances.Count - 1);
                     }
                 }
                 _segment_initiated = true;
