@@ -86,8 +86,14 @@ namespace LibTiff
         [DllImport("tiff", CallingConvention = CallingConvention.Cdecl)]
         public static extern int TIFFSetField(TIFFFile file, TiffTag tag, UInt32Field t);
 
-        [DllImport("tiff", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int TIFFSetField(TIFFFile file, TiffTag tag, FloatField t);
+        /// <summary>
+        /// The variadic C function reads a float argument as a double, so the value goes through
+        /// the double overload.
+        /// </summary>
+        public static int TIFFSetField(TIFFFile file, TiffTag tag, FloatField t)
+        {
+            return TIFFSetField(file, tag, new DoubleField { value = t.value });
+        }
 
         [DllImport("tiff", CallingConvention = CallingConvention.Cdecl)]
         public static extern int TIFFSetField(TIFFFile file, TiffTag tag, DoubleField t);
