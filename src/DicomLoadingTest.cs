@@ -142,8 +142,9 @@ public class DicomLoadingTest : MonoBehaviour
         // Open the dataset
         DicomDataset dataset = DicomFile.Open(fileName).Dataset;
 
-        // Retrieve pixel data
-        DicomPixelData pixelData = DicomPixelData.Create(dataset);
+        // Retrieve pixel data, transcoded to Explicit VR Little Endian so that compressed pixel
+        // data is decoded to raw samples
+        DicomPixelData pixelData = DicomPixelData.Create(dataset.Clone(DicomTransferSyntax.ExplicitVRLittleEndian));
 
         // Retrieve the pixel data buffer
         byte[] data = pixelData.GetFrame(0).Data;
